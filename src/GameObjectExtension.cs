@@ -26,4 +26,9 @@ public static class GameObjectExtension
 		}
 		return objReternComponent;
 	}
+
+	public static RectTransform rectTransform(this Component _component)
+	{
+		return _component.GetComponent<RectTransform>();
+	}
 }

@@ -48,8 +48,8 @@ namespace TorvaTec
 
         #region public methods
         /// <summary>
-        /// Drops table entries whose Name matches a saved achievement; at most one entry per saved
-        /// name.
+        /// Drops table entries whose Id matches a saved achievement; at most one entry per saved
+        /// id.
         /// </summary>
         public void RemoveSavedAchievements()
         {
@@ -63,7 +63,7 @@ namespace TorvaTec
                 {
                     AchievementData data = AchievementList[i];
 
-                    if (data.Name == achievement)
+                    if (data.Id == achievement)
                     {
                         achievementFound = true;
                         AchievementList.Remove(data);

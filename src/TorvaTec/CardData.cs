@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Security.Policy;
 using I2.Loc;
-using TorvaTec.Utils;
 using GarneRa;
 
 namespace TorvaTec

@@ -89,10 +89,10 @@ namespace TorvaTec
                 }
             }
 
-            // Output fields are id, name, rarity, icon, count and cards, with no category or
-            // description, so they do not follow the column order ParseData expects.
-            return Id.ToString() + _separator + "\t" + Name + _separator + "\t\t" + Rarity + _separator + "\t" + IconName + _separator + "\t" +
-                   Gear.Count + _separator + "\t" + cards + "\n";
+            // Output fields follow the column order ParseData reads: id, category, name, rarity,
+            // icon, description, count and cards.
+            return Id.ToString() + _separator + "\t" + Category + _separator + "\t" + Name + _separator + "\t\t" + Rarity + _separator + "\t" + IconName + _separator + "\t" +
+                   Description + _separator + "\t" + Gear.Count + _separator + "\t" + cards + "\n";
         }
     }
 }

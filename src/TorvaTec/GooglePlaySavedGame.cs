@@ -210,8 +210,8 @@ namespace TorvaTec
             // stored as 1.234 seconds of play.
             m_totalPlayTime = (long)_playTime;
 
-            //if the current game is open reuse it
-            if(m_saveGame == null || !m_saveGame.IsOpen)
+            //if the current game is open for this file reuse it
+            if(m_saveGame == null || !m_saveGame.IsOpen || m_saveGame.Filename != _filename)
             {
                 // Kept in a field because the open callback has no access to the data passed to
                 // this call.

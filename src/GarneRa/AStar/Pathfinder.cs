@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using GarneRa.utility;
 using UnityEngine;
+using Math = System.Math;
 
 namespace GarneRa.AStar
 {

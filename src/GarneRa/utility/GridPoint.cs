@@ -41,7 +41,7 @@ public class Grid2D
     }
 
     /// <summary>
-    /// Appends every free point to FreeGrid, scanning the given size.
+    /// Clears the given pool and fills it with every free point, scanning the given size.
     /// </summary>
     public void UpdateGridPool(int _sizeX, int _sizeY, ref ArrayList _gridPoolXy)
     {
@@ -53,7 +53,7 @@ public class Grid2D
                 int index = y * _sizeX + x;
                 if (GridXy[index].free)
                 {
-                    FreeGrid.Add(GridXy[index]);
+                    _gridPoolXy.Add(GridXy[index]);
                 }
             }
         }

@@ -8,17 +8,14 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using DG.Tweening;
 using DarkTonic.MasterAudio;
 using I2.Loc;
-using TorvaTec.Achievements;
 using UnityEngine.UI;
 using GarneRa.utility;
-using GarneRa.audio;
-using DigitalSalmon;
 
-using MNAndroidNative = CameraControllerPro.MNAndroidNative;
 using TorvaTec.Story;
 
 namespace TorvaTec.UI
 {
+	using MNAndroidNative = CameraControllerPro.MNAndroidNative;
 	public class SettingsPanel : MonoBehaviour
 	{
 		/// <summary>

@@ -1,0 +1,13 @@
+// Stands in for Amazon GameCircle achievements (AGSAchievementsClient, AGSUpdateAchievementResponse): the answer event the game listens to; the game sends no request, so none is raised.
+using System;
+
+public class AGSUpdateAchievementResponse
+{
+	public string achievementId { get; set; }
+	public string error { get; set; }
+}
+
+public static class AGSAchievementsClient
+{
+	public static event Action<AGSUpdateAchievementResponse> UpdateAchievementCompleted;
+}

@@ -1,0 +1,329 @@
+// Stands in for the Play Games plug-in (GooglePlayGames): a local sign-in, and a replacement of the Play Games servers kept in memory and in PlayGamesServer.json under persistentDataPath.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using GooglePlayGames.BasicApi;
+using GooglePlayGames.BasicApi.Events;
+using GooglePlayGames.BasicApi.Quests;
+using GooglePlayGames.BasicApi.SavedGame;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+
+namespace GooglePlayGames
+{
+	public class PlayGamesClientConfiguration
+	{
+		public bool SavedGamesEnabled { get; private set; }
+
+		public class Builder
+		{
+			private bool m_savedGames;
+
+			public Builder EnableSavedGames()
+			{
+				m_savedGames = true;
+				return this;
+			}
+
+			public PlayGamesClientConfiguration Build()
+			{
+				return new PlayGamesClientConfiguration { SavedGamesEnabled = m_savedGames };
+			}
+		}
+	}
+
+	public class PlayGamesLocalUser : ILocalUser
+	{
+		public bool authenticated { get; internal set; }
+
+		/// <summary>
+		/// Signs the local player in; the answer comes on the next frame.
+		/// </summary>
+		public void Authenticate(Action<bool> _callback)
+		{
+			DeferredReplies.Post(() =>
+			{
+				authenticated = true;
+				if (_callback != null)
+				{
+					_callback(true);
+				}
+			});
+		}
+	}
+
+	public class PlayGamesAchievement : IAchievement
+	{
+		public string id { get; internal set; }
+		public double percentCompleted { get; internal set; }
+		public int currentSteps { get; internal set; }
+		public int totalSteps { get; internal set; }
+	}
+
+	public class PlayGamesPlatform
+	{
+		private static PlayGamesPlatform m_instance;
+
+		static PlayGamesPlatform()
+		{
+			EngineLoop.ResetEvent += () =>
+			{
+				m_instance = null;
+				TestNoReply = false;
+				PlayGamesServer.Forget();
+			};
+		}
+
+		public static PlayGamesPlatform Instance
+		{
+			get { return m_instance ?? (m_instance = new PlayGamesPlatform()); }
+		}
+
+		/// <summary>
+		/// Test only: while set, the servers take no request and send no reply (a lost connection).
+		/// </summary>
+		public static bool TestNoReply { get; set; }
+
+		public PlayGamesClientConfiguration Configuration { get; private set; }
+		public ILocalUser localUser { get { return m_localUser; } }
+		public ISavedGameClient SavedGame { get; } = new SavedGameClient();
+		public IEventsClient Events { get; } = new EventsClient();
+		public IQuestsClient Quests { get; } = new QuestsClient();
+
+		private readonly PlayGamesLocalUser m_localUser = new PlayGamesLocalUser();
+
+		public static void InitializeInstance(PlayGamesClientConfiguration _configuration)
+		{
+			Instance.Configuration = _configuration;
+		}
+
+		/// <summary>
+		/// UnityEngine.Social answers through this platform from the start.
+		/// </summary>
+		public static PlayGamesPlatform Activate()
+		{
+			return Instance;
+		}
+
+		public void SignOut()
+		{
+			m_localUser.authenticated = false;
+		}
+
+		public void ReportProgress(string _achievementId, double _progress, Action<bool> _callback)
+		{
+			Request(_callback, _server =>
+			{
+				AchievementRecord record = _server.Achievement(_achievementId);
+				record.Percent = Math.Min(100.0, Math.Max(record.Percent, _progress));
+			});
+		}
+
+		public void IncrementAchievement(string _achievementId, int _steps, Action<bool> _callback)
+		{
+			Request(_callback, _server =>
+			{
+				AchievementRecord record = _server.Achievement(_achievementId);
+				record.Steps += _steps;
+				if (record.TotalSteps > 0)
+				{
+					record.Percent = Math.Max(record.Percent, Math.Min(100.0, 100.0 * record.Steps / record.TotalSteps));
+				}
+			});
+		}
+
+		/// <summary>
+		/// Answers every achievement reported so far, or null when signed out.
+		/// </summary>
+		public void LoadAchievements(Action<IAchievement[]> _callback)
+		{
+			Reply(() =>
+			{
+				_callback(!m_localUser.authenticated ? null : PlayGamesServer.Current.Achievements
+					.Select(_pair => (IAchievement)new PlayGamesAchievement { id = _pair.Key, percentCompleted = _pair.Value.Percent, currentSteps = _pair.Value.Steps, totalSteps = _pair.Value.TotalSteps })
+					.ToArray());
+			});
+		}
+
+		/// <summary>
+		/// The leaderboard keeps the player's best score.
+		/// </summary>
+		public void ReportScore(long _score, string _leaderboardId, Action<bool> _callback)
+		{
+			Request(_callback, _server =>
+			{
+				long best;
+				_server.Scores[_leaderboardId] = _server.Scores.TryGetValue(_leaderboardId, out best) ? Math.Max(best, _score) : _score;
+			});
+		}
+
+		public void ShowAchievementsUI()
+		{
+			if (m_localUser.authenticated)
+			{
+				Debug.Log("Play Games achievements:" + string.Concat(PlayGamesServer.Current.Achievements.Select(_pair => " " + _pair.Key + " " + _pair.Value.Percent + "%")));
+			}
+		}
+
+		public void ShowLeaderboardUI()
+		{
+			if (m_localUser.authenticated)
+			{
+				Debug.Log("Play Games leaderboards:" + string.Concat(PlayGamesServer.Current.Scores.Select(_pair => " " + _pair.Key + " " + _pair.Value)));
+			}
+		}
+
+		/// <summary>
+		/// Test only: the server's definition of an incremental achievement, which turns its steps
+		/// into a percentage.
+		/// </summary>
+		public static void TestDefineIncrementalAchievement(string _achievementId, int _totalSteps)
+		{
+			PlayGamesServer.Current.Achievement(_achievementId).TotalSteps = _totalSteps;
+			PlayGamesServer.Current.Save();
+		}
+
+		/// <summary>
+		/// Test only: an open quest on the server, completed once _eventCount is added to the event
+		/// after it is accepted, with _rewardData as its milestone's reward.
+		/// </summary>
+		public static void TestAddQuest(string _name, string _eventId, ulong _eventCount, byte[] _rewardData)
+		{
+			PlayGamesServer.Current.Quests.Add(new QuestRecord { Name = _name, EventId = _eventId, Count = _eventCount, RewardData = _rewardData });
+			PlayGamesServer.Current.Save();
+		}
+
+		/// <summary>
+		/// Test only: a copy of a saved game committed from another device, left in conflict with
+		/// the stored one until the file is next opened.
+		/// </summary>
+		public static void TestAddConflictingSave(string _filename, byte[] _data, TimeSpan _playedTime)
+		{
+			PlayGamesServer.Current.Copies(_filename).Add(new SavedGameRecord { Data = _data, PlayedMilliseconds = (long)_playedTime.TotalMilliseconds, Modified = DateTime.Now });
+			PlayGamesServer.Current.Save();
+		}
+
+		/// <summary>
+		/// Posts a request that needs the player signed in: _change is applied to the stored server
+		/// state on the next frame, then _callback learns whether it was taken.
+		/// </summary>
+		internal static void Request(Action<bool> _callback, Action<PlayGamesServer> _change)
+		{
+			Reply(() =>
+			{
+				bool signedIn = Instance.localUser.authenticated;
+				if (signedIn)
+				{
+					_change(PlayGamesServer.Current);
+					PlayGamesServer.Current.Save();
+				}
+				if (_callback != null)
+				{
+					_callback(signedIn);
+				}
+			});
+		}
+
+		internal static void Reply(Action _reply)
+		{
+			if (!TestNoReply)
+			{
+				DeferredReplies.Post(_reply);
+			}
+		}
+	}
+
+	internal class AchievementRecord
+	{
+		public double Percent { get; set; }
+		public int Steps { get; set; }
+		public int TotalSteps { get; set; }
+	}
+
+	internal class QuestRecord
+	{
+		public string Name { get; set; }
+		public string EventId { get; set; }
+		public ulong Count { get; set; }
+		public byte[] RewardData { get; set; }
+		public QuestState State { get; set; }
+		public ulong StartCount { get; set; }
+		public bool Claimed { get; set; }
+	}
+
+	internal class SavedGameRecord
+	{
+		public byte[] Data { get; set; }
+		public long PlayedMilliseconds { get; set; }
+		public string Description { get; set; }
+		public DateTime Modified { get; set; }
+	}
+
+	/// <summary>
+	/// What the Play Games servers hold for the player. A saved game name with more than one copy is
+	/// in conflict.
+	/// </summary>
+	internal class PlayGamesServer
+	{
+		private const string FILE_NAME = "PlayGamesServer.json";
+
+		private static PlayGamesServer m_current;
+		private static string m_path;
+
+		public Dictionary<string, AchievementRecord> Achievements { get; set; } = new Dictionary<string, AchievementRecord>();
+		public Dictionary<string, long> Scores { get; set; } = new Dictionary<string, long>();
+		public Dictionary<string, ulong> Events { get; set; } = new Dictionary<string, ulong>();
+		public List<QuestRecord> Quests { get; set; } = new List<QuestRecord>();
+		public Dictionary<string, List<SavedGameRecord>> SavedGames { get; set; } = new Dictionary<string, List<SavedGameRecord>>();
+
+		/// <summary>
+		/// Read from the file under the current persistentDataPath when first needed.
+		/// </summary>
+		public static PlayGamesServer Current
+		{
+			get
+			{
+				string path = Path.Combine(Application.persistentDataPath, FILE_NAME);
+				if (m_current == null || m_path != path)
+				{
+					m_path = path;
+					m_current = File.Exists(path) ? JsonSerializer.Deserialize<PlayGamesServer>(File.ReadAllText(path)) : new PlayGamesServer();
+				}
+				return m_current;
+			}
+		}
+
+		public static void Forget()
+		{
+			m_current = null;
+		}
+
+		public void Save()
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(m_path));
+			File.WriteAllText(m_path, JsonSerializer.Serialize(this));
+		}
+
+		public AchievementRecord Achievement(string _id)
+		{
+			AchievementRecord record;
+			if (!Achievements.TryGetValue(_id, out record))
+			{
+				Achievements[_id] = record = new AchievementRecord();
+			}
+			return record;
+		}
+
+		public List<SavedGameRecord> Copies(string _filename)
+		{
+			List<SavedGameRecord> copies;
+			if (!SavedGames.TryGetValue(_filename, out copies))
+			{
+				SavedGames[_filename] = copies = new List<SavedGameRecord>();
+			}
+			return copies;
+		}
+	}
+}

@@ -1,0 +1,47 @@
+// Stand-in for Unity's UnityEngine.Component and Behaviour: a part of a GameObject, forwarding lookups to it.
+using System;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		internal GameObject m_GameObject;
+
+		public GameObject gameObject { get { return m_GameObject; } }
+		public Transform transform { get { return m_GameObject.transform; } }
+		public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
+		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
+
+		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
+		public Component GetComponent(Type _type) { return m_GameObject.GetComponent(_type); }
+		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
+		public Component[] GetComponents(Type _type) { return m_GameObject.GetComponents(_type); }
+		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(false); }
+		public T GetComponentInChildren<T>(bool _includeInactive) { return m_GameObject.GetComponentInChildren<T>(_includeInactive); }
+		public Component GetComponentInChildren(Type _type, bool _includeInactive = false) { return m_GameObject.GetComponentInChildren(_type, _includeInactive); }
+		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool _includeInactive) { return m_GameObject.GetComponentsInChildren<T>(_includeInactive); }
+		public Component[] GetComponentsInChildren(Type _type, bool _includeInactive = false) { return m_GameObject.GetComponentsInChildren(_type, _includeInactive); }
+
+		internal override void DestroyNow() { EngineLoop.DestroyComponent(this); }
+	}
+
+	public class Behaviour : Component
+	{
+		bool m_Enabled = true;
+
+		public bool enabled
+		{
+			get { return m_Enabled; }
+			set
+			{
+				if (m_Enabled == value)
+					return;
+				m_Enabled = value;
+				EngineLoop.EnabledChanged(this);
+			}
+		}
+
+		public bool isActiveAndEnabled { get { return m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy; } }
+	}
+}

@@ -1,0 +1,31 @@
+// Stands in for UnityEngine.Animator: records triggers and floats (no state machine runs).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Animator : Behaviour
+	{
+		private readonly HashSet<string> m_triggers = new HashSet<string>();
+		private readonly Dictionary<string, float> m_floats = new Dictionary<string, float>();
+
+		public void SetTrigger(string _name)
+		{
+			m_triggers.Add(_name);
+		}
+
+		public void SetFloat(string _name, float _value)
+		{
+			m_floats[_name] = _value;
+		}
+
+		public float GetFloat(string _name)
+		{
+			return m_floats.TryGetValue(_name, out float value) ? value : 0f;
+		}
+
+		public bool GetBool(string _name)
+		{
+			return m_triggers.Contains(_name);
+		}
+	}
+}

@@ -1,0 +1,10 @@
+// Stands in for UnityEngine.CanvasGroup: keeps alpha and interactable (read by Selectable.IsInteractable).
+namespace UnityEngine
+{
+	public sealed class CanvasGroup : Behaviour
+	{
+		public float alpha { get; set; } = 1f;
+
+		public bool interactable { get; set; } = true;
+	}
+}

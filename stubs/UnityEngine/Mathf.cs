@@ -1,0 +1,76 @@
+// Stand-in for Unity's UnityEngine.Mathf: float maths with Unity's formulas.
+using System;
+
+namespace UnityEngine
+{
+	public static class Mathf
+	{
+		public const float PI = 3.14159274f;
+		public const float Infinity = float.PositiveInfinity;
+		public const float Deg2Rad = 0.0174532924f;
+		public const float Rad2Deg = 57.29578f;
+		public static readonly float Epsilon = float.Epsilon;
+
+		public static float Abs(float _f) { return Math.Abs(_f); }
+		public static int Abs(int _i) { return Math.Abs(_i); }
+		public static float Min(float _a, float _b) { return _a < _b ? _a : _b; }
+		public static int Min(int _a, int _b) { return _a < _b ? _a : _b; }
+		public static float Min(params float[] _values) { float m = _values.Length > 0 ? _values[0] : 0f; foreach (float v in _values) m = Min(m, v); return m; }
+		public static int Min(params int[] _values) { int m = _values.Length > 0 ? _values[0] : 0; foreach (int v in _values) m = Min(m, v); return m; }
+		public static float Max(float _a, float _b) { return _a > _b ? _a : _b; }
+		public static int Max(int _a, int _b) { return _a > _b ? _a : _b; }
+		public static float Max(params float[] _values) { float m = _values.Length > 0 ? _values[0] : 0f; foreach (float v in _values) m = Max(m, v); return m; }
+		public static int Max(params int[] _values) { int m = _values.Length > 0 ? _values[0] : 0; foreach (int v in _values) m = Max(m, v); return m; }
+		public static float Clamp(float _value, float _min, float _max) { return _value < _min ? _min : _value > _max ? _max : _value; }
+		public static int Clamp(int _value, int _min, int _max) { return _value < _min ? _min : _value > _max ? _max : _value; }
+		public static float Clamp01(float _value) { return Clamp(_value, 0f, 1f); }
+		public static float Lerp(float _a, float _b, float _t) { return _a + (_b - _a) * Clamp01(_t); }
+		public static float LerpUnclamped(float _a, float _b, float _t) { return _a + (_b - _a) * _t; }
+		public static float InverseLerp(float _a, float _b, float _value) { return _a != _b ? Clamp01((_value - _a) / (_b - _a)) : 0f; }
+		public static float Round(float _f) { return (float)Math.Round(_f); }
+		public static int RoundToInt(float _f) { return (int)Math.Round(_f); }
+		public static float Floor(float _f) { return (float)Math.Floor(_f); }
+		public static int FloorToInt(float _f) { return (int)Math.Floor(_f); }
+		public static int CeilToInt(float _f) { return (int)Math.Ceiling(_f); }
+		public static float Sqrt(float _f) { return (float)Math.Sqrt(_f); }
+		public static float Pow(float _f, float _p) { return (float)Math.Pow(_f, _p); }
+		public static float Sin(float _f) { return (float)Math.Sin(_f); }
+		public static float Cos(float _f) { return (float)Math.Cos(_f); }
+		public static float Atan2(float _y, float _x) { return (float)Math.Atan2(_y, _x); }
+		public static float Sign(float _f) { return _f >= 0f ? 1f : -1f; }
+		public static bool Approximately(float _a, float _b) { return Math.Abs(_b - _a) < Math.Max(1E-06f * Math.Max(Math.Abs(_a), Math.Abs(_b)), Epsilon * 8f); }
+		public static float MoveTowards(float _current, float _target, float _maxDelta) { return Abs(_target - _current) <= _maxDelta ? _target : _current + Sign(_target - _current) * _maxDelta; }
+
+		public static float SmoothDamp(float _current, float _target, ref float _currentVelocity, float _smoothTime)
+		{
+			return SmoothDamp(_current, _target, ref _currentVelocity, _smoothTime, Infinity, Time.deltaTime);
+		}
+
+		public static float SmoothDamp(float _current, float _target, ref float _currentVelocity, float _smoothTime, float _maxSpeed)
+		{
+			return SmoothDamp(_current, _target, ref _currentVelocity, _smoothTime, _maxSpeed, Time.deltaTime);
+		}
+
+		public static float SmoothDamp(float _current, float _target, ref float _currentVelocity, float _smoothTime, float _maxSpeed, float _deltaTime)
+		{
+			_smoothTime = Max(0.0001f, _smoothTime);
+			float omega = 2f / _smoothTime;
+			float x = omega * _deltaTime;
+			float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
+			float change = _current - _target;
+			float originalTo = _target;
+			float maxChange = _maxSpeed * _smoothTime;
+			change = Clamp(change, -maxChange, maxChange);
+			_target = _current - change;
+			float temp = (_currentVelocity + omega * change) * _deltaTime;
+			_currentVelocity = (_currentVelocity - omega * temp) * exp;
+			float output = _target + (change + temp) * exp;
+			if (originalTo - _current > 0f == output > originalTo)
+			{
+				output = originalTo;
+				_currentVelocity = (output - originalTo) / _deltaTime;
+			}
+			return output;
+		}
+	}
+}

@@ -1,0 +1,52 @@
+// Stand-in for Unity's UnityEngine.MonoBehaviour: script lifecycle state, coroutines, run by EngineLoop.
+using System;
+using System.Collections;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public class MonoBehaviour : Behaviour
+	{
+		internal bool m_Awoken;
+		internal bool m_Started;
+		internal bool m_OnEnableCalled;
+
+		public static void print(object _message) { Debug.Log(_message); }
+
+		public Coroutine StartCoroutine(IEnumerator _routine)
+		{
+			if (_routine == null)
+				throw new NullReferenceException("routine is null");
+			if (!gameObject.activeInHierarchy)
+			{
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				return null;
+			}
+			return EngineLoop.StartCoroutine(this, _routine);
+		}
+
+		public Coroutine StartCoroutine(string _methodName) { return StartCoroutine(_methodName, null); }
+
+		public Coroutine StartCoroutine(string _methodName, object _value)
+		{
+			MethodInfo method = EngineLoop.FindMethod(GetType(), _methodName, _value);
+			if (method == null || !typeof(IEnumerator).IsAssignableFrom(method.ReturnType))
+			{
+				Debug.LogError("Coroutine '" + _methodName + "' couldn't be started!");
+				return null;
+			}
+			return StartCoroutine((IEnumerator)method.Invoke(this, method.GetParameters().Length == 0 ? null : new[] { _value }));
+		}
+
+		public void StopCoroutine(IEnumerator _routine) { EngineLoop.StopCoroutines(this, c => c.m_Root == _routine); }
+		public void StopCoroutine(Coroutine _routine) { EngineLoop.StopCoroutines(this, c => c == _routine); }
+		public void StopCoroutine(string _methodName) { EngineLoop.StopCoroutines(this, c => EngineLoop.RoutineName(c.m_Root) == _methodName); }
+		public void StopAllCoroutines() { EngineLoop.StopCoroutines(this, c => true); }
+	}
+
+	public class UnityException : Exception
+	{
+		public UnityException() { }
+		public UnityException(string _message) : base(_message) { }
+	}
+}

@@ -1,0 +1,21 @@
+// Stand-in for Unity's UnityEngine.Time: game time advanced by EngineLoop in fixed 1/60 s frames.
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public static float time { get; internal set; }
+		public static float deltaTime { get; internal set; }
+		public static float unscaledTime { get; internal set; }
+		public static float unscaledDeltaTime { get; internal set; }
+		public static float realtimeSinceStartup { get; internal set; }
+		public static float timeScale { get; set; } = 1f;
+		public static int frameCount { get; internal set; }
+
+		internal static void Reset()
+		{
+			time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
+			timeScale = 1f;
+			frameCount = 0;
+		}
+	}
+}

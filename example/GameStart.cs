@@ -8,6 +8,7 @@ using System.Text;
 using HedgehogTeam.EasyTouch;
 using TMPro;
 using TorvaTec;
+using TorvaTec.Story;
 using TorvaTec.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -195,7 +196,7 @@ namespace Example
 			EasyTouch.SwipeDirection direction = _direction == "left" ? EasyTouch.SwipeDirection.Left : EasyTouch.SwipeDirection.Right;
 			Vector2 start = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
 			Vector2 end = start + new Vector2(direction == EasyTouch.SwipeDirection.Left ? -_length : _length, 0f);
-			EasyTouch.RaiseSwipeEnd(new Gesture { position = end, startPosition = start, swipe = direction, swipeLength = _length });
+			EasyTouch.RaiseSwipeEnd(new Gesture { position = end, swipe = direction, swipeLength = _length });
 		}
 
 		private static bool IsPoint(string _text, out Vector2 _point)
@@ -230,17 +231,17 @@ namespace Example
 			{
 				end = ScreenPoint(to);
 			}
-			EasyTouch.RaiseTouchStart(new Gesture { position = start, startPosition = start, pickedObject = from });
-			EasyTouch.RaiseDragStart(new Gesture { position = start, startPosition = start, pickedObject = from });
+			EasyTouch.RaiseTouchStart(new Gesture { position = start, pickedObject = from });
+			EasyTouch.RaiseDragStart(new Gesture { position = start, pickedObject = from });
 			const int steps = 10;
 			for (int i = 1; i <= steps; i++)
 			{
 				Vector2 position = Vector2.Lerp(start, end, i / (float)steps);
-				EasyTouch.RaiseDrag(new Gesture { position = position, startPosition = start, pickedObject = i == steps ? to : null });
+				EasyTouch.RaiseDrag(new Gesture { position = position, pickedObject = i == steps ? to : null });
 				EngineLoop.Step();
 			}
-			EasyTouch.RaiseDragEnd(new Gesture { position = end, startPosition = start, pickedObject = to });
-			EasyTouch.RaiseTouchUp(new Gesture { position = end, startPosition = start, pickedObject = to });
+			EasyTouch.RaiseDragEnd(new Gesture { position = end, pickedObject = to });
+			EasyTouch.RaiseTouchUp(new Gesture { position = end, pickedObject = to });
 		}
 
 		private static void DragUi(GameObject _from, GameObject _to)

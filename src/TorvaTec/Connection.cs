@@ -32,7 +32,6 @@ namespace TorvaTec
 		public int Priority { get; set; }
 
 		public float Length { get { return Vector3.Distance(StartCity.Position, EndCity.Position); } }
-		public int VirusesOnTheWay { get { return m_viruses.Count; } }
 
 		private readonly List<Virus> m_viruses = new List<Virus>();
 		private float m_sendTimer;

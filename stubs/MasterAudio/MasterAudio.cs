@@ -16,7 +16,6 @@ namespace DarkTonic.MasterAudio
 				MasterVolumeLevel = 1f;
 				PlaylistMasterVolume = 1f;
 				CurrentPlaylistName = null;
-				CurrentPlaylistClip = null;
 			};
 		}
 
@@ -32,8 +31,6 @@ namespace DarkTonic.MasterAudio
 
 		public static string CurrentPlaylistName { get; private set; }
 
-		public static string CurrentPlaylistClip { get; private set; }
-
 		public static bool PlaySoundAndForget(string _soundGroupName, float _volumePercentage = 1f, float? _pitch = null, float _delaySoundTime = 0f, string _variationName = null)
 		{
 			s_playedSounds.Add(_soundGroupName);
@@ -43,13 +40,6 @@ namespace DarkTonic.MasterAudio
 		public static void ChangePlaylistByName(string _playlistName, bool _start = true)
 		{
 			CurrentPlaylistName = _playlistName;
-			CurrentPlaylistClip = null;
-		}
-
-		public static bool TriggerPlaylistClip(string _clipName)
-		{
-			CurrentPlaylistClip = _clipName;
-			return true;
 		}
 	}
 }

@@ -37,7 +37,7 @@ namespace UnityEngine
 
 	public class Sprite : Object
 	{
-
+		public Rect rect { get { return new Rect(0f, 0f, 64f, 64f); } }
 	}
 
 	public class Shader : Object
@@ -75,12 +75,10 @@ namespace UnityEngine
 
 	public class Mesh : Object
 	{
-
 	}
 
 	public class AudioClip : Object
 	{
-		public float length { get; set; }
 	}
 
 	public class Font : Object

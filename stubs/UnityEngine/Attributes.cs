@@ -14,12 +14,6 @@ namespace UnityEngine
 		public RangeAttribute(float _min, float _max) { min = _min; max = _max; }
 	}
 
-	public sealed class MinAttribute : PropertyAttribute
-	{
-		public readonly float min;
-		public MinAttribute(float _min) { min = _min; }
-	}
-
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public class HeaderAttribute : PropertyAttribute
 	{
@@ -65,9 +59,7 @@ namespace UnityEngine
 	}
 
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteAlways : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class SelectionBaseAttribute : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class AddComponentMenu : Attribute
@@ -80,19 +72,5 @@ namespace UnityEngine
 	public sealed class ContextMenu : Attribute
 	{
 		public ContextMenu(string _itemName) { }
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class ContextMenuItemAttribute : PropertyAttribute
-	{
-		public ContextMenuItemAttribute(string _name, string _function) { }
-	}
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class CreateAssetMenuAttribute : Attribute
-	{
-		public string menuName { get; set; }
-		public string fileName { get; set; }
-		public int order { get; set; }
 	}
 }

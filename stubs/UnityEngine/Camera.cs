@@ -20,7 +20,7 @@ namespace UnityEngine
 			get
 			{
 				foreach (Camera c in s_All)
-					if (c && c.isActiveAndEnabled && c.gameObject.IsLive && (c.name == "Main Camera" || c.CompareTag("MainCamera")))
+					if (c && c.isActiveAndEnabled && c.gameObject.IsLive && (c.name == "Main Camera" || c.gameObject.CompareTag("MainCamera")))
 						return c;
 				return null;
 			}

@@ -18,10 +18,8 @@ namespace UnityEngine
 		public Component[] GetComponents(Type _type) { return m_GameObject.GetComponents(_type); }
 		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool _includeInactive) { return m_GameObject.GetComponentInChildren<T>(_includeInactive); }
-		public Component GetComponentInChildren(Type _type, bool _includeInactive = false) { return m_GameObject.GetComponentInChildren(_type, _includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool _includeInactive) { return m_GameObject.GetComponentsInChildren<T>(_includeInactive); }
-		public Component[] GetComponentsInChildren(Type _type, bool _includeInactive = false) { return m_GameObject.GetComponentsInChildren(_type, _includeInactive); }
 
 		internal override void DestroyNow() { EngineLoop.DestroyComponent(this); }
 	}

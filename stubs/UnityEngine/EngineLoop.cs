@@ -100,6 +100,7 @@ namespace UnityEngine
 			Shader.ResetGlobals();
 			Camera.Reset();
 			Debug.isDebugBuild = false;
+			QualitySettings.antiAliasing = 0;
 			ResetEvent?.Invoke();
 		}
 
@@ -122,23 +123,20 @@ namespace UnityEngine
 			{
 				l = new Lifecycle();
 				foreach (FieldInfo f in typeof(Lifecycle).GetFields())
-					f.SetValue(l, FindMethod(type, f.Name, null, true));
+					f.SetValue(l, FindMethod(type, f.Name));
 				s_Lifecycles[type] = l;
 			}
 			return l;
 		}
 
-		internal static MethodInfo FindMethod(Type _type, string _name, object _value, bool _noArguments = false)
+		internal static MethodInfo FindMethod(Type _type, string _name)
 		{
 			for (Type t = _type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					if (m.Name != _name || m.IsGenericMethodDefinition)
-						continue;
-					ParameterInfo[] p = m.GetParameters();
-					if (p.Length == 0 || (!_noArguments && p.Length == 1 && (_value == null ? !p[0].ParameterType.IsValueType : p[0].ParameterType.IsInstanceOfType(_value))))
-						return m;
-				}
+			{
+				MethodInfo m = t.GetMethod(_name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+				if (m != null)
+					return m;
+			}
 			return null;
 		}
 
@@ -260,7 +258,7 @@ namespace UnityEngine
 			DestroyTree(_go);
 			Transform t = _go.transform;
 			if (t.m_Parent != null)
-				t.m_Parent.m_Children.Remove(t);
+				t.m_Parent.m_Children.RemoveAll(c => ReferenceEquals(c, t));
 			t.m_Parent = null;
 		}
 
@@ -287,7 +285,7 @@ namespace UnityEngine
 			if (b != null && b.m_GameObject.IsLive)
 				Deactivate(b);
 			DestroyComponentNow(_c);
-			_c.m_GameObject.m_Components.Remove(_c);
+			_c.m_GameObject.m_Components.RemoveAll(c => ReferenceEquals(c, _c));
 		}
 
 		static void DestroyComponentNow(Component _c)

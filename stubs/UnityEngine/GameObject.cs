@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEngine.GameObject: activity, components, lookups (with the prefab-content rules) and Find.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -62,7 +61,7 @@ namespace UnityEngine
 				return m_Transform;
 			foreach (RequireComponent require in _type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (Type needed in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
-					if (needed != null && !needed.IsAbstract && Find(needed, false) == null)
+					if (needed != null && !needed.IsAbstract && Find(needed) == null)
 						AddComponent(needed, _depth);
 			Component component = (Component)Activator.CreateInstance(_type, true);
 			component.m_GameObject = this;
@@ -81,24 +80,23 @@ namespace UnityEngine
 			return component;
 		}
 
-		internal Component Find(Type _type, bool _includeDestroyed)
+		internal Component Find(Type _type)
 		{
 			foreach (Component c in m_Components)
-				if ((_includeDestroyed || !c.m_Destroyed) && _type.IsInstanceOfType(c))
+				if (!c.m_Destroyed && _type.IsInstanceOfType(c))
 					return c;
 			return null;
 		}
 
-		internal Component FindOrAddPlaceholder(Type _type)
+		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+
+		public Component GetComponent(Type _type)
 		{
-			Component c = Find(_type, false);
-			if (c == null && IsPrefabContent && PrefabContent.CanLookupAdd(_type))
+			Component c = Find(_type);
+			if (c == null && IsPrefabContent && !m_Destroyed && PrefabContent.CanLookupAdd(_type))
 				c = AddComponent(_type, 0);
 			return c;
 		}
-
-		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(Type _type) { return FindOrAddPlaceholder(_type); }
 
 		public T[] GetComponents<T>() { return Cast<T>(GetComponents(typeof(T))); }
 
@@ -113,9 +111,7 @@ namespace UnityEngine
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool _includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), _includeInactive); }
-		public Component GetComponentInChildren(Type _type) { return GetComponentInChildren(_type, false); }
-
-		public Component GetComponentInChildren(Type _type, bool _includeInactive)
+		Component GetComponentInChildren(Type _type, bool _includeInactive)
 		{
 			List<Component> found = new List<Component>();
 			Collect(_type, _includeInactive, found, true);
@@ -123,7 +119,7 @@ namespace UnityEngine
 				Collect(_type, true, found, true);
 			if (found.Count > 0)
 				return found[0];
-			if (!IsPrefabContent || !PrefabContent.CanLookupAdd(_type))
+			if (!IsPrefabContent || m_Destroyed || !PrefabContent.CanLookupAdd(_type))
 				return null;
 			return PrefabContent.Child(this, _type.Name).AddComponent(_type, 0);
 		}
@@ -135,13 +131,6 @@ namespace UnityEngine
 			List<Component> found = new List<Component>();
 			Collect(typeof(T), _includeInactive, found, false);
 			return Cast<T>(found.ToArray());
-		}
-
-		public Component[] GetComponentsInChildren(Type _type, bool _includeInactive = false)
-		{
-			List<Component> found = new List<Component>();
-			Collect(_type, _includeInactive, found, false);
-			return found.ToArray();
 		}
 
 		void Collect(Type _type, bool _includeInactive, List<Component> _found, bool _first)
@@ -173,18 +162,9 @@ namespace UnityEngine
 
 		public static GameObject Find(string _name)
 		{
-			string[] path = _name.Trim('/').Split('/');
 			foreach (GameObject go in EngineLoop.SceneObjects())
-			{
-				if (go.name != path[path.Length - 1] || !go.activeInHierarchy)
-					continue;
-				Transform t = go.m_Transform;
-				int i = path.Length - 2;
-				for (; i >= 0 && t.m_Parent != null && t.m_Parent.name == path[i]; i--)
-					t = t.m_Parent;
-				if (i < 0 && (!_name.StartsWith("/") || t.m_Parent == null))
+				if (go.name == _name && go.activeInHierarchy)
 					return go;
-			}
 			return null;
 		}
 

@@ -26,20 +26,11 @@ namespace UnityEngine
 		public static float Clamp01(float _value) { return Clamp(_value, 0f, 1f); }
 		public static float Lerp(float _a, float _b, float _t) { return _a + (_b - _a) * Clamp01(_t); }
 		public static float LerpUnclamped(float _a, float _b, float _t) { return _a + (_b - _a) * _t; }
-		public static float InverseLerp(float _a, float _b, float _value) { return _a != _b ? Clamp01((_value - _a) / (_b - _a)) : 0f; }
 		public static float Round(float _f) { return (float)Math.Round(_f); }
 		public static int RoundToInt(float _f) { return (int)Math.Round(_f); }
-		public static float Floor(float _f) { return (float)Math.Floor(_f); }
 		public static int FloorToInt(float _f) { return (int)Math.Floor(_f); }
-		public static int CeilToInt(float _f) { return (int)Math.Ceiling(_f); }
-		public static float Sqrt(float _f) { return (float)Math.Sqrt(_f); }
-		public static float Pow(float _f, float _p) { return (float)Math.Pow(_f, _p); }
 		public static float Sin(float _f) { return (float)Math.Sin(_f); }
 		public static float Cos(float _f) { return (float)Math.Cos(_f); }
-		public static float Atan2(float _y, float _x) { return (float)Math.Atan2(_y, _x); }
-		public static float Sign(float _f) { return _f >= 0f ? 1f : -1f; }
-		public static bool Approximately(float _a, float _b) { return Math.Abs(_b - _a) < Math.Max(1E-06f * Math.Max(Math.Abs(_a), Math.Abs(_b)), Epsilon * 8f); }
-		public static float MoveTowards(float _current, float _target, float _maxDelta) { return Abs(_target - _current) <= _maxDelta ? _target : _current + Sign(_target - _current) * _maxDelta; }
 
 		public static float SmoothDamp(float _current, float _target, ref float _currentVelocity, float _smoothTime)
 		{

@@ -25,17 +25,15 @@ namespace UnityEngine
 			return EngineLoop.StartCoroutine(this, _routine);
 		}
 
-		public Coroutine StartCoroutine(string _methodName) { return StartCoroutine(_methodName, null); }
-
-		public Coroutine StartCoroutine(string _methodName, object _value)
+		public Coroutine StartCoroutine(string _methodName)
 		{
-			MethodInfo method = EngineLoop.FindMethod(GetType(), _methodName, _value);
+			MethodInfo method = EngineLoop.FindMethod(GetType(), _methodName);
 			if (method == null || !typeof(IEnumerator).IsAssignableFrom(method.ReturnType))
 			{
 				Debug.LogError("Coroutine '" + _methodName + "' couldn't be started!");
 				return null;
 			}
-			return StartCoroutine((IEnumerator)method.Invoke(this, method.GetParameters().Length == 0 ? null : new[] { _value }));
+			return StartCoroutine((IEnumerator)method.Invoke(this, null));
 		}
 
 		public void StopCoroutine(IEnumerator _routine) { EngineLoop.StopCoroutines(this, c => c.m_Root == _routine); }

@@ -37,9 +37,7 @@ namespace UnityEngine
 			EngineLoop.QueueDestroy(_object, _delay);
 		}
 
-		public static void DestroyImmediate(Object _object) { DestroyImmediate(_object, false); }
-
-		public static void DestroyImmediate(Object _object, bool _allowDestroyingAssets)
+		public static void DestroyImmediate(Object _object)
 		{
 			if (ReferenceEquals(_object, null) || _object.m_Destroyed)
 				return;
@@ -48,25 +46,23 @@ namespace UnityEngine
 
 		internal virtual void DestroyNow() { m_Destroyed = true; }
 
-		public static Object Instantiate(Object _original) { return Clone(_original, null, false, null); }
-		public static Object Instantiate(Object _original, Transform _parent) { return Clone(_original, _parent, false, null); }
-		public static Object Instantiate(Object _original, Transform _parent, bool _instantiateInWorldSpace) { return Clone(_original, _parent, _instantiateInWorldSpace, null); }
-		public static Object Instantiate(Object _original, Vector3 _position, Quaternion _rotation) { return Clone(_original, null, true, new Pose(_position, _rotation)); }
-		public static Object Instantiate(Object _original, Vector3 _position, Quaternion _rotation, Transform _parent) { return Clone(_original, _parent, true, new Pose(_position, _rotation)); }
-		public static T Instantiate<T>(T _original) where T : Object { return (T)Clone(_original, null, false, null); }
-		public static T Instantiate<T>(T _original, Transform _parent) where T : Object { return (T)Clone(_original, _parent, false, null); }
-		public static T Instantiate<T>(T _original, Transform _parent, bool _worldPositionStays) where T : Object { return (T)Clone(_original, _parent, _worldPositionStays, null); }
-		public static T Instantiate<T>(T _original, Vector3 _position, Quaternion _rotation) where T : Object { return (T)Clone(_original, null, true, new Pose(_position, _rotation)); }
-		public static T Instantiate<T>(T _original, Vector3 _position, Quaternion _rotation, Transform _parent) where T : Object { return (T)Clone(_original, _parent, true, new Pose(_position, _rotation)); }
+		public static T Instantiate<T>(T _original) where T : Object { return (T)Clone(_original, null, false); }
+		public static T Instantiate<T>(T _original, Transform _parent) where T : Object { return (T)Clone(_original, _parent, false); }
+		public static T Instantiate<T>(T _original, Transform _parent, bool _worldPositionStays) where T : Object { return (T)Clone(_original, _parent, _worldPositionStays); }
 
-		sealed class Pose
+		public static T Instantiate<T>(T _original, Vector3 _position, Quaternion _rotation) where T : Object
 		{
-			public readonly Vector3 m_Position;
-			public readonly Quaternion m_Rotation;
-			public Pose(Vector3 _position, Quaternion _rotation) { m_Position = _position; m_Rotation = _rotation; }
+			T clone = (T)Clone(_original, null, false);
+			Transform t = clone is GameObject ? (clone as GameObject).transform : clone is Component ? (clone as Component).transform : null;
+			if (t != null)
+			{
+				t.position = _position;
+				t.rotation = _rotation;
+			}
+			return clone;
 		}
 
-		static Object Clone(Object _original, Transform _parent, bool _worldSpace, Pose _pose)
+		static Object Clone(Object _original, Transform _parent, bool _worldSpace)
 		{
 			if (!_original)
 				throw new ArgumentException("The Object you want to instantiate is null.");
@@ -80,22 +76,8 @@ namespace UnityEngine
 				return copy;
 			}
 			GameObject clone = source.CloneStructure(null);
-			Transform t = clone.transform;
-			if (_pose != null)
-			{
-				t.SetParent(_parent, false);
-				t.position = _pose.m_Position;
-				t.rotation = _pose.m_Rotation;
-			}
-			else if (_parent != null)
-			{
-				if (_worldSpace)
-				{
-					t.SetParent(_parent, true);
-				}
-				else
-					t.SetParent(_parent, false);
-			}
+			if (_parent != null)
+				clone.transform.SetParent(_parent, _worldSpace);
 			clone.SetActive(source.activeSelf);
 			if (_original is GameObject)
 				return clone;

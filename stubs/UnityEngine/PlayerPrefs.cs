@@ -47,7 +47,6 @@ namespace UnityEngine
 		public static void SetInt(string _key, int _value) { Values[_key] = _value; Save(); }
 		public static void SetFloat(string _key, float _value) { Values[_key] = _value; Save(); }
 		public static void SetString(string _key, string _value) { Values[_key] = _value ?? ""; Save(); }
-		public static void DeleteKey(string _key) { if (Values.Remove(_key)) Save(); }
 
 		public static void Save()
 		{

@@ -119,8 +119,6 @@ namespace UnityEngine
 			return Normalize(new Quaternion(_a.x + (sign * _b.x - _a.x) * _t, _a.y + (sign * _b.y - _a.y) * _t, _a.z + (sign * _b.z - _a.z) * _t, _a.w + (sign * _b.w - _a.w) * _t));
 		}
 
-		public static Quaternion Slerp(Quaternion _a, Quaternion _b, float _t) { return SlerpUnclamped(_a, _b, Mathf.Clamp01(_t)); }
-
 		public static Quaternion SlerpUnclamped(Quaternion _a, Quaternion _b, float _t)
 		{
 			float cos = Dot(_a, _b);

@@ -32,18 +32,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector2 offsetMin
-		{
-			get { return anchoredPosition - Vector2.Scale(sizeDelta, pivot); }
-			set { Vector2 d = value - offsetMin; sizeDelta -= d; anchoredPosition += Vector2.Scale(d, Vector2.one - pivot); }
-		}
-
-		public Vector2 offsetMax
-		{
-			get { return anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot); }
-			set { Vector2 d = value - offsetMax; sizeDelta += d; anchoredPosition += Vector2.Scale(d, pivot); }
-		}
-
 		internal override void CopyLocalTo(Transform _other)
 		{
 			base.CopyLocalTo(_other);

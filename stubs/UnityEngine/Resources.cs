@@ -47,17 +47,6 @@ namespace UnityEngine
 			return asset;
 		}
 
-		public static T[] LoadAll<T>(string _path) where T : Object
-		{
-			List<T> result = new List<T>();
-			string dir = Path.Combine(AppContext.BaseDirectory, "Prefabs", "Resources", _path);
-			if (typeof(T) == typeof(TextAsset) && Directory.Exists(dir))
-				foreach (string file in Directory.GetFiles(dir))
-					if (Array.IndexOf(s_DataExtensions, Path.GetExtension(file).ToLowerInvariant()) >= 0)
-						result.Add((T)(Object)new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) });
-			return result.ToArray();
-		}
-
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
 
 		static string DataFile(string _path)

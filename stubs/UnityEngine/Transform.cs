@@ -40,7 +40,6 @@ namespace UnityEngine
 		public Vector3 right { get { return rotation * Vector3.right; } }
 
 		public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
-		public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
 		public int childCount { get { return m_Children.Count; } }
 
 		public Vector3 TransformPoint(Vector3 _point)
@@ -111,7 +110,7 @@ namespace UnityEngine
 			Quaternion worldRotation = rotation;
 			Vector3 worldScale = lossyScale;
 			if (m_Parent != null)
-				m_Parent.m_Children.Remove(this);
+				m_Parent.m_Children.RemoveAll(c => ReferenceEquals(c, this));
 			m_Parent = _parent;
 			if (_parent != null)
 				_parent.m_Children.Add(this);
@@ -146,7 +145,7 @@ namespace UnityEngine
 					}
 				if (next == null)
 				{
-					if (!m_GameObject.IsPrefabContent)
+					if (!m_GameObject.IsPrefabContent || m_Destroyed)
 						return null;
 					next = PrefabContent.Child(t.m_GameObject, part).transform;
 				}

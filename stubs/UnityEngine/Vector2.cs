@@ -14,8 +14,6 @@ namespace UnityEngine
 		public static Vector2 zero { get { return new Vector2(0f, 0f); } }
 		public static Vector2 one { get { return new Vector2(1f, 1f); } }
 		public static Vector2 up { get { return new Vector2(0f, 1f); } }
-		public static Vector2 down { get { return new Vector2(0f, -1f); } }
-		public static Vector2 left { get { return new Vector2(-1f, 0f); } }
 		public static Vector2 right { get { return new Vector2(1f, 0f); } }
 
 		public float this[int _index]
@@ -38,15 +36,6 @@ namespace UnityEngine
 		public static Vector2 Max(Vector2 _a, Vector2 _b) { return new Vector2(Mathf.Max(_a.x, _b.x), Mathf.Max(_a.y, _b.y)); }
 		public static Vector2 Lerp(Vector2 _a, Vector2 _b, float _t) { return LerpUnclamped(_a, _b, Mathf.Clamp01(_t)); }
 		public static Vector2 LerpUnclamped(Vector2 _a, Vector2 _b, float _t) { return new Vector2(_a.x + (_b.x - _a.x) * _t, _a.y + (_b.y - _a.y) * _t); }
-
-		public static Vector2 MoveTowards(Vector2 _current, Vector2 _target, float _maxDelta)
-		{
-			Vector2 d = _target - _current;
-			float m = d.magnitude;
-			if (m <= _maxDelta || m == 0f)
-				return _target;
-			return _current + d / m * _maxDelta;
-		}
 
 		public static float Angle(Vector2 _from, Vector2 _to)
 		{

@@ -22,7 +22,7 @@ namespace GarneRa.utility
 		/// <summary>
 		/// Zero local position, no local rotation, unit local scale.
 		/// </summary>
-		public static void ResetItemTransform(Transform _transform)
+		public static void ResetItemTransform(this Transform _transform)
 		{
 			_transform.localPosition = Vector3.zero;
 			_transform.localRotation = Quaternion.identity;

@@ -1,5 +1,7 @@
 using System;
 using DarkTonic.MasterAudio;
+using I2.Loc;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -13,7 +15,10 @@ namespace TorvaTec.UI
 		// the draws of one daily reward, by the rarity key of PersistentPlayerData.GachaDraws
 		public int RewardRarity = 0;
 		public int RewardDraws = 1;
+		public TextMeshProUGUI Text;
 		public Button Button_Collect;
+
+		private static string m_rewardText = "Your daily reward: {0} gear draws";
 
 		private Action m_openGachaCallback;
 
@@ -25,6 +30,7 @@ namespace TorvaTec.UI
 		public void Show(Action _openGachas)
 		{
 			m_openGachaCallback = _openGachas;
+			Text.text = string.Format(ScriptLocalization.Get(m_rewardText), RewardDraws);
 			gameObject.SetActive(true);
 		}
 

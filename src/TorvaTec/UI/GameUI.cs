@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using DG.Tweening;
 using GarneRa.FSM;
 using GarneRa.utility;
@@ -215,12 +216,26 @@ namespace TorvaTec.UI
 				canvasGroup.interactable = false;
 				if (_fade)
 				{
-					canvasGroup.DOFade(0f, Game.FADE_SPEED).OnComplete(() => panel.SetActive(false));
+					canvasGroup.DOFade(0f, Game.FADE_SPEED);
+					StartCoroutine(HideAfterFade(canvasGroup));
 				}
 				else
 				{
 					panel.SetActive(false);
 				}
+			}
+		}
+
+		/// <summary>
+		/// Hides a faded out panel by time rather than by the fade's end, as leaving a level kills
+		/// all tweens; a panel entered again meanwhile stays.
+		/// </summary>
+		private IEnumerator HideAfterFade(CanvasGroup _panel)
+		{
+			yield return new WaitForSeconds(Game.FADE_SPEED);
+			if (_panel != CurrentPanel)
+			{
+				_panel.gameObject.SetActive(false);
 			}
 		}
 	}

@@ -13,6 +13,11 @@ namespace TorvaTec.UI
 		public TextMeshProUGUI NameLabel;
 		public TextMeshProUGUI CardsLabel;
 
+		private void Awake()
+		{
+			gameObject.SetActive(false);
+		}
+
 		public void Show(GearData _gear, Vector3 _position)
 		{
 			transform.position = _position;

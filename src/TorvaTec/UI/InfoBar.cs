@@ -11,8 +11,17 @@ namespace TorvaTec.UI
 	/// </summary>
 	public class InfoBar : MonoBehaviour
 	{
+		public const float FADE_DURATION = 0.5f;
+
 		public TextMeshProUGUI CardLabel;
 		public float ShowDuration = 2f;
+
+		private float m_hideTime;
+
+		private void Awake()
+		{
+			gameObject.SetActive(false);
+		}
 
 		public void Show(Vector3 _position, CardData _cardData, int _playerId)
 		{
@@ -23,7 +32,19 @@ namespace TorvaTec.UI
 			canvasGroup.DOKill();
 			canvasGroup.alpha = 1f;
 			gameObject.SetActive(true);
-			canvasGroup.DOFade(0f, 0.5f).SetDelay(ShowDuration).OnComplete(() => gameObject.SetActive(false));
+			canvasGroup.DOFade(0f, FADE_DURATION).SetDelay(ShowDuration);
+			m_hideTime = Time.time + ShowDuration + FADE_DURATION;
+		}
+
+		/// <summary>
+		/// Hidden by time, so a bar whose fade was killed with the level is freed too.
+		/// </summary>
+		private void Update()
+		{
+			if (Time.time >= m_hideTime)
+			{
+				gameObject.SetActive(false);
+			}
 		}
 	}
 }

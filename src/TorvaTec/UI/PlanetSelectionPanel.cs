@@ -148,6 +148,8 @@ namespace TorvaTec.UI
 			m_scrollRectSnap = GetComponentInChildren<ScrollRectSnap>();
 			m_scrollRectSnap.OnSelectionChange += OnGalaxyChanged;
 			GearSelectionMode = false;
+			CloseFeedback();
+			CloseHelp();
 
 			m_scrollToSystem = false;
 

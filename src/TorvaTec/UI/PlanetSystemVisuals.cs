@@ -17,7 +17,7 @@ namespace TorvaTec.UI
     {
         public float OrbitRadius;
         public float OrbitWidth;
-        public int CircleSegements;
+        public int CircleSegements = 64;
 
         public Transform PlanetsRoot;
 

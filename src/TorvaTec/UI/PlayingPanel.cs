@@ -284,6 +284,7 @@ namespace TorvaTec.UI
         private void Awake()
         {
             WasPaused = false;
+            foreach (DragHandler aiCard in AiCards) aiCard.gameObject.SetActive(false);
         }
 
         /// <summary>

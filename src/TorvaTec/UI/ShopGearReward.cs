@@ -18,7 +18,7 @@ namespace TorvaTec.UI
     public class ShopGearReward : MonoBehaviour
     {
         public GameObject Gear;
-        public int PanelSize;
+        public int PanelSize = 8;
 
         public Button OkButton;
         public TextMeshProUGUI FillUpInfo;

@@ -253,9 +253,22 @@ namespace Example
 			{
 				handler.OnPointerDown(data);
 			}
+			foreach (IBeginDragHandler handler in _from.GetComponents<IBeginDragHandler>())
+			{
+				handler.OnBeginDrag(data);
+			}
 			EngineLoop.Step();
 			data.position = end;
 			data.pointerCurrentRaycast = new RaycastResult { gameObject = _to };
+			foreach (IDragHandler handler in _from.GetComponents<IDragHandler>())
+			{
+				handler.OnDrag(data);
+			}
+			EngineLoop.Step();
+			foreach (IEndDragHandler handler in _from.GetComponents<IEndDragHandler>())
+			{
+				handler.OnEndDrag(data);
+			}
 			foreach (IPointerUpHandler handler in _from.GetComponents<IPointerUpHandler>())
 			{
 				handler.OnPointerUp(data);

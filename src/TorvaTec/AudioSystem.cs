@@ -86,7 +86,7 @@ namespace TorvaTec
 
 		private string GetMatchMusic()
 		{
-			if (m_musicState.playerIsUnderAttack || m_musicState.lastPlayerCity != null)
+			if (m_musicState.playerIsUnderAttack)
 			{
 				return MUSIC_DANGER;
 			}

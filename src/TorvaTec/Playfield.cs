@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Xml;
 using GarneRa.utility;
+using TorvaTec.UI;
 using UnityEngine;
 
 namespace TorvaTec
@@ -213,12 +214,13 @@ namespace TorvaTec
 
 		/// <summary>
 		/// _target is ignored for PLAYFIELD cards; a RANDOM card plays a random card of the card
-		/// pool with the same target and alignment.
+		/// pool with the same target and alignment. The card's info shows over the target.
 		/// </summary>
 		public void PlayCard(CardData _card, Node _target, PlayerData _user)
 		{
 			if (_card.Effect == CardData.EffectEnum.RANDOM)
 				_card = GetRandomCard(_card);
+			GameUI.Instance.PlayingPanel.ShowCardInfo(_target != null ? _target.Position : Vector3.zero, _card, _user.Id);
 
 			if (_card.Target == CardData.TargetEnum.PLAYFIELD)
 			{

@@ -117,11 +117,14 @@ namespace TorvaTec
 			{
 				Debug.Log("cloud save " + (_success ? "done" : "failed"));
 			}
-			// A save refused while another runs leaves the state to the running one.
-			if (!SavedGames.SavingInProgress)
-			{
-				Fsm.SetState(STATE_IDLE);
-			}
+		}
+
+		/// <summary>
+		/// Saving lasts while the back end saves; a save refused while another runs ends with it.
+		/// </summary>
+		private bool TransitionSavingDone()
+		{
+			return !SavedGames.SavingInProgress;
 		}
 
 		private void OnCloudBackupSaved(bool _success)
@@ -145,6 +148,7 @@ namespace TorvaTec
 			Fsm.AddState(STATE_IDLE, null, "IDLE");
 			Fsm.AddState(STATE_LOADING, null, "LOADING");
 			Fsm.AddState(STATE_SAVING, null, "SAVING");
+			Fsm.AddTransition(STATE_SAVING, TransitionSavingDone, STATE_IDLE);
 			Fsm.SetState(STATE_IDLE);
 
 			if (Application.platform == RuntimePlatform.IPhonePlayer)

@@ -27,8 +27,6 @@ namespace UnityEngine
 
 	public class Texture : Object
 	{
-		public virtual int width { get; set; } = 64;
-		public virtual int height { get; set; } = 64;
 	}
 
 	public class Texture2D : Texture
@@ -44,7 +42,6 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, object> s_Globals = new Dictionary<string, object>();
 
-		public static Shader Find(string _name) { return new Shader { name = _name }; }
 		public static void SetGlobalColor(string _name, Color _value) { s_Globals[_name] = _value; }
 		internal static void ResetGlobals() { s_Globals.Clear(); }
 	}
@@ -54,7 +51,6 @@ namespace UnityEngine
 		readonly Dictionary<string, object> m_Properties = new Dictionary<string, object>();
 
 		public Material() { }
-		public Material(Shader _shader) { shader = _shader; }
 
 		public Material(Material _source)
 		{

@@ -9,12 +9,8 @@ namespace UnityEngine
 		public static bool isDebugBuild { get; set; }
 
 		public static void Log(object _message) { Write("", _message); }
-		public static void Log(object _message, Object _context) { Write("", _message); }
 		public static void LogWarning(object _message) { Write("Warning: ", _message); }
-		public static void LogWarning(object _message, Object _context) { Write("Warning: ", _message); }
 		public static void LogError(object _message) { Write("Error: ", _message); }
-		public static void LogError(object _message, Object _context) { Write("Error: ", _message); }
-		public static void LogException(Exception _exception, Object _context) { LogException(_exception); }
 
 		public static void LogException(Exception _exception)
 		{
@@ -24,7 +20,6 @@ namespace UnityEngine
 			int end = trace.IndexOf('\n');
 			Write("Exception: ", _exception.GetType().Name + ": " + _exception.Message + " " + (end < 0 ? trace : trace.Substring(0, end)).Trim());
 		}
-
 
 		static void Write(string _prefix, object _message)
 		{

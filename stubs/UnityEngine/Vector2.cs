@@ -16,12 +16,6 @@ namespace UnityEngine
 		public static Vector2 up { get { return new Vector2(0f, 1f); } }
 		public static Vector2 right { get { return new Vector2(1f, 0f); } }
 
-		public float this[int _index]
-		{
-			get { return _index == 0 ? x : _index == 1 ? y : throw new IndexOutOfRangeException("Invalid Vector2 index!"); }
-			set { if (_index == 0) x = value; else if (_index == 1) y = value; else throw new IndexOutOfRangeException("Invalid Vector2 index!"); }
-		}
-
 		public float sqrMagnitude { get { return x * x + y * y; } }
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
 		public Vector2 normalized { get { float m = magnitude; return m > kEpsilon ? this / m : zero; } }

@@ -19,12 +19,6 @@ namespace UnityEngine
 		public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
 		public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
 
-		public float this[int _index]
-		{
-			get { return _index == 0 ? x : _index == 1 ? y : _index == 2 ? z : throw new IndexOutOfRangeException("Invalid Vector3 index!"); }
-			set { if (_index == 0) x = value; else if (_index == 1) y = value; else if (_index == 2) z = value; else throw new IndexOutOfRangeException("Invalid Vector3 index!"); }
-		}
-
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
 		public Vector3 normalized { get { return Normalize(this); } }

@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 namespace TorvaTec.UI
 {
 	/// <summary>
-	/// Moves a card with the pointer while it is dragged and back to its slot on release; plays
+	/// Moves a card with the pointer while it is dragged and plays it where it is dropped; plays
 	/// the card's appear and use animations.
 	/// </summary>
 	public class DragHandler : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
@@ -26,9 +26,13 @@ namespace TorvaTec.UI
 			transform.position = _eventData.position;
 		}
 
+		/// <summary>
+		/// The card goes back to its slot; dropped on a fitting target it is played there.
+		/// </summary>
 		public void OnEndDrag(PointerEventData _eventData)
 		{
 			transform.DOMove(m_slotPosition, 0.25f).SetEase(Ease.OutCubic);
+			Game.Instance.Player.PlayCard(GetComponent<PlayCardHandler>(), _eventData.position);
 		}
 
 		/// <summary>

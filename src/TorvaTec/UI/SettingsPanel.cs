@@ -138,6 +138,11 @@ namespace TorvaTec.UI
 
 		public void OnRestoreSaveGame()
 		{	
+			m_yesNoRequester.Show( ScriptLocalization.Get( "Do you really want to restore your backup?" ), () =>
+			{
+				ShowWaitingPanel();
+				RestoreSaveGame();
+			}, null );
 		}
 
 		public void OnSavedGameSelected( SelectUIStatus _status, ISavedGameMetadata _game )

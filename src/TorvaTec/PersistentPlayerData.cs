@@ -77,10 +77,19 @@ namespace TorvaTec
 
 		public PersistentPlayerData()
 		{
-			ResetSaveGame();
+			Init();
 		}
 
+		/// <summary>
+		/// Starts over and saves that, so the stored save is cleared too.
+		/// </summary>
 		public void ResetSaveGame()
+		{
+			Init();
+			SaveGameManager.Instance.Save(this);
+		}
+
+		private void Init()
 		{
 			IntroWatched = false;
 			DeveloperTransmission = false;

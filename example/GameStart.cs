@@ -39,6 +39,7 @@ namespace Example
 
 			GameObject cameraObject = SceneObject("Main Camera");
 			cameraObject.tag = "MainCamera";
+			cameraObject.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
 			cameraObject.AddComponent<Camera>();
 			cameraObject.AddComponent<GameCamera>();
 			cameraObject.AddComponent<AmplifyColorEffect>();
@@ -50,7 +51,6 @@ namespace Example
 			gameObject.AddComponent<GachaManager>();
 			gameObject.AddComponent<PlanetSystemDatabase>();
 			gameObject.AddComponent<AchievementManager>();
-			gameObject.AddComponent<GooglePlayQuestManager>();
 			gameObject.AddComponent<GraphicManager>();
 			gameObject.AddComponent<RewardedAds>();
 			gameObject.AddComponent<InAppPurchasesManager>();
@@ -218,7 +218,7 @@ namespace Example
 			Vector2 start, end;
 			GameObject from = IsPoint(_from, out start) ? null : FindObject(_from);
 			GameObject to = IsPoint(_to, out end) ? null : FindObject(_to);
-			if (from != null && from.GetComponent<RectTransform>() != null)
+			if (from != null && from.GetComponents<MonoBehaviour>().Any(c => c is IPointerDownHandler || c is IBeginDragHandler))
 			{
 				DragUi(from, to);
 				return;
@@ -232,15 +232,13 @@ namespace Example
 				end = ScreenPoint(to);
 			}
 			EasyTouch.RaiseTouchStart(new Gesture { position = start, pickedObject = from });
-			EasyTouch.RaiseDragStart(new Gesture { position = start, pickedObject = from });
 			const int steps = 10;
 			for (int i = 1; i <= steps; i++)
 			{
 				Vector2 position = Vector2.Lerp(start, end, i / (float)steps);
-				EasyTouch.RaiseDrag(new Gesture { position = position, pickedObject = i == steps ? to : null });
+				EasyTouch.RaiseTouchDown(new Gesture { position = position, pickedObject = i == steps ? to : null });
 				EngineLoop.Step();
 			}
-			EasyTouch.RaiseDragEnd(new Gesture { position = end, pickedObject = to });
 			EasyTouch.RaiseTouchUp(new Gesture { position = end, pickedObject = to });
 		}
 

@@ -121,8 +121,11 @@ namespace TorvaTec
 			Game.Instance.Playfield.PlayCard(card, target, HumanPlayer);
 			GearRecovered = false;
 
-			// The next card takes the played card's slot.
+			// The next card takes the played card's slot; the test level's card list deals nothing.
 			int index = ActiveCards.IndexOf(card);
+			if (index < 0)
+				return true;
+
 			CardData nextCard = null;
 			if (CurrentCards.Count > 0)
 			{

@@ -14,9 +14,6 @@ namespace HedgehogTeam.EasyTouch
 		public static event GestureHandler On_TouchStart;
 		public static event GestureHandler On_TouchDown;
 		public static event GestureHandler On_TouchUp;
-		public static event GestureHandler On_DragStart;
-		public static event GestureHandler On_Drag;
-		public static event GestureHandler On_DragEnd;
 		public static event GestureHandler On_Pinch;
 
 		static EasyTouch()
@@ -24,7 +21,7 @@ namespace HedgehogTeam.EasyTouch
 			EngineLoop.ResetEvent += () =>
 			{
 				On_SimpleTap = On_SwipeEnd = On_TouchStart = On_TouchDown = On_TouchUp = null;
-				On_DragStart = On_Drag = On_DragEnd = On_Pinch = null;
+				On_Pinch = null;
 			};
 		}
 
@@ -33,9 +30,6 @@ namespace HedgehogTeam.EasyTouch
 		public static void RaiseTouchStart(Gesture _gesture) { On_TouchStart?.Invoke(_gesture); }
 		public static void RaiseTouchDown(Gesture _gesture) { On_TouchDown?.Invoke(_gesture); }
 		public static void RaiseTouchUp(Gesture _gesture) { On_TouchUp?.Invoke(_gesture); }
-		public static void RaiseDragStart(Gesture _gesture) { On_DragStart?.Invoke(_gesture); }
-		public static void RaiseDrag(Gesture _gesture) { On_Drag?.Invoke(_gesture); }
-		public static void RaiseDragEnd(Gesture _gesture) { On_DragEnd?.Invoke(_gesture); }
 		public static void RaisePinch(Gesture _gesture) { On_Pinch?.Invoke(_gesture); }
 	}
 }

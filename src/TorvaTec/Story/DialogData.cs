@@ -16,8 +16,7 @@ namespace TorvaTec.Story
 		public string State { get; private set; }
 
 		/// <summary>
-		/// Stars (stars earned at least TriggerValue) or Planet (the selected planet's id is
-		/// TriggerValue).
+		/// Stars: the dialog is due once the stars earned reach TriggerValue.
 		/// </summary>
 		public string Trigger { get; private set; }
 

@@ -105,7 +105,6 @@ namespace TorvaTec.Story
 				switch (dialog.Trigger)
 				{
 					case "Stars": trigger = (int)playerData.NumStarsEarned >= dialog.TriggerValue; break;
-					case "Planet": trigger = Game.Instance.Planet == dialog.TriggerValue; break;
 				}
 				if (!trigger)
 				{

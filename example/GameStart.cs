@@ -140,11 +140,11 @@ namespace Example
 		public static void Set(string _name, string _value)
 		{
 			GameObject target = FindObject(_name);
-			if (target.GetComponent<Toggle>() != null)
+			if (target.GetComponents<Toggle>().Length > 0)
 			{
 				target.GetComponent<Toggle>().SetIsOnWithoutNotify(bool.Parse(_value));
 			}
-			else if (target.GetComponent<Slider>() != null)
+			else if (target.GetComponents<Slider>().Length > 0)
 			{
 				target.GetComponent<Slider>().SetValueWithoutNotify(Parse(_value));
 			}

@@ -77,7 +77,9 @@ namespace TorvaTec
 
 			SavedGames.FetchAllSavedGames((bool _success) =>
 			{
-				if (_success && SavedGames.FileExists(_fileName))
+				// Asked even when the file is not listed: Game Center lists no name in conflict and
+				// loads the newest conflicting copy instead.
+				if (_success)
 				{
 					SavedGames.LoadGame(_fileName, OnCloudLoaded, () => LoadingDone(null));
 				}

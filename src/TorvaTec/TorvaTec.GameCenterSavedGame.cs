@@ -143,6 +143,7 @@ namespace TorvaTec
 				gK_SavedGame.LoadData();
 				return;
 			}
+			LoadingInProgress = false;
 			Debug.Log("Savegames fetched - no savegames found");
 			if (m_gameDataLoadFailed != null)
 			{

@@ -417,7 +417,7 @@ namespace TorvaTec
                     if (!pausePanel.YesNoRequester.gameObject.activeSelf)
                     {
                         // Back on the pause screen resumes play unless its yes/no prompt is open.
-                        GameFsm.SetState(STATE_PLAYING);
+                        PausePanel.Button_Resume();
                     }
                     else
                     {

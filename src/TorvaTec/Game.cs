@@ -832,6 +832,7 @@ namespace TorvaTec
 			    if (Player.GearRecovered && Player.CurrentGear != null)
 			    {
 			        Player.PersistentData.AddGear(Player.CurrentGear.Id, 1);
+			        SaveGameManager.Instance.Save(Player.PersistentData);
 			    }
 				// Going straight back into play keeps the UI, so the failed panel's leave
 				// transition is skipped.

@@ -221,10 +221,11 @@ namespace TorvaTec
 			City neutral = Control.PreferredNeutral == AiControlData.PreferredNeutralEnum.NEAREST
 				? data.NearestNeutral
 				: data.MostValueableNeutral;
-			if (neutral != null && m_playTime >= Control.CombinedNeutralAttackAdvantage &&
+			if (neutral != null &&
 			    (GetAdvantage(_city, neutral) > Control.AttackNeutralThreshold &&
 			     (_city.Container.VirusCount - neutral.Container.VirusCount * neutral.Data.Defense / _city.Data.Attack) / _city.Data.Space > Control.NeutralCityTakeOverThreshold ||
-			     fill > Control.SupportThreshold && GetArmy(Player) > neutral.Container.VirusCount * neutral.Data.Defense) &&
+			     m_playTime >= Control.CombinedNeutralAttackAdvantage && fill > Control.SupportThreshold &&
+			     GetArmy(Player) > neutral.Container.VirusCount * neutral.Data.Defense) &&
 			    Connect(_city, neutral))
 				return;
 

@@ -146,11 +146,16 @@ namespace TorvaTec.UI
         public void UpdateCardList(PlayCardHandler _cardHandler, CardData _nextCard, int _numCards, int _numGearCards)
         {
             UpdateGearCardCount(_numCards, _numGearCards);
-            m_usedCardHandler = _cardHandler;
+            // The played card is cleared at once, so it can't be played again while it fades out.
+            _cardHandler.SetNextCard(null);
 
-            // Update the card used animation and then invoke
-            m_usedCardHandler.GetComponent<DragHandler>().PlayUseAnimation(OnSpawnNewCard);
-            m_nextCard = _nextCard;
+            // Update the card used animation and then invoke; each slot spawns its own next card.
+            _cardHandler.GetComponent<DragHandler>().PlayUseAnimation(delegate
+            {
+                m_usedCardHandler = _cardHandler;
+                m_nextCard = _nextCard;
+                OnSpawnNewCard();
+            });
             UpdateCoolDownOverlays();
         }
 

@@ -246,7 +246,7 @@ namespace Example
 		{
 			Vector2 start = _from.transform.position;
 			Vector2 end = _to == null ? start : (Vector2)ScreenPoint(_to);
-			PointerEventData data = new PointerEventData(EventSystem.current) { position = start, pressPosition = start, pointerDrag = _from };
+			PointerEventData data = new PointerEventData(EventSystem.current) { position = start };
 			foreach (IPointerDownHandler handler in _from.GetComponents<IPointerDownHandler>())
 			{
 				handler.OnPointerDown(data);
@@ -257,7 +257,6 @@ namespace Example
 			}
 			EngineLoop.Step();
 			data.position = end;
-			data.pointerCurrentRaycast = new RaycastResult { gameObject = _to };
 			foreach (IDragHandler handler in _from.GetComponents<IDragHandler>())
 			{
 				handler.OnDrag(data);

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;
+using GarneRa.utility;
 using UnityEngine;
 #endregion
 
@@ -14,10 +15,9 @@ namespace TorvaTec
 	public class GachaManager : MonoBehaviour
 	{
 		/// <summary>
-		/// Draw pools above 0: draws from a watched ad and from a paid pack. Pool 0 draws by the
-		/// gacha value, which is a difficulty or SoftcurrencyGachaValue.
+		/// The draw pool of a paid pack. Pools above 0 draw by their own row of RarityChances, pool 0
+		/// by the gacha value, which is a difficulty or SoftcurrencyGachaValue.
 		/// </summary>
-		public const int POOL_ADVERTISEMENT = 6;
 		public const int POOL_PAID = 7;
 
 		public static ObscuredInt NeededPointsForPaidMode = 1500;
@@ -165,30 +165,13 @@ namespace TorvaTec
 			return gears;
 		}
 
-		/// <summary>
-		/// Each data row is one line of ';' fields, tabs stripped; blank lines are skipped.
-		/// </summary>
-		private static void LoadData(string _path, Action<string[]> _parseRow)
-		{
-			TextAsset txt = Resources.Load<TextAsset>(_path);
-			foreach (string line in txt.text.Split('\n'))
-			{
-				string[] rowData = line.Replace("\t", string.Empty).Split(';');
-				if (rowData[0].Trim() == string.Empty)
-				{
-					continue;
-				}
-				_parseRow(rowData);
-			}
-		}
-
 		private void Awake()
 		{
 			// Set first: gear rows look their cards up in CardPool through Instance.
 			m_instance = this;
 
 			CardPool = new Dictionary<string, CardData>();
-			LoadData("Data/CardData", (string[] _row) =>
+			Utils.LoadData("Data/CardData", (string[] _row) =>
 			{
 				CardData card = new CardData();
 				card.ParseData(_row);
@@ -196,7 +179,7 @@ namespace TorvaTec
 			});
 
 			GearCategories = new Dictionary<int, GearCategoryData>();
-			LoadData("Data/GearCategoryData", (string[] _row) =>
+			Utils.LoadData("Data/GearCategoryData", (string[] _row) =>
 			{
 				GearCategoryData category = new GearCategoryData();
 				category.ParseData(_row);
@@ -204,7 +187,7 @@ namespace TorvaTec
 			});
 
 			GearPool = new Dictionary<int, GearData>();
-			LoadData("Data/GearData", (string[] _row) =>
+			Utils.LoadData("Data/GearData", (string[] _row) =>
 			{
 				GearData gear = new GearData();
 				gear.ParseData(_row);

@@ -19,14 +19,10 @@ namespace TorvaTec
 		void LoadGame(string _fileName, Action<string, byte[]> _loadDataCallback, Action _loadDataFailedCallback);
 
 		/// <summary>
-		/// Fills the list that FileExists and NumSavedGamesAvailable answer from.
+		/// Fills the list that FileExists answers from.
 		/// </summary>
 		void FetchAllSavedGames(Action<bool> _fetchedAllSavedGames);
 
 		bool FileExists(string _fileName);
-
-		void DeleteFile(string _fileName);
-
-		int NumSavedGamesAvailable();
 	}
 }

@@ -22,7 +22,6 @@ namespace TorvaTec
 		private const int DATA_STORY_NAME = 10;
 
 		public const string KIND_SYSTEM = "System";
-		public const string KIND_PLANET = "Planet";
 
 		public bool IsSystem { get; private set; }
 		public int Id { get; private set; }

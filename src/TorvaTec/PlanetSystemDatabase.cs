@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using GarneRa.utility;
 using UnityEngine;
 
 namespace TorvaTec
@@ -16,28 +17,12 @@ namespace TorvaTec
 		{
 			SystemDatabase = new Dictionary<int, PlanetSystemData>();
 			PlanetDatabase = new Dictionary<int, PlanetSystemData>();
-
-			TextAsset txt = Resources.Load<TextAsset>("Data/PlanetSystemData");
-			foreach (string line in txt.text.Split('\n'))
+			Utils.LoadData("Data/PlanetSystemData", (string[] _row) =>
 			{
-				string[] planetData = line.Replace("\t", string.Empty).Split(';');
-				if (planetData[0].Trim() == string.Empty)
-				{
-					continue;
-				}
-
 				PlanetSystemData data = new PlanetSystemData();
-				data.ParseData(planetData);
-				// Add throws on a repeated id, so every id in the file is unique.
-				if (data.IsSystem)
-				{
-					SystemDatabase.Add(data.Id, data);
-				}
-				else
-				{
-					PlanetDatabase.Add(data.Id, data);
-				}
-			}
+				data.ParseData(_row);
+				(data.IsSystem ? SystemDatabase : PlanetDatabase).Add(data.Id, data);
+			});
 		}
 	}
 }

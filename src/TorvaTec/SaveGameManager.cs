@@ -60,7 +60,7 @@ namespace TorvaTec
 		{
 			byte[] bytes = _data.ToBytes();
 			WriteLocal(BACKUP_FILE_NAME, bytes);
-			SavedGames.SaveBackup(BACKUP_FILE_NAME, OnCloudBackupSaved, bytes, _data.PlayTime);
+			SavedGames.SaveBackup(BACKUP_FILE_NAME, OnCloudSaved, bytes, _data.PlayTime);
 		}
 
 		public static string GetLocalPath(string _fileName)
@@ -127,14 +127,6 @@ namespace TorvaTec
 		private bool TransitionSavingDone()
 		{
 			return !SavedGames.SavingInProgress;
-		}
-
-		private void OnCloudBackupSaved(bool _success)
-		{
-			if (Debug.isDebugBuild)
-			{
-				Debug.Log("cloud backup " + (_success ? "done" : "failed"));
-			}
 		}
 
 		private static void WriteLocal(string _fileName, byte[] _bytes)

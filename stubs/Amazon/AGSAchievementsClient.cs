@@ -3,8 +3,8 @@ using System;
 
 public class AGSUpdateAchievementResponse
 {
-	public string achievementId { get; set; }
-	public string error { get; set; }
+	public string achievementId { get; }
+	public string error { get; }
 }
 
 public static class AGSAchievementsClient

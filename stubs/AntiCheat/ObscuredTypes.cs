@@ -37,10 +37,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public static implicit operator ObscuredInt(int _value) { return new ObscuredInt(_value); }
 		public static implicit operator int(ObscuredInt _value) { return _value.m_hiddenValue ^ _value.m_currentCryptoKey; }
 		public static ObscuredInt operator ++(ObscuredInt _value) { return (int)_value + 1; }
-		public static ObscuredInt operator --(ObscuredInt _value) { return (int)_value - 1; }
 
-		public override bool Equals(object _other) { return _other is ObscuredInt && (int)(ObscuredInt)_other == (int)this; }
-		public override int GetHashCode() { return ((int)this).GetHashCode(); }
 		public override string ToString() { return ((int)this).ToString(); }
 	}
 
@@ -56,18 +53,9 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			m_hiddenValue = BitConverter.SingleToInt32Bits(_value) ^ m_currentCryptoKey;
 		}
 
-		public void RandomizeCryptoKey()
-		{
-			float value = this;
-			m_currentCryptoKey = ObscuredKeys.NewKey();
-			m_hiddenValue = BitConverter.SingleToInt32Bits(value) ^ m_currentCryptoKey;
-		}
-
 		public static implicit operator ObscuredFloat(float _value) { return new ObscuredFloat(_value); }
 		public static implicit operator float(ObscuredFloat _value) { return BitConverter.Int32BitsToSingle(_value.m_hiddenValue ^ _value.m_currentCryptoKey); }
 
-		public override bool Equals(object _other) { return _other is ObscuredFloat && ((float)(ObscuredFloat)_other).Equals((float)this); }
-		public override int GetHashCode() { return ((float)this).GetHashCode(); }
 		public override string ToString() { return ((float)this).ToString(); }
 	}
 
@@ -83,18 +71,9 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			m_hiddenValue = (_value ? 1 : 0) ^ m_currentCryptoKey;
 		}
 
-		public void RandomizeCryptoKey()
-		{
-			bool value = this;
-			m_currentCryptoKey = ObscuredKeys.NewKey();
-			m_hiddenValue = (value ? 1 : 0) ^ m_currentCryptoKey;
-		}
-
 		public static implicit operator ObscuredBool(bool _value) { return new ObscuredBool(_value); }
 		public static implicit operator bool(ObscuredBool _value) { return (_value.m_hiddenValue ^ _value.m_currentCryptoKey) != 0; }
 
-		public override bool Equals(object _other) { return _other is ObscuredBool && (bool)(ObscuredBool)_other == (bool)this; }
-		public override int GetHashCode() { return ((bool)this).GetHashCode(); }
 		public override string ToString() { return ((bool)this).ToString(); }
 	}
 
@@ -110,13 +89,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			m_hiddenValue = Mask(_value, m_currentCryptoKey);
 		}
 
-		public void RandomizeCryptoKey()
-		{
-			string value = this;
-			m_currentCryptoKey = ObscuredKeys.NewKey().ToString();
-			m_hiddenValue = Mask(value, m_currentCryptoKey);
-		}
-
 		private static char[] Mask(string _value, string _key)
 		{
 			char[] chars = _value.ToCharArray();
@@ -127,8 +99,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
 		public static implicit operator ObscuredString(string _value) { return _value == null ? null : new ObscuredString(_value); }
 		public static implicit operator string(ObscuredString _value) { return ReferenceEquals(_value, null) ? null : new string(Mask(new string(_value.m_hiddenValue), _value.m_currentCryptoKey)); }
-		public static bool operator ==(ObscuredString _a, ObscuredString _b) { return (string)_a == (string)_b; }
-		public static bool operator !=(ObscuredString _a, ObscuredString _b) { return (string)_a != (string)_b; }
 
 		public override bool Equals(object _other) { return _other is ObscuredString && (string)(ObscuredString)_other == (string)this; }
 		public override int GetHashCode() { return ((string)this).GetHashCode(); }

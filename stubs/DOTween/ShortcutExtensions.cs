@@ -40,22 +40,19 @@ namespace DG.Tweening
 			return Tweener.To(_target, () => _target.localScale.z, _z => { Vector3 s = _target.localScale; s.z = _z; _target.localScale = s; }, _endValue, _duration, Lerp);
 		}
 
-		public static Tweener DORotate(this Transform _target, Vector3 _endValue, float _duration, RotateMode _mode = RotateMode.Fast)
+		// FastBeyond360 (the only mode the game passes) turns through the euler angles, full turns included.
+		public static Tweener DORotate(this Transform _target, Vector3 _endValue, float _duration, RotateMode _mode)
 		{
-			if (_mode == RotateMode.FastBeyond360)
-				return Tweener.To(_target, () => _target.eulerAngles, _v => _target.eulerAngles = _v, _endValue, _duration, Vector3.LerpUnclamped);
-			return Tweener.To(_target, () => _target.rotation, _q => _target.rotation = _q, Quaternion.Euler(_endValue), _duration, Quaternion.SlerpUnclamped);
+			return Tweener.To(_target, () => _target.eulerAngles, _v => _target.eulerAngles = _v, _endValue, _duration, Vector3.LerpUnclamped);
 		}
 
-		public static Tweener DOLocalRotate(this Transform _target, Vector3 _endValue, float _duration, RotateMode _mode = RotateMode.Fast)
+		public static Tweener DOLocalRotate(this Transform _target, Vector3 _endValue, float _duration)
 		{
-			if (_mode == RotateMode.FastBeyond360)
-				return Tweener.To(_target, () => _target.localEulerAngles, _v => _target.localEulerAngles = _v, _endValue, _duration, Vector3.LerpUnclamped);
 			return Tweener.To(_target, () => _target.localRotation, _q => _target.localRotation = _q, Quaternion.Euler(_endValue), _duration, Quaternion.SlerpUnclamped);
 		}
 
 		// Swings the scale by punch and back, vibrato times a second, dying out towards the end.
-		public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f)
+		public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato)
 		{
 			int swings = Math.Max(1, (int)(vibrato * duration));
 			Vector3 start = Vector3.zero;
@@ -71,7 +68,7 @@ namespace DG.Tweening
 		}
 
 		// Shakes the local position through _vibrato points a second, of fading strength and turning direction, back to the start.
-		public static Tweener DOShakePosition(this Transform _target, float _duration, float _strength = 1f, int _vibrato = 10, float _randomness = 90f, bool _snapping = false)
+		public static Tweener DOShakePosition(this Transform _target, float _duration, float _strength, int _vibrato, float _randomness, bool _snapping)
 		{
 			int count = Math.Max(2, (int)(_vibrato * _duration));
 			Vector3[] offsets = new Vector3[count + 2];
@@ -90,18 +87,15 @@ namespace DG.Tweening
 			{
 				float f = Mathf.Clamp01(_p) * (count + 1);
 				int i = Math.Min((int)f, count);
-				Vector3 position = start + Vector3.LerpUnclamped(offsets[i], offsets[i + 1], f - i);
-				if (_snapping)
-					position = new Vector3(Mathf.Round(position.x), Mathf.Round(position.y), Mathf.Round(position.z));
-				_target.localPosition = position;
+				_target.localPosition = start + Vector3.LerpUnclamped(offsets[i], offsets[i + 1], f - i);
 			};
 			return tweener;
 		}
 
 		// Moves along the path from the current local position through the waypoints at constant speed.
-		public static Tweener DOLocalPath(this Transform _target, Vector3[] _path, float _duration, PathType _pathType = PathType.Linear, PathMode _pathMode = PathMode.Full3D, int _resolution = 10)
+		public static Tweener DOLocalPath(this Transform _target, Vector3[] _path, float _duration, PathType _pathType, PathMode _pathMode, int _resolution)
 		{
-			int steps = _pathType == PathType.CatmullRom ? Math.Max(1, _resolution) : 1;
+			int steps = Math.Max(1, _resolution);
 			List<Vector3> points = new List<Vector3>();
 			List<float> distances = new List<float>();
 			Tweener tweener = new Tweener(_target, _duration);

@@ -7,13 +7,13 @@ namespace DG.Tweening
 {
 	public delegate void TweenCallback();
 
-	public enum Ease { Unset, Linear, InQuad, OutQuad, InCubic, OutCubic, InOutCubic, OutSine, InCirc, OutCirc, OutBack, OutBounce }
+	public enum Ease { Linear, InQuad, OutQuad, InCubic, OutCubic, InOutCubic, OutSine, InCirc, OutCirc, OutBack, OutBounce }
 
 	public enum LoopType { Restart, Yoyo }
 
-	public enum RotateMode { Fast, FastBeyond360 }
+	public enum RotateMode { FastBeyond360 }
 
-	public enum PathType { Linear, CatmullRom }
+	public enum PathType { CatmullRom }
 
 	public enum PathMode { Full3D }
 

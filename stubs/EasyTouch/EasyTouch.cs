@@ -5,7 +5,7 @@ namespace HedgehogTeam.EasyTouch
 {
 	public class EasyTouch : MonoBehaviour
 	{
-		public enum SwipeDirection { None, Left, Right, Up, Down, UpLeft, UpRight, DownLeft, DownRight, Other }
+		public enum SwipeDirection { None, Left, Right }
 
 		public delegate void GestureHandler(Gesture _gesture);
 

@@ -6,7 +6,6 @@ namespace HedgehogTeam.EasyTouch
 	public class Gesture
 	{
 		public Vector2 position;
-		public Vector2 deltaPosition;
 		public EasyTouch.SwipeDirection swipe;
 		public float swipeLength;
 		public float deltaPinch;
@@ -21,11 +20,6 @@ namespace HedgehogTeam.EasyTouch
 		public bool IsOverUIElement()
 		{
 			return isOverGui;
-		}
-
-		public Vector3 GetTouchToWorldPoint(float _z)
-		{
-			return Camera.main.ScreenToWorldPoint(new Vector3(position.x, position.y, _z));
 		}
 	}
 }

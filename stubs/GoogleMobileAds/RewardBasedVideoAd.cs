@@ -1,7 +1,5 @@
-// Stands in for the AdMob plug-in (GoogleMobileAds.Api): no ad is ever loaded and a load request is never answered; only a test's own call loads and finishes one.
+// Stands in for the AdMob plug-in (GoogleMobileAds.Api): no ad is ever loaded and a load request is never answered.
 using System;
-using GooglePlayGames;
-using UnityEngine;
 
 namespace GoogleMobileAds.Api
 {
@@ -27,17 +25,7 @@ namespace GoogleMobileAds.Api
 
 	public class RewardBasedVideoAd
 	{
-		private static RewardBasedVideoAd m_instance;
-
-		static RewardBasedVideoAd()
-		{
-			EngineLoop.ResetEvent += () => m_instance = null;
-		}
-
-		public static RewardBasedVideoAd Instance
-		{
-			get { return m_instance ?? (m_instance = new RewardBasedVideoAd()); }
-		}
+		public static RewardBasedVideoAd Instance { get; } = new RewardBasedVideoAd();
 
 		public event EventHandler<EventArgs> OnAdLoaded;
 		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
@@ -45,12 +33,9 @@ namespace GoogleMobileAds.Api
 		public event EventHandler<Reward> OnAdRewarded;
 		public event EventHandler<EventArgs> OnAdClosed;
 
-		private bool m_loaded;
-		private bool m_showing;
-
 		public bool IsLoaded()
 		{
-			return m_loaded;
+			return false;
 		}
 
 		/// <summary>
@@ -62,39 +47,6 @@ namespace GoogleMobileAds.Api
 
 		public void Show()
 		{
-			if (!m_loaded)
-			{
-				return;
-			}
-			m_loaded = false;
-			m_showing = true;
-			DeferredReplies.Post(() => OnAdStarted?.Invoke(this, EventArgs.Empty));
-		}
-
-		/// <summary>
-		/// Test only: an ad has loaded.
-		/// </summary>
-		public void TestMakeReady()
-		{
-			m_loaded = true;
-			OnAdLoaded?.Invoke(this, EventArgs.Empty);
-		}
-
-		/// <summary>
-		/// Test only: the ad being shown ends, watched to the end (rewarded) or not, and closes.
-		/// </summary>
-		public void TestFinish(bool _rewarded)
-		{
-			if (!m_showing)
-			{
-				return;
-			}
-			m_showing = false;
-			if (_rewarded)
-			{
-				OnAdRewarded?.Invoke(this, new Reward());
-			}
-			OnAdClosed?.Invoke(this, EventArgs.Empty);
 		}
 	}
 }

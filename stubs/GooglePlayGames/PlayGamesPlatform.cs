@@ -13,23 +13,19 @@ using UnityEngine.SocialPlatforms;
 
 namespace GooglePlayGames
 {
+	// Saved games are always on: the configuration carries nothing.
 	public class PlayGamesClientConfiguration
 	{
-		public bool SavedGamesEnabled { get; private set; }
-
 		public class Builder
 		{
-			private bool m_savedGames;
-
 			public Builder EnableSavedGames()
 			{
-				m_savedGames = true;
 				return this;
 			}
 
 			public PlayGamesClientConfiguration Build()
 			{
-				return new PlayGamesClientConfiguration { SavedGamesEnabled = m_savedGames };
+				return new PlayGamesClientConfiguration();
 			}
 		}
 	}
@@ -59,7 +55,6 @@ namespace GooglePlayGames
 		public string id { get; internal set; }
 		public double percentCompleted { get; internal set; }
 		public int currentSteps { get; internal set; }
-		public int totalSteps { get; internal set; }
 	}
 
 	public class PlayGamesPlatform
@@ -86,7 +81,6 @@ namespace GooglePlayGames
 		/// </summary>
 		public static bool TestNoReply { get; set; }
 
-		public PlayGamesClientConfiguration Configuration { get; private set; }
 		public ILocalUser localUser { get { return m_localUser; } }
 		public ISavedGameClient SavedGame { get; } = new SavedGameClient();
 		public IEventsClient Events { get; } = new EventsClient();
@@ -96,7 +90,6 @@ namespace GooglePlayGames
 
 		public static void InitializeInstance(PlayGamesClientConfiguration _configuration)
 		{
-			Instance.Configuration = _configuration;
 		}
 
 		/// <summary>
@@ -142,7 +135,7 @@ namespace GooglePlayGames
 			Reply(() =>
 			{
 				_callback(!m_localUser.authenticated ? null : PlayGamesServer.Current.Achievements
-					.Select(_pair => (IAchievement)new PlayGamesAchievement { id = _pair.Key, percentCompleted = _pair.Value.Percent, currentSteps = _pair.Value.Steps, totalSteps = _pair.Value.TotalSteps })
+					.Select(_pair => (IAchievement)new PlayGamesAchievement { id = _pair.Key, percentCompleted = _pair.Value.Percent, currentSteps = _pair.Value.Steps })
 					.ToArray());
 			});
 		}
@@ -192,16 +185,6 @@ namespace GooglePlayGames
 		public static void TestAddQuest(string _name, string _eventId, ulong _eventCount, byte[] _rewardData)
 		{
 			PlayGamesServer.Current.Quests.Add(new QuestRecord { Name = _name, EventId = _eventId, Count = _eventCount, RewardData = _rewardData });
-			PlayGamesServer.Current.Save();
-		}
-
-		/// <summary>
-		/// Test only: a copy of a saved game committed from another device, left in conflict with
-		/// the stored one until the file is next opened.
-		/// </summary>
-		public static void TestAddConflictingSave(string _filename, byte[] _data, TimeSpan _playedTime)
-		{
-			PlayGamesServer.Current.Copies(_filename).Add(new SavedGameRecord { Data = _data, PlayedMilliseconds = (long)_playedTime.TotalMilliseconds, Modified = DateTime.Now });
 			PlayGamesServer.Current.Save();
 		}
 
@@ -257,13 +240,10 @@ namespace GooglePlayGames
 	{
 		public byte[] Data { get; set; }
 		public long PlayedMilliseconds { get; set; }
-		public string Description { get; set; }
-		public DateTime Modified { get; set; }
 	}
 
 	/// <summary>
-	/// What the Play Games servers hold for the player. A saved game name with more than one copy is
-	/// in conflict.
+	/// What the Play Games servers hold for the player.
 	/// </summary>
 	internal class PlayGamesServer
 	{
@@ -276,7 +256,7 @@ namespace GooglePlayGames
 		public Dictionary<string, long> Scores { get; set; } = new Dictionary<string, long>();
 		public Dictionary<string, ulong> Events { get; set; } = new Dictionary<string, ulong>();
 		public List<QuestRecord> Quests { get; set; } = new List<QuestRecord>();
-		public Dictionary<string, List<SavedGameRecord>> SavedGames { get; set; } = new Dictionary<string, List<SavedGameRecord>>();
+		public Dictionary<string, SavedGameRecord> SavedGames { get; set; } = new Dictionary<string, SavedGameRecord>();
 
 		/// <summary>
 		/// Read from the file under the current persistentDataPath when first needed.
@@ -316,14 +296,14 @@ namespace GooglePlayGames
 			return record;
 		}
 
-		public List<SavedGameRecord> Copies(string _filename)
+		public SavedGameRecord SavedGame(string _filename)
 		{
-			List<SavedGameRecord> copies;
-			if (!SavedGames.TryGetValue(_filename, out copies))
+			SavedGameRecord record;
+			if (!SavedGames.TryGetValue(_filename, out record))
 			{
-				SavedGames[_filename] = copies = new List<SavedGameRecord>();
+				SavedGames[_filename] = record = new SavedGameRecord { Data = new byte[0] };
 			}
-			return copies;
+			return record;
 		}
 	}
 }

@@ -37,7 +37,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
 	public struct SavedGameMetadataUpdate
 	{
 		internal TimeSpan? PlayedTime;
-		internal string Description;
 
 		public class Builder
 		{
@@ -49,9 +48,9 @@ namespace GooglePlayGames.BasicApi.SavedGame
 				return this;
 			}
 
+			// The description is shown by no one, so it is not kept.
 			public Builder WithUpdatedDescription(string _description)
 			{
-				m_update.Description = _description;
 				return this;
 			}
 
@@ -76,39 +75,24 @@ namespace GooglePlayGames.BasicApi.SavedGame
 		public bool IsOpen { get; set; }
 		public string Filename { get; set; }
 		public TimeSpan TotalTimePlayed { get; set; }
-		public string Description { get; set; }
-		public DateTime LastModifiedTimestamp { get; set; }
 
 		public SavedGameMetadata(string _filename, SavedGameRecord _record, bool _open)
 		{
 			Filename = _filename;
 			IsOpen = _open;
 			TotalTimePlayed = TimeSpan.FromMilliseconds(_record.PlayedMilliseconds);
-			Description = _record.Description;
-			LastModifiedTimestamp = _record.Modified;
 		}
 	}
 
 	internal class SavedGameClient : ISavedGameClient
 	{
 		/// <summary>
-		/// Opens the file, making an empty one if there is none. Copies in conflict are resolved first:
-		/// the one with the longest played time is kept (the first on a tie).
+		/// Opens the file, making an empty one if there is none. With one device there is no conflict
+		/// to resolve.
 		/// </summary>
 		public void OpenWithAutomaticConflictResolution(string _filename, DataSource _source, ConflictResolutionStrategy _resolutionStrategy, Action<SavedGameRequestStatus, ISavedGameMetadata> _callback)
 		{
-			Answer(_callback, _server =>
-			{
-				List<SavedGameRecord> copies = _server.Copies(_filename);
-				if (copies.Count == 0)
-				{
-					copies.Add(new SavedGameRecord { Data = new byte[0], Description = string.Empty, Modified = DateTime.Now });
-				}
-				SavedGameRecord kept = copies.Aggregate((_best, _copy) => _copy.PlayedMilliseconds > _best.PlayedMilliseconds ? _copy : _best);
-				copies.Clear();
-				copies.Add(kept);
-				return new SavedGameMetadata(_filename, kept, true);
-			});
+			Answer(_callback, _server => new SavedGameMetadata(_filename, _server.SavedGame(_filename), true));
 		}
 
 		/// <summary>
@@ -124,16 +108,9 @@ namespace GooglePlayGames.BasicApi.SavedGame
 					return null;
 				}
 				((SavedGameMetadata)_metadata).IsOpen = false;
-				List<SavedGameRecord> copies = _server.Copies(_metadata.Filename);
-				if (copies.Count == 0)
-				{
-					copies.Add(new SavedGameRecord());
-				}
-				SavedGameRecord record = copies[0];
+				SavedGameRecord record = _server.SavedGame(_metadata.Filename);
 				record.Data = (byte[])_updatedBinaryData.Clone();
 				record.PlayedMilliseconds = (long)(_updateForMetadata.PlayedTime ?? _metadata.TotalTimePlayed).TotalMilliseconds;
-				record.Description = _updateForMetadata.Description ?? record.Description;
-				record.Modified = DateTime.Now;
 				return new SavedGameMetadata(_metadata.Filename, record, false);
 			});
 		}
@@ -142,20 +119,19 @@ namespace GooglePlayGames.BasicApi.SavedGame
 		{
 			Answer(_completedCallback, _server =>
 			{
-				List<SavedGameRecord> copies;
-				if (_metadata == null || !_metadata.IsOpen || !_server.SavedGames.TryGetValue(_metadata.Filename, out copies) || copies.Count == 0)
+				SavedGameRecord record;
+				if (_metadata == null || !_metadata.IsOpen || !_server.SavedGames.TryGetValue(_metadata.Filename, out record))
 				{
 					return null;
 				}
-				return (byte[])copies[0].Data.Clone();
+				return (byte[])record.Data.Clone();
 			});
 		}
 
 		public void FetchAllSavedGames(DataSource _source, Action<SavedGameRequestStatus, List<ISavedGameMetadata>> _callback)
 		{
 			Answer(_callback, _server => _server.SavedGames
-				.Where(_pair => _pair.Value.Count > 0)
-				.Select(_pair => (ISavedGameMetadata)new SavedGameMetadata(_pair.Key, _pair.Value[0], false))
+				.Select(_pair => (ISavedGameMetadata)new SavedGameMetadata(_pair.Key, _pair.Value, false))
 				.ToList());
 		}
 

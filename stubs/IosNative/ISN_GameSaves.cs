@@ -50,11 +50,8 @@ public static class GameCenterManager
 
 public class GK_SaveResult : ISN_Result
 {
-	public GK_SavedGame SavedGame { get; private set; }
-
-	public GK_SaveResult(GK_SavedGame _savedGame) : base(null)
+	public GK_SaveResult() : base(null)
 	{
-		SavedGame = _savedGame;
 	}
 }
 
@@ -70,11 +67,8 @@ public class GK_FetchResult : ISN_Result
 
 public class GK_SaveRemoveResult : ISN_Result
 {
-	public string SaveName { get; private set; }
-
-	public GK_SaveRemoveResult(string _saveName) : base(null)
+	public GK_SaveRemoveResult() : base(null)
 	{
-		SaveName = _saveName;
 	}
 }
 
@@ -197,7 +191,7 @@ public class ISN_GameSaves
 			stored.Data = (byte[])_data.Clone();
 			stored.ModificationDate = DateTime.Now;
 			Save();
-			ActionGameSaved?.Invoke(new GK_SaveResult(Copy(stored)));
+			ActionGameSaved?.Invoke(new GK_SaveResult());
 		});
 	}
 
@@ -212,7 +206,7 @@ public class ISN_GameSaves
 		{
 			Stored.RemoveAll(_save => _save.Name == _name);
 			Save();
-			ActionSaveRemoved?.Invoke(new GK_SaveRemoveResult(_name));
+			ActionSaveRemoved?.Invoke(new GK_SaveRemoveResult());
 		});
 	}
 

@@ -8,26 +8,26 @@ using System.Threading;
 
 /// <summary>
 /// POST to ScriptUrl with a multipart form stores the form's file part under its file name in
-/// Folder; GET FileUrl + name serves it back (404 when missing). Give FileUploader these two
+/// the folder; GET FileUrl + name serves it back (404 when missing). Give FileUploader these two
 /// addresses.
 /// </summary>
 public class UploadServer : IDisposable
 {
-	public string Folder { get; private set; }
 	public int Port { get; private set; }
 	public string ScriptUrl { get { return "http://127.0.0.1:" + Port + "/upload"; } }
 	public string FileUrl { get { return "http://127.0.0.1:" + Port + "/files/"; } }
 
+	private readonly string m_folder;
 	private readonly HttpListener m_listener = new HttpListener();
 
 	/// <summary>
-	/// Port 0 takes a free port.
+	/// Listens on a free port.
 	/// </summary>
-	public UploadServer(string _folder, int _port = 0)
+	public UploadServer(string _folder)
 	{
-		Folder = _folder;
+		m_folder = _folder;
 		Directory.CreateDirectory(_folder);
-		Port = _port != 0 ? _port : FreePort();
+		Port = FreePort();
 		m_listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
 		m_listener.Start();
 		new Thread(Serve) { IsBackground = true }.Start();
@@ -77,7 +77,7 @@ public class UploadServer : IDisposable
 			byte[] data = ReadFilePart(_request.ContentType, body.ToArray(), out fileName);
 			if (data != null)
 			{
-				File.WriteAllBytes(Path.Combine(Folder, fileName), data);
+				File.WriteAllBytes(Path.Combine(m_folder, fileName), data);
 				return Encoding.UTF8.GetBytes("stored " + fileName);
 			}
 			_response.StatusCode = 400;
@@ -85,7 +85,7 @@ public class UploadServer : IDisposable
 		}
 		if (_request.HttpMethod == "GET" && path.StartsWith("/files/"))
 		{
-			string file = Path.Combine(Folder, Path.GetFileName(path.Substring("/files/".Length)));
+			string file = Path.Combine(m_folder, Path.GetFileName(path.Substring("/files/".Length)));
 			if (File.Exists(file))
 			{
 				return File.ReadAllBytes(file);

@@ -6,7 +6,7 @@ using Object = UnityEngine.Object;
 
 namespace Vectrosity
 {
-	public enum Joins { None, Fill, Weld }
+	public enum Joins { None, Weld }
 
 	public class VectorLine
 	{

@@ -9,14 +9,12 @@ namespace GarneRa.utility
 	public class Ray
 	{
 		public Vector3 Pos;
-		public Vector3 Dir;
 		public Vector3 InvDir;
 		public int[] Sign = new int[3];
 
 		public Ray(Vector3 _pos, Vector3 _dir)
 		{
 			Pos = _pos;
-			Dir = _dir;
 			InvDir = new Vector3(1f / _dir.x, 1f / _dir.y, 1f / _dir.z);
 			Sign[0] = InvDir.x < 0 ? 1 : 0;
 			Sign[1] = InvDir.y < 0 ? 1 : 0;

@@ -36,5 +36,23 @@ namespace GarneRa.utility
 		{
 			return new Color32((byte) (_hex >> 24), (byte) (_hex >> 16), (byte) (_hex >> 8), (byte) _hex);
 		}
+
+		/// <summary>
+		/// Hands each row of the data file at the Resources path to _parseRow: a row is one line of
+		/// ';' fields, tabs stripped; blank lines are skipped.
+		/// </summary>
+		public static void LoadData(string _path, System.Action<string[]> _parseRow)
+		{
+			TextAsset txt = Resources.Load<TextAsset>(_path);
+			foreach (string line in txt.text.Split('\n'))
+			{
+				string[] rowData = line.Replace("\t", string.Empty).Split(';');
+				if (rowData[0].Trim() == string.Empty)
+				{
+					continue;
+				}
+				_parseRow(rowData);
+			}
+		}
 	}
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using GarneRa.utility;
 using UnityEngine;
 
 namespace TorvaTec.Story
@@ -40,20 +41,13 @@ namespace TorvaTec.Story
 		{
 			m_dialogs = new List<DialogData>();
 			IntroData = null;
-			TextAsset txt = Resources.Load<TextAsset>("Data/StoryData");
-			foreach (string line in txt.text.Split('\n'))
+			Utils.LoadData("Data/StoryData", (string[] _row) =>
 			{
-				string[] storyData = line.Replace("\t", string.Empty).Split(';');
-				if (storyData[DATA_ID].Trim() == string.Empty)
-				{
-					continue;
-				}
-
-				string id = storyData[DATA_ID].Trim();
+				string id = _row[DATA_ID].Trim();
 				DialogData dialog = id == INTRO_ID ? IntroData : m_dialogs.Find(_dialog => _dialog.Id == id);
 				if (dialog == null)
 				{
-					dialog = new DialogData(id, storyData[DATA_STATE].Trim(), storyData[DATA_TRIGGER].Trim(), int.Parse(storyData[DATA_TRIGGER_VALUE].Trim()));
+					dialog = new DialogData(id, _row[DATA_STATE].Trim(), _row[DATA_TRIGGER].Trim(), int.Parse(_row[DATA_TRIGGER_VALUE].Trim()));
 					if (id == INTRO_ID)
 					{
 						IntroData = dialog;
@@ -65,11 +59,11 @@ namespace TorvaTec.Story
 				}
 				dialog.Lines.Add(new DialogLine
 				{
-					Speaker = storyData[DATA_SPEAKER].Trim(),
-					Portrait = storyData[DATA_PORTRAIT].Trim(),
-					Text = storyData[DATA_TEXT].Trim()
+					Speaker = _row[DATA_SPEAKER].Trim(),
+					Portrait = _row[DATA_PORTRAIT].Trim(),
+					Text = _row[DATA_TEXT].Trim()
 				});
-			}
+			});
 		}
 
 		/// <summary>

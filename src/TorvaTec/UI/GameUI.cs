@@ -38,27 +38,20 @@ namespace TorvaTec.UI
 
 		public static GameUI Instance
 		{
-			get
-			{
-				if (m_instance == null)
-				{
-					m_instance = FindObjectOfType<GameUI>();
-				}
-				return m_instance;
-			}
+			get { return m_instance ?? (m_instance = FindObjectOfType<GameUI>()); }
 		}
 
 		// the canvas group of the panel of the current state
 		public CanvasGroup CurrentPanel { get; private set; }
 
-		public IntroPanel IntroPanel => m_introPanel;
-		public PlanetSelectionPanel PlanetSelectionPanel => m_planetSelectionPanel;
-		public PlayingPanel PlayingPanel => m_playingPanel;
-		public PausePanel PausePanel => m_pausePanel;
-		public ShopPanel ShopPanel => m_shopPanel;
-		public ShopPanelPaid ShopPaidPanel => m_shopPaidPanel;
-		public DeveloperTransmissionPanel DeveloperTransmissionPanel => m_developerTransmissionPanel;
-		public LevelEditor LevelEditorPanel => m_levelEditorPanel;
+		public IntroPanel IntroPanel { get { return m_introPanel; } }
+		public PlanetSelectionPanel PlanetSelectionPanel { get { return m_planetSelectionPanel; } }
+		public PlayingPanel PlayingPanel { get { return m_playingPanel; } }
+		public PausePanel PausePanel { get { return m_pausePanel; } }
+		public ShopPanel ShopPanel { get { return m_shopPanel; } }
+		public ShopPanelPaid ShopPaidPanel { get { return m_shopPaidPanel; } }
+		public DeveloperTransmissionPanel DeveloperTransmissionPanel { get { return m_developerTransmissionPanel; } }
+		public LevelEditor LevelEditorPanel { get { return m_levelEditorPanel; } }
 
 		// made hidden on first use, as the rewards are written to it before its state shows it
 		public WinPanel LevelSuceededPanel
@@ -212,7 +205,6 @@ namespace TorvaTec.UI
 			}
 			else if (_event == FSM.ON_LEAVE)
 			{
-				// a leaving panel takes no more input while it fades out
 				canvasGroup.interactable = false;
 				if (_fade)
 				{

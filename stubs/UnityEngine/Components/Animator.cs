@@ -17,15 +17,5 @@ namespace UnityEngine
 		{
 			m_floats[_name] = _value;
 		}
-
-		public float GetFloat(string _name)
-		{
-			return m_floats.TryGetValue(_name, out float value) ? value : 0f;
-		}
-
-		public bool GetBool(string _name)
-		{
-			return m_triggers.Contains(_name);
-		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.CanvasGroup: keeps alpha and interactable (read by Selectable.IsInteractable).
+// Stands in for UnityEngine.CanvasGroup: keeps alpha and interactable.
 namespace UnityEngine
 {
 	public sealed class CanvasGroup : Behaviour

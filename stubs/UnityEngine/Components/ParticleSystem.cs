@@ -17,7 +17,6 @@ namespace UnityEngine
 
 			public bool enabled
 			{
-				get { return m_system.m_emitting; }
 				set { m_system.m_emitting = value; }
 			}
 		}
@@ -40,24 +39,20 @@ namespace UnityEngine
 
 		public void Play(bool _withChildren = true)
 		{
-			SetPlaying(true, _withChildren);
+			SetPlaying(true);
 		}
 
-		public void Stop(bool _withChildren = true)
+		public void Stop()
 		{
-			SetPlaying(false, _withChildren);
+			SetPlaying(false);
 		}
 
-		public void Clear(bool _withChildren = true)
+		public void Clear()
 		{
 		}
 
-		public bool IsAlive(bool _withChildren = true)
+		public bool IsAlive(bool _withChildren)
 		{
-			if (!_withChildren)
-			{
-				return m_playing;
-			}
 			foreach (ParticleSystem system in GetComponentsInChildren<ParticleSystem>())
 			{
 				if (system.m_playing)
@@ -68,15 +63,13 @@ namespace UnityEngine
 			return false;
 		}
 
-		private void SetPlaying(bool _playing, bool _withChildren)
+		// The game always plays and stops a system with its children.
+		private void SetPlaying(bool _playing)
 		{
 			m_playing = _playing;
-			if (_withChildren)
+			foreach (ParticleSystem system in GetComponentsInChildren<ParticleSystem>())
 			{
-				foreach (ParticleSystem system in GetComponentsInChildren<ParticleSystem>())
-				{
-					system.m_playing = _playing;
-				}
+				system.m_playing = _playing;
 			}
 		}
 	}

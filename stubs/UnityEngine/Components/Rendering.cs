@@ -7,8 +7,6 @@ namespace UnityEngine
 		private Material m_sharedMaterial;
 		private Material m_instance;
 
-		public bool enabled { get; set; } = true;
-
 		public Material sharedMaterial
 		{
 			get { return m_sharedMaterial; }

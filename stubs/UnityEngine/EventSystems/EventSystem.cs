@@ -7,12 +7,7 @@ namespace UnityEngine.EventSystems
 
 	public class EventSystem : UIBehaviour
 	{
-		public static EventSystem current { get; set; }
-	}
-
-	public struct RaycastResult
-	{
-		public GameObject gameObject { get; set; }
+		public static EventSystem current { get; }
 	}
 
 	public class PointerEventData
@@ -22,12 +17,6 @@ namespace UnityEngine.EventSystems
 		}
 
 		public Vector2 position { get; set; }
-
-		public Vector2 pressPosition { get; set; }
-
-		public GameObject pointerDrag { get; set; }
-
-		public RaycastResult pointerCurrentRaycast { get; set; }
 	}
 
 	public interface IPointerDownHandler

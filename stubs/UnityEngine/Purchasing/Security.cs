@@ -18,9 +18,9 @@ namespace UnityEngine.Purchasing.Security
 
 	public class GooglePlayReceipt : IPurchaseReceipt
 	{
-		public string productID { get; private set; }
-		public string transactionID { get; private set; }
-		public string purchaseToken { get; private set; }
+		public string productID { get; }
+		public string transactionID { get; }
+		public string purchaseToken { get; }
 	}
 
 	public static class GooglePlayTangle

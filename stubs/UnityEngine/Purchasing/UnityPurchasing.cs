@@ -37,7 +37,6 @@ namespace UnityEngine.Purchasing
 	{
 		public string id { get; internal set; }
 		public string storeSpecificId { get; internal set; }
-		public ProductType type { get; internal set; }
 	}
 
 	/// <summary>
@@ -45,16 +44,16 @@ namespace UnityEngine.Purchasing
 	/// </summary>
 	public class ProductMetadata
 	{
-		public string localizedPriceString { get; internal set; } = string.Empty;
-		public string localizedTitle { get; internal set; } = string.Empty;
-		public decimal localizedPrice { get; internal set; }
-		public string isoCurrencyCode { get; internal set; } = string.Empty;
+		public string localizedPriceString { get; } = string.Empty;
+		public string localizedTitle { get; } = string.Empty;
+		public decimal localizedPrice { get; }
+		public string isoCurrencyCode { get; } = string.Empty;
 	}
 
 	public class Product
 	{
 		public ProductDefinition definition { get; internal set; }
-		public ProductMetadata metadata { get; internal set; } = new ProductMetadata();
+		public ProductMetadata metadata { get; } = new ProductMetadata();
 		public bool availableToPurchase { get; internal set; }
 		public string receipt { get; internal set; }
 		public string transactionID { get; internal set; }
@@ -120,7 +119,7 @@ namespace UnityEngine.Purchasing
 
 		public ConfigurationBuilder AddProduct(string _id, ProductType _type)
 		{
-			Products.Add(new ProductDefinition { id = _id, storeSpecificId = _id, type = _type });
+			Products.Add(new ProductDefinition { id = _id, storeSpecificId = _id });
 			return this;
 		}
 	}
@@ -137,15 +136,7 @@ namespace UnityEngine.Purchasing
 		public static void Initialize(IStoreListener _listener, ConfigurationBuilder _builder)
 		{
 			Store store = m_store = new Store(_listener, _builder.Products);
-			DeferredReplies.Post(() =>
-			{
-				if (store.products.all.Length == 0)
-				{
-					_listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
-					return;
-				}
-				_listener.OnInitialized(store, store);
-			});
+			DeferredReplies.Post(() => _listener.OnInitialized(store, store));
 		}
 
 		/// <summary>
@@ -163,7 +154,6 @@ namespace UnityEngine.Purchasing
 		private class Store : IStoreController, IExtensionProvider, IAppleExtensions
 		{
 			public readonly IStoreListener Listener;
-			private Action<Product> m_deferredListener;
 
 			public ProductCollection products { get; private set; }
 
@@ -186,9 +176,11 @@ namespace UnityEngine.Purchasing
 				return this is T ? (T)(object)this : default(T);
 			}
 
+			/// <summary>
+			/// Nothing is bought, so no purchase is ever deferred.
+			/// </summary>
 			public void RegisterPurchaseDeferredListener(Action<Product> _callback)
 			{
-				m_deferredListener = _callback;
 			}
 
 			/// <summary>

@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.UI.ScrollRect: keeps its content, scroll position and velocity; it does no layout.
+// Stands in for UnityEngine.UI.ScrollRect: keeps its content and scroll position; it does no layout or scrolling.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -11,16 +11,12 @@ namespace UnityEngine.UI
 		public RectTransform content
 		{
 			get { return m_content; }
-			set { m_content = value; }
 		}
 
 		public float horizontalNormalizedPosition { get; set; }
 
-		public Vector2 velocity { get; set; }
-
 		public void StopMovement()
 		{
-			velocity = Vector2.zero;
 		}
 	}
 }

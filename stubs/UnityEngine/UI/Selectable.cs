@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.UI's Selectable, Button, Toggle, Slider and InputField: plain controls whose events the start and the tests can raise.
+// Stands in for UnityEngine.UI's Selectable, Button, Toggle, Slider and InputField: plain controls that keep their values; the start and the tests raise a button's onClick.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -7,25 +7,6 @@ namespace UnityEngine.UI
 	public class Selectable : UIBehaviour
 	{
 		public bool interactable { get; set; } = true;
-
-		public virtual bool IsInteractable()
-		{
-			if (!interactable)
-			{
-				return false;
-			}
-			for (Transform parent = transform; parent != null; parent = parent.parent)
-			{
-				foreach (CanvasGroup group in parent.GetComponents<CanvasGroup>())
-				{
-					if (group.enabled && !group.interactable)
-					{
-						return false;
-					}
-				}
-			}
-			return true;
-		}
 	}
 
 	public class Button : Selectable
@@ -34,79 +15,27 @@ namespace UnityEngine.UI
 		{
 		}
 
-		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+		public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
 	}
 
+	// The game wires no handler to a toggle or slider in code, so they raise no event.
 	public class Toggle : Selectable
 	{
-		private bool m_isOn;
-
-		public class ToggleEvent : UnityEvent<bool>
-		{
-		}
-
-		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-
-		public bool isOn
-		{
-			get { return m_isOn; }
-			set
-			{
-				if (m_isOn != value)
-				{
-					m_isOn = value;
-					onValueChanged.Invoke(m_isOn);
-				}
-			}
-		}
+		public bool isOn { get; set; }
 
 		public void SetIsOnWithoutNotify(bool _value)
 		{
-			m_isOn = _value;
+			isOn = _value;
 		}
 	}
 
 	public class Slider : Selectable
 	{
-		private float m_value;
-		private float m_minValue;
-		private float m_maxValue = 1f;
-
-		public class SliderEvent : UnityEvent<float>
-		{
-		}
-
-		public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-
-		public float minValue
-		{
-			get { return m_minValue; }
-			set { m_minValue = value; this.value = m_value; }
-		}
-
-		public float maxValue
-		{
-			get { return m_maxValue; }
-			set { m_maxValue = value; this.value = m_value; }
-		}
-
-		public float value
-		{
-			get { return m_value; }
-			set
-			{
-				float clamped = Mathf.Clamp(value, m_minValue, m_maxValue);
-				if (m_value != clamped)
-				{
-					m_value = clamped;
-					onValueChanged.Invoke(m_value);
-				}
-			}
-		}
+		public float value { get; set; }
 
 		public void SetValueWithoutNotify(float _value)
 		{
-			m_value = Mathf.Clamp(_value, m_minValue, m_maxValue);
+			value = _value;
 		}
 	}
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's asset types (TextAsset, Texture, Texture2D, Sprite, Material, Shader, Mesh, AudioClip, Font): blank assets that keep what is set on them.
+// Stand-in for Unity's asset types (TextAsset, Texture, Sprite, Material, Shader, Mesh): blank assets that keep what is set on them.
 using System.Collections.Generic;
 using System.Text;
 
@@ -8,8 +8,6 @@ namespace UnityEngine
 	{
 		readonly byte[] m_Bytes;
 
-		public TextAsset() : this("") { }
-		public TextAsset(string _text) { m_Bytes = Encoding.UTF8.GetBytes(_text ?? ""); }
 		internal TextAsset(byte[] _bytes) { m_Bytes = _bytes; }
 
 		public string text
@@ -21,15 +19,10 @@ namespace UnityEngine
 			}
 		}
 
-		public byte[] bytes { get { return m_Bytes; } }
 		public override string ToString() { return text; }
 	}
 
 	public class Texture : Object
-	{
-	}
-
-	public class Texture2D : Texture
 	{
 	}
 
@@ -55,13 +48,11 @@ namespace UnityEngine
 		public Material(Material _source)
 		{
 			name = _source.name;
-			shader = _source.shader;
 			foreach (KeyValuePair<string, object> pair in _source.m_Properties)
 				m_Properties[pair.Key] = pair.Value;
 		}
 
-		public Shader shader { get; set; }
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+		public Color color { set { SetColor("_Color", value); } }
 
 		public void SetColor(string _name, Color _value) { m_Properties[_name] = _value; }
 		public Color GetColor(string _name) { object v; return m_Properties.TryGetValue(_name, out v) && v is Color ? (Color)v : Color.white; }
@@ -70,14 +61,6 @@ namespace UnityEngine
 	}
 
 	public class Mesh : Object
-	{
-	}
-
-	public class AudioClip : Object
-	{
-	}
-
-	public class Font : Object
 	{
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Camera: a plain perspective (or orthographic) projection onto the 1280 x 720 screen.
+// Stand-in for Unity's UnityEngine.Camera: a plain perspective projection onto the 1280 x 720 screen.
 using System;
 using System.Collections.Generic;
 
@@ -6,14 +6,12 @@ namespace UnityEngine
 {
 	public sealed class Camera : Behaviour
 	{
+		const float FIELD_OF_VIEW = 60f;
 		static readonly List<Camera> s_All = new List<Camera>();
 
 		public Camera() { s_All.Add(this); }
 
-		public float fieldOfView { get; set; } = 60f;
-		public bool orthographic { get; set; }
-		public float orthographicSize { get; set; } = 5f;
-		public float aspect { get { return (float)Screen.width / Screen.height; } }
+		public float orthographicSize { get; } = 5f;
 
 		public static Camera main
 		{
@@ -28,8 +26,8 @@ namespace UnityEngine
 
 		Vector2 HalfExtents(float _distance)
 		{
-			float h = orthographic ? orthographicSize : _distance * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-			return new Vector2(h * aspect, h);
+			float h = _distance * (float)Math.Tan(FIELD_OF_VIEW * 0.5f * Mathf.Deg2Rad);
+			return new Vector2(h * ((float)Screen.width / Screen.height), h);
 		}
 
 		public Vector3 WorldToViewportPoint(Vector3 _position)

@@ -9,7 +9,6 @@ namespace UnityEngine
 		public static bool isDebugBuild { get; set; }
 
 		public static void Log(object _message) { Write("", _message); }
-		public static void LogWarning(object _message) { Write("Warning: ", _message); }
 		public static void LogError(object _message) { Write("Error: ", _message); }
 
 		public static void LogException(Exception _exception)

@@ -12,13 +12,13 @@ namespace UnityEngine
 
 		sealed class Lifecycle
 		{
-			public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationQuit;
+			public MethodInfo Awake, OnEnable, Start, Update, OnDisable, OnDestroy, OnApplicationQuit;
 		}
 
 		static readonly List<GameObject> s_Objects = new List<GameObject>();
 		static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
 		static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-		static readonly List<KeyValuePair<Object, float>> s_Destroys = new List<KeyValuePair<Object, float>>();
+		static readonly List<Object> s_Destroys = new List<Object>();
 		static readonly Dictionary<Type, Lifecycle> s_Lifecycles = new Dictionary<Type, Lifecycle>();
 
 		public static bool QuitRequested { get; set; }
@@ -38,7 +38,6 @@ namespace UnityEngine
 			Time.frameCount++;
 			Time.unscaledDeltaTime = FrameTime;
 			Time.unscaledTime += FrameTime;
-			Time.realtimeSinceStartup += FrameTime;
 			Time.deltaTime = FrameTime * Time.timeScale;
 			Time.time += Time.deltaTime;
 			Input.BeginFrame();
@@ -68,9 +67,6 @@ namespace UnityEngine
 			foreach (Coroutine c in s_Coroutines.ToArray())
 				if (!c.m_Done && IsReady(c))
 					Advance(c);
-			foreach (MonoBehaviour b in behaviours)
-				if (Runs(b) && b.m_Started)
-					Call(b, Methods(b).LateUpdate);
 			List<KeyValuePair<Coroutine, int>> endOfFrame = new List<KeyValuePair<Coroutine, int>>();
 			foreach (Coroutine c in s_Coroutines)
 				if (!c.m_Done && c.m_Wait is WaitForEndOfFrame)
@@ -230,20 +226,18 @@ namespace UnityEngine
 					HierarchyActivityChanged(child.m_GameObject, _active);
 		}
 
-		internal static void QueueDestroy(Object _object, float _delay)
+		internal static void QueueDestroy(Object _object)
 		{
-			foreach (KeyValuePair<Object, float> pair in s_Destroys)
-				if (ReferenceEquals(pair.Key, _object))
-					return;
-			s_Destroys.Add(new KeyValuePair<Object, float>(_object, _delay > 0f ? Time.time + _delay : float.NegativeInfinity));
+			if (!s_Destroys.Exists(o => ReferenceEquals(o, _object)))
+				s_Destroys.Add(_object);
 		}
 
 		static void RunDestroys()
 		{
-			List<KeyValuePair<Object, float>> due = s_Destroys.FindAll(p => p.Value <= Time.time);
-			s_Destroys.RemoveAll(p => p.Value <= Time.time);
-			foreach (KeyValuePair<Object, float> pair in due)
-				Object.DestroyImmediate(pair.Key);
+			Object[] due = s_Destroys.ToArray();
+			s_Destroys.Clear();
+			foreach (Object o in due)
+				Object.DestroyImmediate(o);
 			s_Objects.RemoveAll(o => o.m_Destroyed);
 			s_Behaviours.RemoveAll(b => b.m_Destroyed);
 			s_Coroutines.RemoveAll(c => c.m_Done);
@@ -322,13 +316,6 @@ namespace UnityEngine
 			foreach (Coroutine c in s_Coroutines)
 				if (!c.m_Done && c.m_Owner == (object)_owner && _match(c))
 					c.m_Done = true;
-		}
-
-		internal static string RoutineName(IEnumerator _routine)
-		{
-			string name = _routine.GetType().Name;
-			int start = name.IndexOf('<'), end = name.IndexOf('>');
-			return start >= 0 && end > start ? name.Substring(start + 1, end - start - 1) : name;
 		}
 
 		static bool IsReady(Coroutine _c)

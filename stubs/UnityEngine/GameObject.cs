@@ -11,14 +11,7 @@ namespace UnityEngine
 		bool m_ActiveSelf = true;
 		Transform m_Transform;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string _name) : this(_name, false) { }
-
-		public GameObject(string _name, params Type[] _components) : this(_name, false)
-		{
-			foreach (Type type in _components)
-				AddComponent(type);
-		}
 
 		internal GameObject(string _name, bool _isAsset)
 		{
@@ -33,7 +26,6 @@ namespace UnityEngine
 
 		public bool IsPrefabContent { get; set; }
 		public string tag { get; set; } = "Untagged";
-		public int layer { get; set; }
 		public GameObject gameObject { get { return this; } }
 		public Transform transform { get { return m_Transform; } }
 		public bool activeSelf { get { return m_ActiveSelf; } }
@@ -60,9 +52,8 @@ namespace UnityEngine
 			if (_type == typeof(Transform) || _type == typeof(RectTransform))
 				return m_Transform;
 			foreach (RequireComponent require in _type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type needed in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
-					if (needed != null && !needed.IsAbstract && Find(needed) == null)
-						AddComponent(needed, _depth);
+				if (!require.m_Type.IsAbstract && Find(require.m_Type) == null)
+					AddComponent(require.m_Type, _depth);
 			Component component = (Component)Activator.CreateInstance(_type, true);
 			component.m_GameObject = this;
 			m_Components.Add(component);
@@ -124,8 +115,6 @@ namespace UnityEngine
 			return PrefabContent.Child(this, _type.Name).AddComponent(_type, 0);
 		}
 
-		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-
 		public T[] GetComponentsInChildren<T>(bool _includeInactive)
 		{
 			List<Component> found = new List<Component>();
@@ -176,7 +165,6 @@ namespace UnityEngine
 				clone.m_Transform.SetParent(_parent, false);
 			clone.IsPrefabContent = IsPrefabContent;
 			clone.tag = tag;
-			clone.layer = layer;
 			m_Transform.CopyLocalTo(clone.m_Transform);
 			foreach (Transform child in m_Transform.m_Children)
 				child.m_GameObject.CloneStructure(clone.m_Transform);

@@ -12,20 +12,13 @@ namespace UnityEngine
 		public static readonly float Epsilon = float.Epsilon;
 
 		public static float Abs(float _f) { return Math.Abs(_f); }
-		public static int Abs(int _i) { return Math.Abs(_i); }
 		public static float Min(float _a, float _b) { return _a < _b ? _a : _b; }
 		public static int Min(int _a, int _b) { return _a < _b ? _a : _b; }
-		public static float Min(params float[] _values) { float m = _values.Length > 0 ? _values[0] : 0f; foreach (float v in _values) m = Min(m, v); return m; }
-		public static int Min(params int[] _values) { int m = _values.Length > 0 ? _values[0] : 0; foreach (int v in _values) m = Min(m, v); return m; }
 		public static float Max(float _a, float _b) { return _a > _b ? _a : _b; }
-		public static int Max(int _a, int _b) { return _a > _b ? _a : _b; }
-		public static float Max(params float[] _values) { float m = _values.Length > 0 ? _values[0] : 0f; foreach (float v in _values) m = Max(m, v); return m; }
-		public static int Max(params int[] _values) { int m = _values.Length > 0 ? _values[0] : 0; foreach (int v in _values) m = Max(m, v); return m; }
 		public static float Clamp(float _value, float _min, float _max) { return _value < _min ? _min : _value > _max ? _max : _value; }
 		public static int Clamp(int _value, int _min, int _max) { return _value < _min ? _min : _value > _max ? _max : _value; }
 		public static float Clamp01(float _value) { return Clamp(_value, 0f, 1f); }
 		public static float Lerp(float _a, float _b, float _t) { return _a + (_b - _a) * Clamp01(_t); }
-		public static float LerpUnclamped(float _a, float _b, float _t) { return _a + (_b - _a) * _t; }
 		public static float Round(float _f) { return (float)Math.Round(_f); }
 		public static int RoundToInt(float _f) { return (int)Math.Round(_f); }
 		public static int FloorToInt(float _f) { return (int)Math.Floor(_f); }
@@ -35,11 +28,6 @@ namespace UnityEngine
 		public static float SmoothDamp(float _current, float _target, ref float _currentVelocity, float _smoothTime)
 		{
 			return SmoothDamp(_current, _target, ref _currentVelocity, _smoothTime, Infinity, Time.deltaTime);
-		}
-
-		public static float SmoothDamp(float _current, float _target, ref float _currentVelocity, float _smoothTime, float _maxSpeed)
-		{
-			return SmoothDamp(_current, _target, ref _currentVelocity, _smoothTime, _maxSpeed, Time.deltaTime);
 		}
 
 		public static float SmoothDamp(float _current, float _target, ref float _currentVelocity, float _smoothTime, float _maxSpeed, float _deltaTime)

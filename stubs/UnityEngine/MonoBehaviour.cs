@@ -35,16 +35,10 @@ namespace UnityEngine
 			}
 			return StartCoroutine((IEnumerator)method.Invoke(this, null));
 		}
-
-		public void StopCoroutine(IEnumerator _routine) { EngineLoop.StopCoroutines(this, c => c.m_Root == _routine); }
-		public void StopCoroutine(Coroutine _routine) { EngineLoop.StopCoroutines(this, c => c == _routine); }
-		public void StopCoroutine(string _methodName) { EngineLoop.StopCoroutines(this, c => EngineLoop.RoutineName(c.m_Root) == _methodName); }
-		public void StopAllCoroutines() { EngineLoop.StopCoroutines(this, c => true); }
 	}
 
 	public class UnityException : Exception
 	{
-		public UnityException() { }
 		public UnityException(string _message) : base(_message) { }
 	}
 }

@@ -28,13 +28,11 @@ namespace UnityEngine
 		public override int GetHashCode() { return m_InstanceId; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-		public static void Destroy(Object _object) { Destroy(_object, 0f); }
-
-		public static void Destroy(Object _object, float _delay)
+		public static void Destroy(Object _object)
 		{
 			if (ReferenceEquals(_object, null) || _object.m_Destroyed)
 				return;
-			EngineLoop.QueueDestroy(_object, _delay);
+			EngineLoop.QueueDestroy(_object);
 		}
 
 		public static void DestroyImmediate(Object _object)
@@ -46,23 +44,9 @@ namespace UnityEngine
 
 		internal virtual void DestroyNow() { m_Destroyed = true; }
 
-		public static T Instantiate<T>(T _original) where T : Object { return (T)Clone(_original, null, false); }
-		public static T Instantiate<T>(T _original, Transform _parent) where T : Object { return (T)Clone(_original, _parent, false); }
-		public static T Instantiate<T>(T _original, Transform _parent, bool _worldPositionStays) where T : Object { return (T)Clone(_original, _parent, _worldPositionStays); }
+		public static T Instantiate<T>(T _original) where T : Object { return (T)Clone(_original); }
 
-		public static T Instantiate<T>(T _original, Vector3 _position, Quaternion _rotation) where T : Object
-		{
-			T clone = (T)Clone(_original, null, false);
-			Transform t = clone is GameObject ? (clone as GameObject).transform : clone is Component ? (clone as Component).transform : null;
-			if (t != null)
-			{
-				t.position = _position;
-				t.rotation = _rotation;
-			}
-			return clone;
-		}
-
-		static Object Clone(Object _original, Transform _parent, bool _worldSpace)
+		static Object Clone(Object _original)
 		{
 			if (!_original)
 				throw new ArgumentException("The Object you want to instantiate is null.");
@@ -76,8 +60,6 @@ namespace UnityEngine
 				return copy;
 			}
 			GameObject clone = source.CloneStructure(null);
-			if (_parent != null)
-				clone.transform.SetParent(_parent, _worldSpace);
 			clone.SetActive(source.activeSelf);
 			if (_original is GameObject)
 				return clone;

@@ -34,7 +34,6 @@ namespace UnityEngine
 				}
 				return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
 			}
-			set { this = Euler(value); }
 		}
 
 		static float Wrap(float _angle)
@@ -58,48 +57,6 @@ namespace UnityEngine
 			float half = _angle * Mathf.Deg2Rad * 0.5f;
 			float s = (float)Math.Sin(half);
 			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
-		}
-
-		public static Quaternion LookRotation(Vector3 _forward) { return LookRotation(_forward, Vector3.up); }
-
-		public static Quaternion LookRotation(Vector3 _forward, Vector3 _up)
-		{
-			Vector3 f = _forward.normalized;
-			if (f.sqrMagnitude < 1E-10f)
-				return identity;
-			Vector3 r = Vector3.Cross(_up, f);
-			if (r.sqrMagnitude < 1E-10f)
-				r = Vector3.Cross(Math.Abs(f.y) < 0.9f ? Vector3.up : Vector3.forward, f);
-			r = r.normalized;
-			Vector3 u = Vector3.Cross(f, r);
-			return FromMatrix(r.x, u.x, f.x, r.y, u.y, f.y, r.z, u.z, f.z);
-		}
-
-		static Quaternion FromMatrix(float _m00, float _m01, float _m02, float _m10, float _m11, float _m12, float _m20, float _m21, float _m22)
-		{
-			float trace = _m00 + _m11 + _m22;
-			Quaternion q;
-			if (trace > 0f)
-			{
-				float s = (float)Math.Sqrt(trace + 1f) * 2f;
-				q = new Quaternion((_m21 - _m12) / s, (_m02 - _m20) / s, (_m10 - _m01) / s, 0.25f * s);
-			}
-			else if (_m00 > _m11 && _m00 > _m22)
-			{
-				float s = (float)Math.Sqrt(1f + _m00 - _m11 - _m22) * 2f;
-				q = new Quaternion(0.25f * s, (_m01 + _m10) / s, (_m02 + _m20) / s, (_m21 - _m12) / s);
-			}
-			else if (_m11 > _m22)
-			{
-				float s = (float)Math.Sqrt(1f + _m11 - _m00 - _m22) * 2f;
-				q = new Quaternion((_m01 + _m10) / s, 0.25f * s, (_m12 + _m21) / s, (_m02 - _m20) / s);
-			}
-			else
-			{
-				float s = (float)Math.Sqrt(1f + _m22 - _m00 - _m11) * 2f;
-				q = new Quaternion((_m02 + _m20) / s, (_m12 + _m21) / s, 0.25f * s, (_m10 - _m01) / s);
-			}
-			return Normalize(q);
 		}
 
 		public static Quaternion Normalize(Quaternion _q)
@@ -153,9 +110,6 @@ namespace UnityEngine
 				(xy + wz) * _v.x + (1f - (xx + zz)) * _v.y + (yz - wx) * _v.z,
 				(xz - wy) * _v.x + (yz + wx) * _v.y + (1f - (xx + yy)) * _v.z);
 		}
-
-		public static bool operator ==(Quaternion _a, Quaternion _b) { return Dot(_a, _b) > 0.999999f; }
-		public static bool operator !=(Quaternion _a, Quaternion _b) { return !(_a == _b); }
 
 		public bool Equals(Quaternion _other) { return x.Equals(_other.x) && y.Equals(_other.y) && z.Equals(_other.z) && w.Equals(_other.w); }
 		public override bool Equals(object _other) { return _other is Quaternion && Equals((Quaternion)_other); }

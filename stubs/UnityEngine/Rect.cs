@@ -9,10 +9,7 @@ namespace UnityEngine
 		public float height;
 
 		public Rect(float _x, float _y, float _width, float _height) { x = _x; y = _y; width = _width; height = _height; }
-		public Rect(Vector2 _position, Vector2 _size) { x = _position.x; y = _position.y; width = _size.x; height = _size.y; }
 
-		public Vector2 position { get { return new Vector2(x, y); } set { x = value.x; y = value.y; } }
-		public Vector2 size { get { return new Vector2(width, height); } set { width = value.x; height = value.y; } }
 		public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
 
 		public override string ToString() { return string.Format(System.Globalization.CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height); }

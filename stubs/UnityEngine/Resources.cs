@@ -11,18 +11,13 @@ namespace UnityEngine
 		static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
 
 		public static T Load<T>(string _path) where T : Object { return (T)Load(_path, typeof(T)); }
-		public static Object Load(string _path) { return Load(_path, typeof(Object)); }
 
 		public static Object Load(string _path, Type _type)
 		{
-			if (_type == typeof(TextAsset) || _type == typeof(Object))
+			if (_type == typeof(TextAsset))
 			{
 				string file = DataFile(_path);
-				if (file != null)
-					return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(_path) };
-				if (_type == typeof(TextAsset))
-					return null;
-				_type = typeof(GameObject);
+				return file != null ? new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(_path) } : null;
 			}
 			if (_type == typeof(GameObject) || typeof(Component).IsAssignableFrom(_type))
 			{

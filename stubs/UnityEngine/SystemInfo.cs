@@ -1,7 +1,7 @@
 // Stand-in for Unity's UnityEngine.SystemInfo and DeviceType: a handheld device.
 namespace UnityEngine
 {
-	public enum DeviceType { Unknown, Handheld, Console, Desktop }
+	public enum DeviceType { Handheld = 1, Desktop = 3 }
 
 	public static class SystemInfo
 	{

@@ -7,13 +7,12 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; }
 		public static float unscaledTime { get; internal set; }
 		public static float unscaledDeltaTime { get; internal set; }
-		public static float realtimeSinceStartup { get; internal set; }
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; internal set; }
 
 		internal static void Reset()
 		{
-			time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
+			time = deltaTime = unscaledTime = unscaledDeltaTime = 0f;
 			timeScale = 1f;
 			frameCount = 0;
 		}

@@ -19,7 +19,7 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
 		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = Quaternion.Normalize(value); } }
 		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
+		public Vector3 localEulerAngles { set { m_LocalRotation = Quaternion.Euler(value); } }
 
 		public Vector3 position
 		{
@@ -35,11 +35,9 @@ namespace UnityEngine
 
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
-		public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
+		public Transform parent { get { return m_Parent; } }
 		public int childCount { get { return m_Children.Count; } }
 
 		public Vector3 TransformPoint(Vector3 _point)
@@ -47,8 +45,6 @@ namespace UnityEngine
 			Vector3 v = m_LocalPosition + m_LocalRotation * Vector3.Scale(m_LocalScale, _point);
 			return m_Parent == null ? v : m_Parent.TransformPoint(v);
 		}
-
-		public Vector3 TransformPoint(float _x, float _y, float _z) { return TransformPoint(new Vector3(_x, _y, _z)); }
 
 		public Vector3 InverseTransformPoint(Vector3 _point)
 		{
@@ -64,14 +60,9 @@ namespace UnityEngine
 		}
 
 		public void Translate(Vector3 _translation) { Translate(_translation, Space.Self); }
-		public void Translate(float _x, float _y, float _z) { Translate(new Vector3(_x, _y, _z), Space.Self); }
-		public void Translate(float _x, float _y, float _z, Space _relativeTo) { Translate(new Vector3(_x, _y, _z), _relativeTo); }
 		public void Translate(Vector3 _translation, Space _relativeTo) { position += _relativeTo == Space.World ? _translation : TransformDirection(_translation); }
-		public void Translate(Vector3 _translation, Transform _relativeTo) { position += _relativeTo != null ? _relativeTo.TransformDirection(_translation) : _translation; }
 
 		public void Rotate(Vector3 _eulers) { Rotate(_eulers, Space.Self); }
-		public void Rotate(float _x, float _y, float _z) { Rotate(new Vector3(_x, _y, _z), Space.Self); }
-		public void Rotate(float _x, float _y, float _z, Space _relativeTo) { Rotate(new Vector3(_x, _y, _z), _relativeTo); }
 
 		public void Rotate(Vector3 _eulers, Space _relativeTo)
 		{

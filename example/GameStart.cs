@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -18,8 +19,20 @@ namespace Example
 {
 	public class GameStart
 	{
+		/// <summary>
+		/// The handlers of the buttons that the start wires as their prefabs would: pressed with
+		/// click, so only while the button is interactable.
+		/// </summary>
+		private static readonly string[] m_buttonHandlers =
+		{
+			"MainMenuPanel.ShowAchievements", "MainMenuPanel.ShowQuests", "MainMenuPanel.ShowLeaderBoard", "MainMenuPanel.OnGameCenterGooglePlayButton",
+			"PlanetSelectionPanel.SendFeedback", "PlanetSelectionPanel.RateGame", "ShopPanel.OnBuyGearWithSoftCurrency", "ShopPanel.OnBuyGearWithHardCurrency",
+			"ShopPanel.OnBuyGearViaAds", "ShopPanelPaid.OnBuyGearWithSoftCurrency", "ShopGearReward.OnOkButton"
+		};
+
 		public bool Quit { get; private set; }
 		public Game Game { get; private set; }
+		public UploadServer UploadServer { get; private set; }
 
 		public GameStart(string _dataPath, bool _debug = false, RuntimePlatform _platform = RuntimePlatform.Android)
 		{
@@ -36,6 +49,7 @@ namespace Example
 			Application.persistentDataPath = _dataPath;
 			Application.platform = _platform;
 			Debug.isDebugBuild = _debug;
+			EngineLoop.PrefabWiring = Wire;
 
 			GameObject cameraObject = SceneObject("Main Camera");
 			cameraObject.tag = "MainCamera";
@@ -68,6 +82,60 @@ namespace Example
 			return sceneObject;
 		}
 
+		/// <summary>
+		/// What the prefabs hold beside the placeholders: the buttons that only they wire, the galaxy
+		/// scroll rect inside the galaxy selection's group, and the upload addresses.
+		/// </summary>
+		private void Wire(Component _component)
+		{
+			MainMenuPanel mainMenu = _component as MainMenuPanel;
+			PlanetSelectionPanel planetSelection = _component as PlanetSelectionPanel;
+			ShopPanel shop = _component as ShopPanel;
+			ShopPanelPaid shopPaid = _component as ShopPanelPaid;
+			ShopGearReward gearReward = _component as ShopGearReward;
+			GarneRa.utility.FileUploader uploader = _component as GarneRa.utility.FileUploader;
+			if (mainMenu != null)
+			{
+				mainMenu.AchievementButton.onClick.AddListener(mainMenu.ShowAchievements);
+				mainMenu.QuestButton.onClick.AddListener(mainMenu.ShowQuests);
+				mainMenu.LeaderboardButton.onClick.AddListener(mainMenu.ShowLeaderBoard);
+				mainMenu.GameCenterGooglePlayButton.onClick.AddListener(mainMenu.OnGameCenterGooglePlayButton);
+			}
+			else if (planetSelection != null)
+			{
+				planetSelection.GalaxyScrollRect.transform.SetParent(planetSelection.GalaxySelection.transform, false);
+				planetSelection.FeedbackButton.onClick.AddListener(planetSelection.SendFeedback);
+				planetSelection.RateGameButton.onClick.AddListener(planetSelection.RateGame);
+			}
+			else if (shop != null)
+			{
+				shop.BuyButtons[ShopPanel.SHOP_ITEM_BASIC_GEAR].onClick.AddListener(shop.OnBuyGearWithSoftCurrency);
+				shop.BuyButtons[ShopPanel.SHOP_ITEM_LIEUTENANTS_GEAR].onClick.AddListener(() => shop.OnBuyGearWithHardCurrency(ShopPanel.SHOP_ITEM_LIEUTENANTS_GEAR.ToString()));
+				shop.BuyButtons[ShopPanel.SHOP_ITEM_COMMANDERS_GEAR].onClick.AddListener(() => shop.OnBuyGearWithHardCurrency(ShopPanel.SHOP_ITEM_COMMANDERS_GEAR.ToString()));
+				shop.ShowAd.onClick.AddListener(shop.OnBuyGearViaAds);
+			}
+			else if (shopPaid != null)
+			{
+				foreach (int item in new[] { ShopPanelPaid.SHOP_ITEM_BASIC_GEAR, ShopPanelPaid.SHOP_ITEM_LIEUTENANTS_GEAR, ShopPanelPaid.SHOP_ITEM_COMMANDERS_GEAR })
+				{
+					shopPaid.BuyButtons[item].onClick.AddListener(() => shopPaid.OnBuyGearWithSoftCurrency(item.ToString()));
+				}
+			}
+			else if (gearReward != null)
+			{
+				gearReward.OkButton.onClick.AddListener(gearReward.OnOkButton);
+			}
+			else if (uploader != null)
+			{
+				if (UploadServer == null)
+				{
+					UploadServer = new UploadServer(Path.Combine(Application.persistentDataPath, "Uploads"));
+				}
+				uploader.ScriptUrl = UploadServer.ScriptUrl;
+				uploader.FileUrl = UploadServer.FileUrl;
+			}
+		}
+
 		public string State
 		{
 			get { return Game.GameFsm.GetStateName(); }
@@ -95,6 +163,7 @@ namespace Example
 					case "click": Click(arg1); break;
 					case "set": Set(arg1, arg2); break;
 					case "call": Call(arg1, arg2); break;
+					case "pinch": EasyTouch.RaisePinch(new Gesture { deltaPinch = Parse(arg1) }); break;
 					case "tap": Tap(arg1); break;
 					case "swipe": Swipe(arg1, arg2 == null ? 200f : Parse(arg2)); break;
 					case "drag": Drag(arg1, arg2); break;
@@ -132,9 +201,24 @@ namespace Example
 			return Find<Transform>(_name).gameObject;
 		}
 
+		/// <summary>
+		/// Presses the button as Unity's UI would: only when it is enabled and interactable, and so
+		/// is every enabled CanvasGroup above it.
+		/// </summary>
 		public static void Click(string _name)
 		{
-			Find<Button>(_name).onClick.Invoke();
+			Button button = Find<Button>(_name);
+			bool interactable = button.isActiveAndEnabled && button.interactable;
+			for (Transform parent = button.transform; parent != null; parent = parent.parent)
+			{
+				interactable &= parent.gameObject.GetComponents<CanvasGroup>().All(_group => !_group.enabled || _group.interactable);
+			}
+			if (!interactable)
+			{
+				Console.WriteLine(_name + " is not interactable");
+				return;
+			}
+			button.onClick.Invoke();
 		}
 
 		public static void Set(string _name, string _value)
@@ -154,13 +238,22 @@ namespace Example
 			}
 		}
 
+		/// <summary>
+		/// Invokes what a prefab's button could be wired to: a public method with no parameter or one
+		/// string or number parameter, or a panel's Button_* action; not the handler of a wired button.
+		/// </summary>
 		public static void Call(string _method, string _arg)
 		{
 			int dot = _method.LastIndexOf('.');
 			string typeName = _method.Substring(0, dot);
 			Type type = typeof(Game).Assembly.GetTypes().First(t => t.Name == typeName || t.FullName == typeName);
 			MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
-				.First(m => m.Name == _method.Substring(dot + 1) && m.GetParameters().Length == (_arg == null ? 0 : 1));
+				.FirstOrDefault(m => m.Name == _method.Substring(dot + 1) && m.GetParameters().Length == (_arg == null ? 0 : 1) && Wirable(m)
+					&& !m_buttonHandlers.Contains(type.Name + "." + m.Name));
+			if (method == null)
+			{
+				throw new ArgumentException("no button can call " + _method + (_arg == null ? "" : " " + _arg));
+			}
 			object target = null;
 			if (!method.IsStatic)
 			{
@@ -170,12 +263,19 @@ namespace Example
 			method.Invoke(target, args);
 		}
 
+		private static bool Wirable(MethodInfo _method)
+		{
+			ParameterInfo[] parameters = _method.GetParameters();
+			if (parameters.Length == 0)
+			{
+				return _method.IsPublic || _method.Name.StartsWith("Button_");
+			}
+			TypeCode code = Type.GetTypeCode(parameters[0].ParameterType);
+			return _method.IsPublic && !parameters[0].ParameterType.IsEnum && (code == TypeCode.String || code >= TypeCode.SByte && code <= TypeCode.Decimal);
+		}
+
 		private static object Convert(string _arg, Type _type)
 		{
-			if (_type.IsEnum)
-			{
-				return System.Enum.Parse(_type, _arg);
-			}
 			return System.Convert.ChangeType(_arg, _type, CultureInfo.InvariantCulture);
 		}
 

@@ -32,7 +32,7 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// The map after the intro, with 10 stars and the gear (0: none) in the save.
+		/// The map after the intro, with 10 stars and the gear (0: none) in the save, no popup due.
 		/// </summary>
 		private static GameStart ToMap(string _data, int _gear)
 		{
@@ -41,6 +41,8 @@ namespace Tests
 			PersistentPlayerData data = start.Game.Player.PersistentData;
 			data.NumStarsEarned = 10;
 			data.NumStarsInPlanetSelection = 10;
+			data.RatingPopup = Game.MAX_RATING_POPUPS;
+			data.LastDailyReward = (long)(DateTime.Now - DateTime.MinValue).TotalMilliseconds;
 			if (_gear > 0)
 			{
 				data.AddGear(_gear, 1);

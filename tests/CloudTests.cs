@@ -1,11 +1,9 @@
-// Jobs 14 to 16: cloud saves and backups, the level editor and test level, the level upload's rules.
+// Jobs 14 to 16: cloud saves and backups, the level editor and test level, the level upload from the settings.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 using System.Threading;
 using Example;
-using GarneRa.utility;
 using GooglePlayGames;
 using TorvaTec;
 using TorvaTec.UI;
@@ -175,28 +173,41 @@ namespace Tests
 			Assert.True(GameUI.Instance.PlayingPanel.CardsList.activeSelf);
 		}
 
-		private static List<bool> Upload(bool _wrongFileUrl, byte[] _data)
-		{
-			EngineLoop.Reset();
-			List<bool> results = new List<bool>();
-			using (UploadServer server = new UploadServer(Path.Combine(Path.GetTempPath(), "uploads" + Guid.NewGuid())))
-			{
-				FileUploader uploader = new GameObject("Uploader").AddComponent<FileUploader>();
-				uploader.ScriptUrl = server.ScriptUrl;
-				uploader.FileUrl = _wrongFileUrl ? "http://127.0.0.1:" + server.Port + "/other/" : server.FileUrl;
-				uploader.StartUpload(_data, results.Add);
-				EngineLoop.RunSeconds(6f);
-			}
-			return results;
-		}
-
 		[Fact]
-		public void UploadReportsReadBackNotLevelContent()
+		public void TheDebugSettingsUploadTheTestLevelAndAFailedUploadIsReported()
 		{
-			// Any text read back counts, a level or not; an empty file or a failed read-back does not.
-			Assert.Equal(new[] { true }, Upload(false, Encoding.UTF8.GetBytes("no level")));
-			Assert.Equal(new[] { false }, Upload(false, new byte[0]));
-			Assert.Equal(new[] { false }, Upload(true, Encoding.UTF8.GetBytes("<level></level>")));
+			string data = NewDataPath();
+			GameStart start = new GameStart(data, true);
+			start.Run("wait 1");
+			for (int i = 0; i < 10 && start.State == "INTRO"; i++)
+			{
+				start.Run("click Button_Next");
+			}
+			start.Run("wait 1");
+			start = new GameStart(data, true);
+			start.Run("wait 1");
+			start.Run("click Button_Settings2");
+			TextWriter console = Console.Out;
+			StringWriter log = new StringWriter();
+			Console.SetOut(log);
+			try
+			{
+				start.Run("call SettingsPanel.UploadTestLevel");
+				start.Run("wait 6");
+				Assert.Matches("Finished Uploading Level [A-Z0-9]{6}\nFileUploader: file sucessfully uploaded\n", log.ToString());
+				string[] stored = Directory.GetFiles(Path.Combine(data, "Uploads"));
+				Assert.Single(stored);
+				Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Prefabs", "Resources", "Levels", "TestLevel.bytes")), File.ReadAllBytes(stored[0]));
+
+				start.UploadServer.Dispose();
+				start.Run("call SettingsPanel.UploadTestLevel");
+				start.Run("frames 2");
+				Assert.EndsWith("FileUploader: file failed to upload\n", log.ToString());
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
 		}
 	}
 }

@@ -1,9 +1,8 @@
-// Job 17 and the level upload of job 16: the GarneRa library, the particle helpers and the random gear creator.
+// Job 17: the GarneRa library, the particle helpers and the random gear creator.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 using Example;
 using GarneRa;
 using GarneRa.AStar;
@@ -241,33 +240,6 @@ namespace Tests
 			{
 				File.WriteAllText(file, original);
 			}
-		}
-
-		private static List<bool> Upload(string _scriptUrl, string _fileUrl, string _text)
-		{
-			EngineLoop.Reset();
-			FileUploader uploader = new GameObject("Uploader").AddComponent<FileUploader>();
-			uploader.ScriptUrl = _scriptUrl;
-			uploader.FileUrl = _fileUrl;
-			List<bool> results = new List<bool>();
-			uploader.StartUpload(Encoding.UTF8.GetBytes(_text), results.Add);
-			EngineLoop.RunSeconds(6f);
-			return results;
-		}
-
-		[Fact]
-		public void LevelUploadIsStoredAndReadBack()
-		{
-			string folder = Path.Combine(Path.GetTempPath(), "uploads" + Guid.NewGuid());
-			using (UploadServer server = new UploadServer(folder))
-			{
-				Assert.Equal(new[] { true }, Upload(server.ScriptUrl, server.FileUrl, "<level></level>"));
-				string[] stored = Directory.GetFiles(folder);
-				Assert.Single(stored);
-				Assert.Equal(6, Path.GetFileName(stored[0]).Length);
-				Assert.Equal("<level></level>", File.ReadAllText(stored[0]));
-			}
-			Assert.Equal(new[] { false }, Upload("http://127.0.0.1:1/upload", "http://127.0.0.1:1/files/", "<level></level>"));
 		}
 	}
 }

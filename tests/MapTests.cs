@@ -255,7 +255,7 @@ namespace Tests
 			// the back key closes the top layer, then leaves gear selection, then the map
 			start.Run("tap");
 			start.Run("tap Planets_0");
-			start.Run("call PlanetSelectionPanel.SendFeedback");
+			start.Run("click FeedbackButton");
 			start.Run("key Escape");
 			Assert.False(Map.FeedbackPanel.activeSelf);
 			start.Run("click Button_Play");

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using DarkTonic.MasterAudio;
 using Example;
 using GooglePlayGames;
@@ -123,23 +122,23 @@ namespace Tests
 			Assert.False(MainMenuPanel.YesNoRequester.gameObject.activeSelf);
 			Assert.False(start.Quit);
 
-			start.Run("call MainMenuPanel.OnGameCenterGooglePlayButton");
+			start.Run("click GameCenterGooglePlayButton");
 			Assert.Equal("Sign in", menu.GameCenterGooglePlayConnected.text);
 			Assert.Equal(0, PlayerPrefs.GetInt("ConnectToGameServices"));
-			foreach (string button in new[] { "ShowAchievements", "ShowLeaderBoard", "ShowQuests" })
+			foreach (string button in new[] { "AchievementButton", "LeaderboardButton", "QuestButton" })
 			{
 				start.Run("wait 4");
 				Assert.False(menu.ToolTip.gameObject.activeSelf);
-				start.Run("call MainMenuPanel." + button);
+				start.Run("click " + button);
 				Assert.True(menu.ToolTip.gameObject.activeSelf);
 				Assert.Equal("Please connect to Google Play Game Services", menu.ToolTip.Text.text);
 			}
-			start.Run("call MainMenuPanel.OnGameCenterGooglePlayButton");
+			start.Run("click GameCenterGooglePlayButton");
 			start.Run("frames 2");
 			Assert.Equal("Sign out", menu.GameCenterGooglePlayConnected.text);
 			Assert.Equal(1, PlayerPrefs.GetInt("ConnectToGameServices"));
 			start.Run("wait 4");
-			start.Run("call MainMenuPanel.ShowAchievements");
+			start.Run("click AchievementButton");
 			Assert.False(menu.ToolTip.gameObject.activeSelf);
 
 			start.Run("key Escape");
@@ -219,7 +218,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AchievementsUnlockOnceStepByDifferenceRevealAndQuestsCountAndPay()
+		public void AchievementsUnlockOnceStepByDifferenceAndReveal()
 		{
 			string data = NewData();
 			GameStart start = MainMenu(data);
@@ -248,22 +247,60 @@ namespace Tests
 			WinTutorial(start, "Planets_1", "City_0 City_1", "City_0 City_2", "City_1 City_3", "City_2 City_3");
 			Assert.Equal(2, (int)start.Game.Player.PersistentData.NumStarsEarned);
 			Assert.Equal(2, Service(start)["YOUR_ACHIEVEMENT_ID_OBSERVER"].currentSteps);
+		}
 
-			// A prime win before the quest is accepted is kept and sent once the quest is.
-			string eventId = GooglePlayQuestManager.EventIds[0];
-			PlayGamesPlatform.TestAddQuest("Shahar quest", eventId, 2, Encoding.UTF8.GetBytes("retron;50"));
-			GooglePlayQuestManager.Instance.IncrementEvent(GooglePlayQuestManager.PrimePlanetIds[0], 1);
-			Assert.Equal(0ul, EventCount(start, eventId));
-			start.Run("call GooglePlayQuestManager.ShowAllQuests");
+		[Fact]
+		public void TheQuestListAcceptsAQuestItsEliteWinCompletesAndTheMilestonePaysRetron()
+		{
+			GameStart start = MainMenu(NewData());
+			PersistentPlayerData data = start.Game.Player.PersistentData;
+			data.NumStarsEarned = 10;
+			data.RatingPopup = Game.MAX_RATING_POPUPS;
+			data.LastDailyReward = (long)(DateTime.Now - DateTime.MinValue).TotalMilliseconds;
+			data.AddGear(4, 1);
+			start.Run("click QuestButton");
 			start.Run("frames 3");
-			Assert.Equal(1ul, EventCount(start, eventId));
-			Assert.Empty(start.Game.Player.PersistentData.QuestCompletion);
-			GooglePlayQuestManager.Instance.IncrementEvent(GooglePlayQuestManager.PrimePlanetIds[0], 1);
-			Assert.Equal(2ul, EventCount(start, eventId));
-			int currency = start.Game.Player.PersistentData.SoftCurrency;
-			start.Run("call GooglePlayQuestManager.ShowAllQuests");
-			start.Run("frames 3");
-			Assert.Equal(currency + 50, (int)start.Game.Player.PersistentData.SoftCurrency);
+			Assert.Contains(GooglePlayQuestManager.Instance.QuestList, _quest => _quest.Name == "Conquer Shahar");
+
+			// Shahar, the elite planet of system 3, won.
+			start.Run("click Button_Start");
+			start.Run("wait 8");
+			start.Run("click Button_System3");
+			start.Run("wait 1");
+			for (int i = 0; i < 10 && GameUI.Instance.DialogPanel.gameObject.activeSelf; i++)
+			{
+				start.Run("key Escape");
+				start.Run("frames 2");
+			}
+			start.Run("tap Planets_1");
+			start.Run("tap Planets_1");
+			start.Run("click Button_Play");
+			start.Run("click Gear_4");
+			start.Run("click Button_Play");
+			Assert.Equal("PLAYING", start.State);
+			PlayerData human = start.Game.Playfield.CityList[0].Owner;
+			foreach (City city in start.Game.Playfield.CityList)
+			{
+				city.TakeOver(human);
+			}
+			start.Run("frames 2");
+			Assert.Equal("LEVEL_SUCCEEDED", start.State);
+			Assert.Equal(1ul, EventCount(start, GooglePlayQuestManager.EventIds[0]));
+			Assert.Equal(55.0, Service(start)["YOUR_ACHIEVEMENT_ID_OBSERVER"].percentCompleted);
+			start.Run("click Button_Next");
+			start.Run("wait 6");
+
+			int currency = data.SoftCurrency;
+			for (int i = 0; i < 5 && start.State != "MAIN_MENU"; i++)
+			{
+				start.Run("key Escape");
+			}
+			start.Run("wait 1");
+			start.Run("click QuestButton");
+			start.Run("wait 1");
+			start.Run("click Button_Start");
+			start.Run("wait 1");
+			Assert.Contains("CurrencyLabel: " + (currency + 50) + "\n", start.Screen());
 		}
 	
 		[Fact]
@@ -275,11 +312,11 @@ namespace Tests
 			data.PlayTime = 3590f;
 			data.PointsForPaidMode = 375;
 			Assert.Null(AchievementManager.Instance.CheckForAchievements());
-			start.Run("call MainMenuPanel.OnGameCenterGooglePlayButton");
+			start.Run("click GameCenterGooglePlayButton");
 			start.Run("click Button_Settings2");
 			Assert.Contains(AchievementManager.Instance.AchievementList, _a => _a.Id == "YOUR_ACHIEVEMENT_ID_LEFTHANDED");
 			start.Run("key Escape");
-			start.Run("call MainMenuPanel.OnGameCenterGooglePlayButton");
+			start.Run("click GameCenterGooglePlayButton");
 			start.Run("click Button_Settings2");
 			Assert.True(Service(start).ContainsKey("YOUR_ACHIEVEMENT_ID_LEFTHANDED"));
 			start.Run("key Escape");
@@ -294,12 +331,11 @@ namespace Tests
 		}
 
 		[Fact]
-		public void StepsLoadFromTheServiceAndQuestEventsNeedAPrimePlanetAndPayOnlyRetron()
+		public void StepsLoadFromTheServiceAndQuestEventsNeedAPrimePlanetAndWaitForTheAcceptedQuest()
 		{
 			string data = NewData();
 			GameStart start = MainMenu(data);
 			string observer = "YOUR_ACHIEVEMENT_ID_OBSERVER";
-			PlayGamesPlatform.TestDefineIncrementalAchievement(observer, 20);
 			AchievementManager.Instance.IncrementAchievement(observer, 9);
 			Assert.Equal(45.0, Service(start)[observer].percentCompleted);
 			start = new GameStart(data);
@@ -311,14 +347,15 @@ namespace Tests
 			Assert.Equal(12, Service(start)[observer].currentSteps);
 
 			Assert.Throws<ApplicationException>(() => GooglePlayQuestManager.Instance.IncrementEvent(5, 1));
-			PlayGamesPlatform.TestAddQuest("Xena quest", GooglePlayQuestManager.EventIds[1], 1, Encoding.UTF8.GetBytes("gold;50"));
+
+			// A prime win before its quest is accepted is kept and sent once the quest is.
+			string eventId = GooglePlayQuestManager.EventIds[0];
+			GooglePlayQuestManager.Instance.IncrementEvent(GooglePlayQuestManager.PrimePlanetIds[0], 1);
+			Assert.Equal(0ul, EventCount(start, eventId));
 			start.Run("call GooglePlayQuestManager.ShowAllQuests");
 			start.Run("frames 3");
-			GooglePlayQuestManager.Instance.IncrementEvent(GooglePlayQuestManager.PrimePlanetIds[1], 1);
-			Assert.Equal(1ul, EventCount(start, GooglePlayQuestManager.EventIds[1]));
-			start.Run("call GooglePlayQuestManager.ShowAllQuests");
-			start.Run("frames 3");
-			Assert.Equal(0, (int)start.Game.Player.PersistentData.SoftCurrency);
+			Assert.Equal(1ul, EventCount(start, eventId));
+			Assert.Empty(start.Game.Player.PersistentData.QuestCompletion);
 		}
 	}
 }

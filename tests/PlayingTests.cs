@@ -109,6 +109,11 @@ namespace Tests
 			Assert.True(StatusBar().StatusBarPanel.gameObject.activeSelf);
 			Assert.Equal("Node Status", StatusBar().StatusBarHeader.text);
 
+			// A pinch zooms the camera by the pinch times its factor.
+			float distance = GameCamera.Instance.CameraDistance;
+			start.Run("pinch 40");
+			Assert.Equal(distance - 40f * GameCamera.Instance.PinchFactor, GameCamera.Instance.CameraDistance);
+
 			// Back pauses, the board holds still and resumes as it was.
 			start.Run("drag City_0 City_2");
 			start.Run("key Escape");

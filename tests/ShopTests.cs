@@ -2,7 +2,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Example;
 using TorvaTec;
 using TorvaTec.UI;
@@ -50,7 +49,7 @@ namespace Tests
 			Assert.Contains("SoftCurrency: 150", start.Screen());
 			Assert.Contains("Prices_0: 100", start.Screen());
 
-			start.Run("call ShopPanel.OnBuyGearWithSoftCurrency");
+			start.Run("click BuyButtons_0");
 			Assert.Equal(50, (int)player.SoftCurrency);
 			Assert.Contains("SoftCurrency: 50", start.Screen());
 			Assert.False(shop.BuyButtons[ShopPanel.SHOP_ITEM_BASIC_GEAR].interactable);
@@ -63,11 +62,15 @@ namespace Tests
 			Assert.False(shop.CurrentGearReward.gameObject.activeSelf);
 			Assert.Equal(3, GearCount(player, 0));
 
-			start.Run("call ShopPanel.OnBuyGearViaAds");
-			Assert.Contains("StatusText: " + RewardedAds.FAILED_TEXT, start.Screen());
-			Assert.False(shop.ShowAd.interactable);
+			// Below the price the buy button is off, and with no ad ready so is the ad button.
+			start.Run("click BuyButtons_0");
+			start.Run("click ShowAd");
+			Assert.Equal(50, (int)player.SoftCurrency);
+			Assert.Empty(player.GachaDraws);
+			Assert.Equal(3, GearCount(player, 0));
+			Assert.DoesNotContain("StatusText", start.Screen());
 
-			start.Run("call ShopPanel.OnBuyGearWithHardCurrency 1");
+			start.Run("click BuyButtons_1");
 			Assert.True(shop.WaitingPanel.activeSelf);
 			start.Run("wait 1");
 			Assert.False(shop.WaitingPanel.activeSelf);
@@ -118,7 +121,7 @@ namespace Tests
 		{
 			PersistentPlayerData player = _start.Game.Player.PersistentData;
 			int all = GearCount(player, 0), rare = GearCount(player, _minRarity);
-			_start.Run("call ShopPanelPaid.OnBuyGearWithSoftCurrency " + _item);
+			_start.Run("click BuyButtons_" + _item);
 			ShopGearReward reward = GameUI.Instance.ShopPaidPanel.CurrentGearReward;
 			if (reward == null)
 			{
@@ -181,8 +184,7 @@ namespace Tests
 			Assert.Empty(player.GachaDraws);
 
 			player.PointsForPaidMode = GachaManager.NeededPointsForPaidMode - 1;
-			TargetInvocationException refused = Assert.Throws<TargetInvocationException>(() => GameStart.Call("ShopPanelPaid.OnBuyGearWithSoftCurrency", "0"));
-			Assert.IsType<ApplicationException>(refused.InnerException);
+			Assert.Throws<ApplicationException>(() => GameStart.Click("BuyButtons_0"));
 			Assert.Equal(299, (int)player.SoftCurrency);
 			Assert.Empty(player.GachaDraws);
 
@@ -211,14 +213,15 @@ namespace Tests
 			Advertisement.TestMakeReady();
 			start.Run("wait 1.5");
 			Assert.True(shop.ShowAd.interactable);
-			start.Run("call ShopPanel.OnBuyGearViaAds");
+			start.Run("click ShowAd");
 			Advertisement.TestFinish(ShowResult.Skipped);
 			start.Run("frames 1");
 			Assert.Contains("StatusText: " + RewardedAds.FAILED_TEXT, start.Screen());
 			Assert.Equal(0, (int)player.PointsForPaidMode);
 
 			Advertisement.TestMakeReady();
-			start.Run("call ShopPanel.OnBuyGearViaAds");
+			start.Run("wait 1.5");
+			start.Run("click ShowAd");
 			Advertisement.TestFinish(ShowResult.Finished);
 			start.Run("wait 2");
 			Assert.Equal((int)GachaManager.PointsForWatchingAd, (int)player.PointsForPaidMode);
@@ -229,7 +232,7 @@ namespace Tests
 			start.Run("wait 1");
 			Assert.Equal(1, GearCount(player, 0));
 
-			GameStart.Call("ShopPanel.OnBuyGearWithHardCurrency", "2");
+			GameStart.Click("BuyButtons_2");
 			Assert.True(InAppPurchasesManager.Instance.PurchaseInProgress);
 			Assert.Equal(PurchaseProcessingResult.Complete, UnityPurchasing.TestReportPurchase(InAppPurchasesManager.PRODUCT_ID2, "receipt"));
 			start.Run("wait 1");

@@ -30,5 +30,6 @@ namespace HedgehogTeam.EasyTouch
 		public static void RaiseTouchStart(Gesture _gesture) { On_TouchStart?.Invoke(_gesture); }
 		public static void RaiseTouchDown(Gesture _gesture) { On_TouchDown?.Invoke(_gesture); }
 		public static void RaiseTouchUp(Gesture _gesture) { On_TouchUp?.Invoke(_gesture); }
+		public static void RaisePinch(Gesture _gesture) { On_Pinch?.Invoke(_gesture); }
 	}
 }

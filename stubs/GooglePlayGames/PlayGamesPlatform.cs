@@ -1,8 +1,9 @@
-// Stands in for the Play Games plug-in (GooglePlayGames): a local sign-in, and a replacement of the Play Games servers kept in memory and in PlayGamesServer.json under persistentDataPath.
+// Stands in for the Play Games plug-in (GooglePlayGames): a local sign-in, and a replacement of the Play Games servers kept in memory and in PlayGamesServer.json under persistentDataPath, set up from PlayGamesConsole.txt beside it.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Text.Json;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.Events;
@@ -169,26 +170,6 @@ namespace GooglePlayGames
 		}
 
 		/// <summary>
-		/// Test only: the server's definition of an incremental achievement, which turns its steps
-		/// into a percentage.
-		/// </summary>
-		public static void TestDefineIncrementalAchievement(string _achievementId, int _totalSteps)
-		{
-			PlayGamesServer.Current.Achievement(_achievementId).TotalSteps = _totalSteps;
-			PlayGamesServer.Current.Save();
-		}
-
-		/// <summary>
-		/// Test only: an open quest on the server, completed once _eventCount is added to the event
-		/// after it is accepted, with _rewardData as its milestone's reward.
-		/// </summary>
-		public static void TestAddQuest(string _name, string _eventId, ulong _eventCount, byte[] _rewardData)
-		{
-			PlayGamesServer.Current.Quests.Add(new QuestRecord { Name = _name, EventId = _eventId, Count = _eventCount, RewardData = _rewardData });
-			PlayGamesServer.Current.Save();
-		}
-
-		/// <summary>
 		/// Posts a request that needs the player signed in: _change is applied to the stored server
 		/// state on the next frame, then _callback learns whether it was taken.
 		/// </summary>
@@ -248,6 +229,7 @@ namespace GooglePlayGames
 	internal class PlayGamesServer
 	{
 		private const string FILE_NAME = "PlayGamesServer.json";
+		private const string CONSOLE_FILE_NAME = "PlayGamesConsole.txt";
 
 		private static PlayGamesServer m_current;
 		private static string m_path;
@@ -259,7 +241,8 @@ namespace GooglePlayGames
 		public Dictionary<string, SavedGameRecord> SavedGames { get; set; } = new Dictionary<string, SavedGameRecord>();
 
 		/// <summary>
-		/// Read from the file under the current persistentDataPath when first needed.
+		/// Read from the file under the current persistentDataPath when first needed; a new server
+		/// starts with the console's setup.
 		/// </summary>
 		public static PlayGamesServer Current
 		{
@@ -269,10 +252,33 @@ namespace GooglePlayGames
 				if (m_current == null || m_path != path)
 				{
 					m_path = path;
-					m_current = File.Exists(path) ? JsonSerializer.Deserialize<PlayGamesServer>(File.ReadAllText(path)) : new PlayGamesServer();
+					m_current = File.Exists(path) ? JsonSerializer.Deserialize<PlayGamesServer>(File.ReadAllText(path)) : FromConsole();
 				}
 				return m_current;
 			}
+		}
+
+		/// <summary>
+		/// The game's setup as the Play Games console holds it, one row a line, fields split on ';':
+		/// Quest; name; event id; event count that completes it; reward data (the rest of the row),
+		/// and Achievement; id; total steps of an incremental achievement.
+		/// </summary>
+		private static PlayGamesServer FromConsole()
+		{
+			PlayGamesServer server = new PlayGamesServer();
+			foreach (string line in File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "GooglePlayGames", CONSOLE_FILE_NAME)))
+			{
+				string[] fields = line.Replace("\t", string.Empty).Split(';');
+				if (fields[0] == "Quest")
+				{
+					server.Quests.Add(new QuestRecord { Name = fields[1], EventId = fields[2], Count = ulong.Parse(fields[3]), RewardData = Encoding.UTF8.GetBytes(string.Join(";", fields, 4, fields.Length - 4)) });
+				}
+				else if (fields[0] == "Achievement")
+				{
+					server.Achievement(fields[1]).TotalSteps = int.Parse(fields[2]);
+				}
+			}
+			return server;
 		}
 
 		public static void Forget()

@@ -1,4 +1,4 @@
-// Stands in for Master Audio (DarkTonic.MasterAudio.MasterAudio): no device here, so nothing plays; the volumes are kept.
+// Stands in for Master Audio (DarkTonic.MasterAudio.MasterAudio): no device here, so nothing plays; the volumes are kept and each playlist change is logged.
 using UnityEngine;
 
 namespace DarkTonic.MasterAudio
@@ -25,6 +25,7 @@ namespace DarkTonic.MasterAudio
 
 		public static void ChangePlaylistByName(string _playlistName)
 		{
+			Debug.Log("MasterAudio: playlist " + _playlistName);
 		}
 	}
 }

@@ -19,6 +19,8 @@ namespace UnityEngine
 			}
 		}
 
+		public byte[] bytes { get { return m_Bytes; } }
+
 		public override string ToString() { return text; }
 	}
 

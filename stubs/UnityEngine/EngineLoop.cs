@@ -25,6 +25,12 @@ namespace UnityEngine
 		public static event Action FrameUpdate;
 		public static event Action ResetEvent;
 
+		/// <summary>
+		/// Called for each component added to live prefab content once its placeholders are filled:
+		/// the start sets there what the prefab would hold (the buttons' listeners, field values).
+		/// </summary>
+		public static Action<Component> PrefabWiring { get; set; }
+
 		public static void RunFrames(int _count)
 		{
 			for (int i = 0; i < _count; i++)
@@ -88,6 +94,7 @@ namespace UnityEngine
 			s_Coroutines.Clear();
 			s_Destroys.Clear();
 			QuitRequested = false;
+			PrefabWiring = null;
 			Time.Reset();
 			Input.Reset();
 			PlayerPrefs.Reset();

@@ -62,6 +62,8 @@ namespace UnityEngine
 			{
 				if (IsPrefabContent)
 					PrefabContent.Fill(component, _depth);
+				if (IsPrefabContent && !m_IsAsset && EngineLoop.PrefabWiring != null)
+					EngineLoop.PrefabWiring(component);
 				EngineLoop.ComponentAdded(component);
 			}
 			finally

@@ -186,6 +186,12 @@ namespace TorvaTec.UI
 			Application.targetFrameRate = PowerSaveToggle.isOn ? MOBILE_FRAMERATE_BATTERY_SAVE : MOBILE_FRAMERATE_NOBATTERY_SAVE;
 		}
         
+		public void UploadTestLevel()
+		{
+			TextAsset level = Resources.Load<TextAsset>( "Levels/" + LevelEditor.TEST_LEVEL_NAME );
+			GetComponent<FileUploader>().StartUpload( level.bytes, FileUploaded );
+		}
+
 		void FileUploaded( bool _success )
 		{
 			MNAndroidNative.showMessage( "FileUploader", _success ? "file sucessfully uploaded" : "file failed to upload" );

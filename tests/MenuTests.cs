@@ -352,7 +352,7 @@ namespace Tests
 			string eventId = GooglePlayQuestManager.EventIds[0];
 			GooglePlayQuestManager.Instance.IncrementEvent(GooglePlayQuestManager.PrimePlanetIds[0], 1);
 			Assert.Equal(0ul, EventCount(start, eventId));
-			start.Run("call GooglePlayQuestManager.ShowAllQuests");
+			start.Run("click QuestButton");
 			start.Run("frames 3");
 			Assert.Equal(1ul, EventCount(start, eventId));
 			Assert.Empty(start.Game.Player.PersistentData.QuestCompletion);

@@ -177,15 +177,7 @@ namespace Tests
 		public void TheDebugSettingsUploadTheTestLevelAndAFailedUploadIsReported()
 		{
 			string data = NewDataPath();
-			GameStart start = new GameStart(data, true);
-			start.Run("wait 1");
-			for (int i = 0; i < 10 && start.State == "INTRO"; i++)
-			{
-				start.Run("click Button_Next");
-			}
-			start.Run("wait 1");
-			start = new GameStart(data, true);
-			start.Run("wait 1");
+			GameStart start = MenuTests.MainMenu(data, true);
 			start.Run("click Button_Settings2");
 			TextWriter console = Console.Out;
 			StringWriter log = new StringWriter();

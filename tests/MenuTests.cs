@@ -22,7 +22,7 @@ namespace Tests
 		/// <summary>
 		/// A player past the intro, relaunched on the main menu.
 		/// </summary>
-		private static GameStart MainMenu(string _data, bool _debug = false)
+		internal static GameStart MainMenu(string _data, bool _debug = false)
 		{
 			GameStart start = new GameStart(_data, _debug);
 			start.Run("wait 1");

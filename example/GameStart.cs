@@ -34,6 +34,8 @@ namespace Example
 		public Game Game { get; private set; }
 		public UploadServer UploadServer { get; private set; }
 
+		private GameObject m_ui;
+
 		public GameStart(string _dataPath, bool _debug = false, RuntimePlatform _platform = RuntimePlatform.Android)
 		{
 			EngineLoop.Reset();
@@ -71,7 +73,8 @@ namespace Example
 			Game = gameObject.AddComponent<Game>();
 			Game.DifficultyNames = new[] { "Easy", "Normal", "Hard", "Very Hard", "Insane" };
 
-			SceneObject("UI").AddComponent<GameUI>();
+			m_ui = SceneObject("UI");
+			m_ui.AddComponent<GameUI>();
 			EngineLoop.Step();
 		}
 
@@ -246,7 +249,11 @@ namespace Example
 		{
 			int dot = _method.LastIndexOf('.');
 			string typeName = _method.Substring(0, dot);
-			Type type = typeof(Game).Assembly.GetTypes().First(t => t.Name == typeName || t.FullName == typeName);
+			Type type = typeof(Game).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName || t.FullName == typeName);
+			if (type == null)
+			{
+				throw new ArgumentException("no type " + typeName);
+			}
 			MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
 				.FirstOrDefault(m => m.Name == _method.Substring(dot + 1) && m.GetParameters().Length == (_arg == null ? 0 : 1) && Wirable(m)
 					&& !m_buttonHandlers.Contains(type.Name + "." + m.Name));
@@ -257,7 +264,11 @@ namespace Example
 			object target = null;
 			if (!method.IsStatic)
 			{
-				target = UnityEngine.Object.FindObjectsOfType(type).Cast<Component>().First(c => c.gameObject.activeInHierarchy);
+				target = UnityEngine.Object.FindObjectsOfType(type).Cast<Component>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
+				if (target == null)
+				{
+					throw new ArgumentException("no active " + typeName);
+				}
 			}
 			object[] args = _arg == null ? new object[0] : new[] { Convert(_arg, method.GetParameters()[0].ParameterType) };
 			method.Invoke(target, args);
@@ -373,11 +384,13 @@ namespace Example
 		}
 
 		/// <summary>
-		/// The state name and the text of every active label, each with its object's name.
+		/// The state name, the open panels and popups, and the text of every active label, each with its
+		/// object's name.
 		/// </summary>
 		public string Screen()
 		{
 			StringBuilder text = new StringBuilder("state: " + State + "\n");
+			text.Append("open: " + string.Join(" ", m_ui.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.gameObject.name)) + "\n");
 			foreach (TextMeshProUGUI label in UnityEngine.Object.FindObjectsOfType<TextMeshProUGUI>())
 			{
 				text.Append(label.gameObject.name + ": " + label.text + "\n");

@@ -81,6 +81,13 @@ namespace Tests
 			pathfinder = NewPathfinder(5);
 			pathfinder.StartSearch(1, new IntVector2(0, 0), new IntVector2(4, 2), (_path, _error) => found = _path);
 			Assert.Equal(new[] { new IntVector2(0, 0), new IntVector2(4, 2) }, found);
+
+			// A path of more than 100 cells is found on a larger grid.
+			pathfinder = NewPathfinder(110);
+			error = Pathfinder.PathErrors.SEARCH_CANCELED;
+			pathfinder.StartSearch(1, new IntVector2(0, 0), new IntVector2(109, 0), (_path, _error) => error = _error);
+			EngineLoop.Step();
+			Assert.Equal(Pathfinder.PathErrors.NONE, error);
 		}
 
 		[Fact]
@@ -154,6 +161,14 @@ namespace Tests
 			Assert.Equal("S2", fsm.GetStateName());
 			Assert.Equal(1, fsm.GetLastState());
 			Assert.Equal(new[] { "0:1", "0:0", "0:0", "0:2", "1:1", "1:2", "2:1" }, events);
+
+			// Going back walks the entered states in reverse and stops at the first one.
+			fsm.SetState(FSM.LAST_STATE);
+			Assert.Equal("S1", fsm.GetStateName());
+			fsm.SetState(FSM.LAST_STATE);
+			Assert.Equal("S0", fsm.GetStateName());
+			fsm.SetState(FSM.LAST_STATE);
+			Assert.Equal("S0", fsm.GetStateName());
 		}
 
 		[Fact]

@@ -9,6 +9,9 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; internal set; }
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; internal set; }
+		public static float realtimeSinceStartup { get { return (float) s_Clock.Elapsed.TotalSeconds; } }
+
+		private static readonly System.Diagnostics.Stopwatch s_Clock = System.Diagnostics.Stopwatch.StartNew();
 
 		internal static void Reset()
 		{

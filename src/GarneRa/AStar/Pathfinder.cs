@@ -144,7 +144,7 @@ namespace GarneRa.AStar
 			runtimeSet.Clear();
 			orderedOpenSet.Clear();
 			path.Clear();
-			time = Time.time;
+			time = Time.realtimeSinceStartup;
 
 			//insert start.
 			start.G = 0.0;
@@ -256,10 +256,10 @@ namespace GarneRa.AStar
 						}
 					}
 
-					if (Time.time - time >= 1.0f)
+					if (Time.realtimeSinceStartup - time >= 1.0f)
 					{
 						yield return null;
-						time = Time.time;
+						time = Time.realtimeSinceStartup;
 					}
 				}
 				else
@@ -338,9 +338,9 @@ namespace GarneRa.AStar
 			while (cameFromX != null)
 			{
 				path.Push(new IntVector2(cameFromX.X, cameFromX.Y));
-				// Reconstruction throws once more than 100 cells have been pushed, the end cell
-				// included.
-				if (path.Count > 100)
+				// Reconstruction throws once more cells have been pushed than the grid holds, the
+				// end cell included.
+				if (path.Count > width * height)
 				{
 					throw new ApplicationException();
 				}

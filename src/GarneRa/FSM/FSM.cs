@@ -36,6 +36,7 @@ public class FSM {
         m_states = new Hashtable();
         m_currentState = STATE_UNDEFINED;
         m_lastState = STATE_UNDEFINED;
+        m_nextState = STATE_UNDEFINED;
         m_stateStack = new ArrayList(MAX_STACKSIZE);
         
         DebugLogStateSwitches = _logStateSwitches;
@@ -124,7 +125,7 @@ public class FSM {
 
     public int GetNextState() {
         return m_nextState == FSM.LAST_STATE
-                   ? (int) m_stateStack[m_stateStack.Count - 1]
+                   ? (int) m_stateStack[((FSMState) m_states[m_currentState]).Stack ? 1 : 0]
                    : m_nextState;
     }
 
@@ -237,7 +238,7 @@ public class FSM {
         if (m_stateStack.Count >= FSM.MAX_STACKSIZE) {
             m_stateStack.RemoveAt(15);
         }
-        m_stateStack.Insert(0, m_lastState);
+        m_stateStack.Insert(0, m_currentState);
     }
 
     //---------------------------------------------------------------
@@ -245,7 +246,7 @@ public class FSM {
     void PopToLastState() {
         // If the current state stacks, the entry pushed when entering it is dropped first. The
         // next entry is then taken, removed and entered.
-        if (m_stateStack.Count <= 0) {
+        if (m_stateStack.Count <= 0 || (m_stateStack.Count == 1 && ((FSMState) m_states[m_currentState]).Stack)) {
             Debug.Log("The state stack is empty. Cannot go back to any state");
             return;
         }

@@ -229,6 +229,10 @@ namespace Tests
 			Assert.True(NodeConnectionHandler.Connectable(cities, playfield.BarrierList, own, taken));
 			start.Run("wait 10");
 			Assert.Null(taken.Data.CardBooster);
+			// Played again while the old shield still fades out, the shield shows again.
+			playfield.PlayCard(Card("Shield Wall"), taken, human);
+			start.Run("wait 1");
+			Assert.True(taken.Visuals.ShieldObject.activeSelf);
 			Assert.Equal(75, own.Data.Space);
 
 			// Cutter cuts the enemy's links, Virus Bomb leaves no fewer than 0, Neutralizer frees
@@ -236,6 +240,9 @@ namespace Tests
 			Assert.True(enemy.ConnectionHandler.AddConnection(taken));
 			playfield.PlayCard(Card("Cutter"), enemy, human);
 			Assert.Equal(0, enemy.ConnectionHandler.ActiveConnections);
+			// The city at the other end of the cut links can be taken in the same frame.
+			playfield.PlayCard(Card("Neutralizer"), taken, ai);
+			Assert.True(taken.Owner.IsNeutral());
 			enemy.Container.VirusCount = 10f;
 			playfield.PlayCard(Card("Virus Bomb"), enemy, human);
 			Assert.Equal(0f, enemy.Container.VirusCount);
@@ -286,6 +293,11 @@ namespace Tests
 
 			// A city with the advantage takes the neutral city at once, even the waiting defender.
 			Assert.Equal(cities[3], decide(AiControlData.DEFENDER_TYPE, new[] { 20f, 10f, 10f, 15f, 50f }));
+			// The balanced type takes the most valuable neutral city, though a nearer one comes first.
+			cities[2].Data.Space = 100;
+			cities[2].Data.StoreOriginalValues();
+			cities[3].TakeOver(playfield.HumanPlayers[0]);
+			Assert.Equal(cities[2], decide(AiControlData.BALANCED_TYPE, new[] { 20f, 10f, 10f, 15f, 50f }));
 
 			// Among the human's cities: the attacker goes for the weakest, the defender for the
 			// nearest, the balanced type for the most valuable.

@@ -87,6 +87,7 @@ namespace TorvaTec
 				{
 					mostValueable = city;
 					mostValue = city.AiData.Value;
+					identical = 0;
 				}
 
 				if (System.Math.Abs(city.AiData.Value - mostValue) < GarneRa.utility.Math.TOLERANCE)

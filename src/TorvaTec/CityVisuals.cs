@@ -81,6 +81,10 @@ namespace TorvaTec
 
 		public void ToggleShieldEffect(bool _state)
 		{
+			// A fade-out still running is dropped, so the shield turned on again fades back in.
+			if (_state && DOTween.Kill(ShieldObject) > 0)
+				ShieldObject.SetActive(false);
+
 			// Early return so a repeated toggle does not restart the fade.
 			if (ShieldObject.activeSelf == _state)
 				return;
@@ -97,7 +101,7 @@ namespace TorvaTec
 				// The object is hidden only once the fade-out finishes, so that the fade stays
 				// visible.
 				ShieldRenderer.sharedMaterial.DOFade(0f, "_Color", GraphicManager.Instance.ShieldFadeDuration)
-					.OnComplete(() => {ShieldObject.SetActive(false);});
+					.SetId(ShieldObject).OnComplete(() => {ShieldObject.SetActive(false);});
 			}
 		}
 
@@ -173,6 +177,8 @@ namespace TorvaTec
 			if (_state)
 			{
 				UpgradeObject.SetActive(true);
+				// A fade-out still running is dropped, so it can't hide the effect turned on again.
+				DOTween.Kill(UpgradeObject);
 				// The fill is reset to the minimum before tweening, so every enable plays the full
 				// sweep from -3 to 3.
 				UpgradeRenderer.sharedMaterial.SetFloat("_Fill", MIN_UPGRADE_FILL);
@@ -181,7 +187,7 @@ namespace TorvaTec
 			else
 			{
 				// UpgradeObject is deactivated only after the fill has gone back to -3.
-				UpgradeRenderer.sharedMaterial.DOFloat(MIN_UPGRADE_FILL, "_Fill", GraphicManager.Instance.ToggleUpgradeDuration).OnComplete(DisableUpgradeEffect);
+				UpgradeRenderer.sharedMaterial.DOFloat(MIN_UPGRADE_FILL, "_Fill", GraphicManager.Instance.ToggleUpgradeDuration).SetId(UpgradeObject).OnComplete(DisableUpgradeEffect);
 			}
 		}
 

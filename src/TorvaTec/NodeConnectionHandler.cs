@@ -105,12 +105,12 @@ namespace TorvaTec
         public void CutConnection(Connection _connection)
         {
             // Each link can only be counted down once, so duplicate cuts are ignored instead of
-            // lowering ActiveConnections twice.
-            if (!Connections.Contains(_connection))//should never happen
-                throw new System.ApplicationException("want to cut a connection which is not in the connection list");
-
+            // lowering ActiveConnections twice, also once CutAllConnections has cleared the link.
             if (ConnectionDeletionList.Contains(_connection))
 				return;
+
+            if (!Connections.Contains(_connection))//should never happen
+                throw new System.ApplicationException("want to cut a connection which is not in the connection list");
 
             ActiveConnections--;
             ConnectionDeletionList.Add(_connection);

@@ -108,6 +108,11 @@ namespace Tests
 			start.Run("tap City_0");
 			Assert.True(StatusBar().StatusBarPanel.gameObject.activeSelf);
 			Assert.Equal("Node Status", StatusBar().StatusBarHeader.text);
+			// A tap on a city while a tap beside them still fades the stats out shows them again.
+			start.Run("tap");
+			start.Run("tap City_0");
+			start.Run("wait 1");
+			Assert.True(StatusBar().StatusBarPanel.gameObject.activeSelf);
 
 			// A pinch zooms the camera by the pinch times its factor.
 			float distance = GameCamera.Instance.CameraDistance;

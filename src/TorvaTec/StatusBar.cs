@@ -64,6 +64,7 @@ namespace TorvaTec
         private Node                            m_node;
         private StatusBarType                   m_currentType;
         private float                           m_updateTextTimer;
+        private bool                            m_fadingOut;
 
         #region MONOBEHAVIOUR
         private void Start()
@@ -98,9 +99,9 @@ namespace TorvaTec
                 }
             }
 
-            // Already in the requested state. Returning here keeps a repeat call from restarting
-            // the tween.
-            if (StatusBarPanel.gameObject.activeSelf == _fadeIn)
+            // Already in the requested state, unless a fade-out is still running. Returning here
+            // keeps a repeat call from restarting the tween.
+            if (StatusBarPanel.gameObject.activeSelf == _fadeIn && !m_fadingOut)
             {
                 return;
             }
@@ -108,6 +109,7 @@ namespace TorvaTec
             // Kills any running fade first, so a fade-out that is still running can't call
             // FadeOutFinished and hide the panel after a fade-in.
             StatusBarPanel.GetComponent<CanvasGroup>().DOKill();
+            m_fadingOut = !_fadeIn;
 
             if (_fadeIn == false)
             {
@@ -137,7 +139,9 @@ namespace TorvaTec
             {
                 m_currentType = _type;
 
+                BoosterDisplay.SetActive(false);
                 BoosterText.gameObject.SetActive(false);
+                DebuffDisplay.SetActive(false);
                 DebuffText.gameObject.SetActive(false);
                 StatusBarText.gameObject.SetActive(true);
                 StatusBarComplexText.SetActive(false);
@@ -268,6 +272,7 @@ namespace TorvaTec
              StatusBarPanel.gameObject.SetActive(false);
              SetStatusBarType(StatusBarType.NONE);
              m_node = null;
+             m_fadingOut = false;
         }
 
         /// <summary>

@@ -76,7 +76,7 @@ namespace TorvaTec
 		{
 			// Falls back to a scene search on first use, so callers can reach the instance before
 			// Awake has run.
-			get { return m_instance ?? (m_instance = FindObjectOfType<Game>()); }
+			get { return m_instance != null ? m_instance : (m_instance = FindObjectOfType<Game>()); }
 		}
 
 		public FSM GameFsm { get; set; }

@@ -29,13 +29,13 @@ namespace TorvaTec
 		public AmplifyColorEffect AmplifyColorEffect;
 
 		/// <summary>
-		/// Lazily found once in the scene; if none exists FindObjectOfType yields null despite the
+		/// Lazily found in the scene; if none exists FindObjectOfType yields null despite the
 		/// NotNull mark.
 		/// </summary>
 		public static GameCamera Instance
 		{
 			[NotNull]
-			get { return m_instance ?? (m_instance = GameObject.FindObjectOfType<GameCamera>()); }
+			get { return m_instance != null ? m_instance : (m_instance = GameObject.FindObjectOfType<GameCamera>()); }
 		}
 
 		private Vector3 m_originalCamPosition;
@@ -90,24 +90,24 @@ namespace TorvaTec
 			{
 				if (Input.GetKeyUp(KeyCode.Alpha1) || Input.GetKeyUp(KeyCode.Keypad1))
 				{
-					m_smoothCamDistance = CameraDistance = ZOOM_STEP1_DISTANCE;
+					CameraDistance = ZOOM_STEP1_DISTANCE;
 				}
 
 				if (Input.GetKeyUp(KeyCode.Alpha2) || Input.GetKeyUp(KeyCode.Keypad2))
 				{
-					m_smoothCamDistance = CameraDistance = ZOOM_STEP2_DISTANCE;
+					CameraDistance = ZOOM_STEP2_DISTANCE;
 				}
 
 				if (Input.GetKeyUp(KeyCode.Alpha3) || Input.GetKeyUp(KeyCode.Keypad3))
 				{
-					m_smoothCamDistance = CameraDistance = ZOOM_STEP3_DISTANCE;
+					CameraDistance = ZOOM_STEP3_DISTANCE;
 				}
 
 				//-- Reset zoom
 				if (Input.GetKeyUp(KeyCode.Return))
 				{
 					_offset.Set(0.0f, 0.0f, 0.0f);
-					CameraDistance = m_smoothCamDistance = m_levelDistance;
+					CameraDistance = m_levelDistance;
 				}
 
 				if (Input.GetKey(KeyCode.LeftArrow)) _offset.x -= 0.1f;

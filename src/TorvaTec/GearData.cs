@@ -68,11 +68,14 @@ namespace TorvaTec
             Name = _name;
             Gear = _gear;
             IconName = _iconName;
-            // Only -1 takes the next counter id; any other value leaves Id unchanged instead of
-            // assigning it.
+            // Only -1 takes the next counter id; any other value is taken as the id.
             if (_uniqueId == -1)
             {
                 Id = UniqueIdCounter++;
+            }
+            else
+            {
+                Id = _uniqueId;
             }
         }
 

@@ -75,7 +75,7 @@ namespace TorvaTec
 		public static GraphicManager Instance
 		{
 			[NotNull]
-			get { return m_instance ?? (m_instance = GameObject.FindObjectOfType<GraphicManager>()); }
+			get { return m_instance != null ? m_instance : (m_instance = GameObject.FindObjectOfType<GraphicManager>()); }
 		}
 
 		private static GraphicManager m_instance = null;

@@ -135,6 +135,9 @@ namespace TorvaTec
             // A landing sequence killed with complete=true still runs its callbacks, so
             // StartHarvesting and m_onComplete may fire from here.
             m_landing.Kill(true);
+            // A move still running is stopped, so it neither moves the node after the snap nor
+            // completes again.
+            m_starting.Kill();
 
             // Snaps the node to the target, whatever point the interrupted tween had reached.
             gameObject.transform.position = m_landingPosition;
@@ -215,9 +218,8 @@ namespace TorvaTec
             // LandingDuration should stay above 0.5, or the Land callback time goes negative.
             float landingDuration = LandingDuration + Random.Range(-0.5f, 0.5f);
             float timeUntilUnfold = landingDuration / 2.0f;
-            // Unfold's parameter is the animator speed, so this plays the wings at half the
-            // landing time as a speed. For example, a 4s landing gives a speed of 2.
-            DOVirtual.DelayedCall(1f, () => { Unfold(timeUntilUnfold); }, false);
+            // The wings unfold halfway through the landing.
+            DOVirtual.DelayedCall(timeUntilUnfold, () => { Unfold(); }, false);
 
             m_landing = DOTween.Sequence();
             m_landing.Append(m_nodeRotationTransform.DORotate(m_nodeLandingRotation, landingDuration, RotateMode.FastBeyond360));

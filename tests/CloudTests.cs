@@ -75,22 +75,40 @@ namespace Tests
 			ISavedGames saved = SaveGameManager.Instance.SavedGames;
 			byte[] bytes = { 1, 2, 3 };
 			List<bool> results = new List<bool>();
-			saved.SaveGame("slot", _ok => { }, bytes, 1f);
+			List<bool> firstResults = new List<bool>();
+			saved.SaveGame("slot", firstResults.Add, bytes, 1f);
 			saved.SaveGame("slot", results.Add, bytes, 1f);
 			Assert.Equal(new[] { false }, results);
 			start.Run("wait 0.2");
+			Assert.Equal(new[] { true }, firstResults);
 			Assert.False(saved.SavingInProgress);
 			saved.FetchAllSavedGames(results.Add);
 			start.Run("wait 0.2");
 			Assert.True(saved.FileExists("slot"));
 
-			// No reply: the save and the load fail once their 15 seconds are up.
-			results.Clear();
+			// A load asked while another runs, at once or while it reads, fails; the first gets its data.
 			List<string> loads = new List<string>();
+			List<string> otherLoads = new List<string>();
+			saved.LoadGame("slot", (_name, _data) => loads.Add(_name), () => loads.Add("failed"));
+			saved.LoadGame("other", (_name, _data) => otherLoads.Add(_name), () => otherLoads.Add("failed"));
+			start.Run("frames 1");
+			saved.LoadGame("other", (_name, _data) => otherLoads.Add(_name), () => otherLoads.Add("failed"));
+			start.Run("wait 0.2");
+			Assert.Equal(new[] { "slot" }, loads);
+			Assert.Equal(new[] { "failed", "failed" }, otherLoads);
+
+			// No reply: the save and the load fail once their 15 seconds are up; a backup's reply is
+			// not the save's.
+			results.Clear();
+			loads.Clear();
+			List<bool> backups = new List<bool>();
 			NoReply(_platform, true);
 			saved.SaveGame("slot", results.Add, bytes, 2f);
 			saved.LoadGame("slot", (_name, _data) => loads.Add(_name), () => loads.Add("failed"));
+			NoReply(_platform, false);
+			saved.SaveBackup("backup", backups.Add, bytes, 2f);
 			start.Run("wait 14");
+			Assert.Equal(new[] { true }, backups);
 			Assert.Empty(results);
 			Assert.Empty(loads);
 			Assert.True(saved.SavingInProgress);
@@ -101,6 +119,7 @@ namespace Tests
 			Assert.False(saved.LoadingInProgress);
 
 			// The game's own save waits in SAVING until the back end gives up.
+			NoReply(_platform, true);
 			SaveGameManager.Instance.Save(start.Game.Player.PersistentData);
 			start.Run("wait 14");
 			Assert.Equal(SaveGameManager.STATE_SAVING, SaveGameManager.Instance.Fsm.GetState());
@@ -117,10 +136,11 @@ namespace Tests
 		public void GameCenterLoadsTheNewestConflictingSaveAndResolvesIt()
 		{
 			GameStart start = new GameStart(NewDataPath(), false, RuntimePlatform.IPhonePlayer);
-			foreach (int coins in new[] { 3, 7 })
+			// The backup's copies, newer, are not taken for the save.
+			foreach (int coins in new[] { 3, 7, 9, 9 })
 			{
 				PersistentPlayerData copy = new PersistentPlayerData { IntroWatched = true, SoftCurrency = coins, PlayTime = 10 - coins };
-				ISN_GameSaves.TestAddConflictingSave(SaveGameManager.SAVE_FILE_NAME, copy.ToBytes());
+				ISN_GameSaves.TestAddConflictingSave(coins < 9 ? SaveGameManager.SAVE_FILE_NAME : SaveGameManager.BACKUP_FILE_NAME, copy.ToBytes());
 				Thread.Sleep(5);
 			}
 			start.Run("wait 1");

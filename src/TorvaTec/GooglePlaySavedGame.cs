@@ -35,6 +35,10 @@ namespace TorvaTec
         //load info
         string                                                  m_fileName = null;
 
+        // Counted up by each save and load, so a late reply to an earlier one is dropped.
+        int                                                     m_saveRequest;
+        int                                                     m_loadRequest;
+
         List<ISavedGameMetadata>                                m_savedGameList = null;
 
 
@@ -46,21 +50,13 @@ namespace TorvaTec
         // functions
         public void LoadGame(string _filename, System.Action<string, byte[]> _loadDataCallback, System.Action _loadGameDataFailed)
         {
-            // Stored before the sign-in check so every early exit can report through the same
-            // fields.
-            m_gameDataLoaded = _loadDataCallback;
-            m_gameDataLoadFailed = _loadGameDataFailed;
-
             //check if signed in
             if(!Social.localUser.authenticated)
             {
-                // Each failure path calls the callback once, then clears both callbacks so no
-                // later reply can reach this caller.
-                if(m_gameDataLoadFailed != null)
+                // Each early exit fails this call only; the callbacks of a load in progress stay.
+                if(_loadGameDataFailed != null)
                 {
-                    m_gameDataLoadFailed();
-                    m_gameDataLoadFailed = null;
-                    m_gameDataLoaded = null;
+                    _loadGameDataFailed();
                 }
                 return;
             }
@@ -71,24 +67,31 @@ namespace TorvaTec
                 {
                     Debug.Log("Loading  in progress - cannot load again!");
                 }
-                if(m_gameDataLoadFailed != null)
+                if(_loadGameDataFailed != null)
                 {
-                    m_gameDataLoadFailed();
-                    m_gameDataLoadFailed = null;
-                    m_gameDataLoaded = null;
+                    _loadGameDataFailed();
                 }
                 return;
             }
             //actions
             LoadingInProgress = true;
             m_fileName = _filename;
+            m_gameDataLoaded = _loadDataCallback;
+            m_gameDataLoadFailed = _loadGameDataFailed;
+            int request = ++m_loadRequest;
 
             m_loadWaitTimeOut = LOAD_TIMEOUT;
             ISavedGameClient saveClient = PlayGamesPlatform.Instance.SavedGame;
             // ReadNetworkOnly always asks the server, and UseLongestPlaytime keeps whichever
             // conflicting copy has the larger played time, so the played time written on each
             // commit decides which copy survives a conflict.
-            saveClient.OpenWithAutomaticConflictResolution(_filename, DataSource.ReadNetworkOnly, ConflictResolutionStrategy.UseLongestPlaytime, OnSavedGameOpened);
+            saveClient.OpenWithAutomaticConflictResolution(_filename, DataSource.ReadNetworkOnly, ConflictResolutionStrategy.UseLongestPlaytime, delegate (SavedGameRequestStatus _status, ISavedGameMetadata _saveGame)
+            {
+                if(request == m_loadRequest)
+                {
+                    OnSavedGameOpened(_status, _saveGame);
+                }
+            });
         }
 
         public bool FileExists(string _fileName)
@@ -178,14 +181,11 @@ namespace TorvaTec
 
         public void SaveGame(string _filename, System.Action<bool> _savedDataCallback, byte[] _data, float _playTime)
         {
-            m_gameDataSaved = _savedDataCallback;
-
             if(!Social.localUser.authenticated)
             {
-                if(m_gameDataSaved != null)
+                if(_savedDataCallback != null)
                 {
-                    m_gameDataSaved(false);
-                    m_gameDataSaved = null;
+                    _savedDataCallback(false);
                 }
                 return;
             }
@@ -195,10 +195,9 @@ namespace TorvaTec
                 {
                     Debug.Log("Save still in progress - cannot save again!");
                 }
-                if(m_gameDataSaved != null)
+                if(_savedDataCallback != null)
                 {
-                    m_gameDataSaved(false);
-                    m_gameDataSaved = null;
+                    _savedDataCallback(false);
                 }
                 return;
             }
@@ -206,6 +205,8 @@ namespace TorvaTec
             //timeout save
             m_saveWaitTimeOut = SAVE_TIMEOUT;
             SavingInProgress = true;
+            m_gameDataSaved = _savedDataCallback;
+            int request = ++m_saveRequest;
             // The float is truncated and later read as milliseconds, so 1234.7 becomes 1234 and is
             // stored as 1.234 seconds of play.
             m_totalPlayTime = (long)_playTime;
@@ -219,7 +220,13 @@ namespace TorvaTec
 
                 //open savegame with cloud
                 ISavedGameClient saveClient = PlayGamesPlatform.Instance.SavedGame;
-                saveClient.OpenWithAutomaticConflictResolution(_filename, DataSource.ReadNetworkOnly, ConflictResolutionStrategy.UseLongestPlaytime, OnSavedGameOpenedForSave);
+                saveClient.OpenWithAutomaticConflictResolution(_filename, DataSource.ReadNetworkOnly, ConflictResolutionStrategy.UseLongestPlaytime, delegate (SavedGameRequestStatus _status, ISavedGameMetadata _saveGame)
+                {
+                    if(request == m_saveRequest)
+                    {
+                        OnSavedGameOpenedForSave(_status, _saveGame);
+                    }
+                });
             }
             else
             {
@@ -343,6 +350,7 @@ namespace TorvaTec
             if(_status == SavedGameRequestStatus.Success)
             {
                 PlayGamesPlatform.Instance.SavedGame.Delete(_saveGame);
+                m_savedGameList.RemoveAll(_metaData => _metaData.Filename == _saveGame.Filename);
             }
             else
             {
@@ -358,7 +366,14 @@ namespace TorvaTec
                 .WithUpdatedDescription("Saved game at " + DateTime.Now.ToString("MM/dd/yyyy H:mm:ss") )
                 .Build();
 
-            PlayGamesPlatform.Instance.SavedGame.CommitUpdate(_saveGame, updatedMetadata, _data, OnSavedGameWritten);
+            int request = m_saveRequest;
+            PlayGamesPlatform.Instance.SavedGame.CommitUpdate(_saveGame, updatedMetadata, _data, delegate (SavedGameRequestStatus _status, ISavedGameMetadata _game)
+            {
+                if(request == m_saveRequest)
+                {
+                    OnSavedGameWritten(_status, _game);
+                }
+            });
         }
         public void OnSavedGameWritten(SavedGameRequestStatus _status, ISavedGameMetadata _game)
         {
@@ -378,12 +393,17 @@ namespace TorvaTec
 
         void LoadGameFromCloud(ISavedGameMetadata _saveGame)
         {
-            // The flag is cleared once the open has succeeded, so from here on the load timeout in
-            // Update no longer applies to the read.
-            LoadingInProgress = false;
-
+            // The flag stays set until the read answers, so the load timeout in Update applies to
+            // the read as well.
+            int request = m_loadRequest;
             ISavedGameClient saveClient = PlayGamesPlatform.Instance.SavedGame;
-            saveClient.ReadBinaryData(_saveGame, OnLoadGameDone);
+            saveClient.ReadBinaryData(_saveGame, delegate (SavedGameRequestStatus _status, byte[] _data)
+            {
+                if(request == m_loadRequest)
+                {
+                    OnLoadGameDone(_status, _data);
+                }
+            });
         }
 
         public void OnLoadGameDone(SavedGameRequestStatus _status, byte[] _data)

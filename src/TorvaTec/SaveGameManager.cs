@@ -77,8 +77,8 @@ namespace TorvaTec
 
 			SavedGames.FetchAllSavedGames((bool _success) =>
 			{
-				// Asked even when the file is not listed: Game Center lists no name in conflict and
-				// loads the newest conflicting copy instead.
+				// Asked even when the file is not listed: Game Center loads the newest of the file's
+				// conflicting copies.
 				if (_success)
 				{
 					SavedGames.LoadGame(_fileName, OnCloudLoaded, () => LoadingDone(null));

@@ -43,9 +43,14 @@ namespace TorvaTec
 
 		private string m_loadFileName;
 
+		private string m_backupFileName;
+
+		private GK_SavedGame m_loadSavedGame;
+
 		/// <summary>
 		/// Fails at once when offline or when a save is already running. The handler is attached
-		/// per call and detached in ActionGameSaveResult, so each save gets exactly one result.
+		/// per call and detached in ActionGameSaveResult or at the timeout, so each save gets
+		/// exactly one result.
 		/// </summary>
 		public void SaveGame(string _fileName, Action<bool> _savedDataCallback, byte[] _data, float _playTime)
 		{
@@ -73,62 +78,62 @@ namespace TorvaTec
 
 		/// <summary>
 		/// This path has no in-progress guard and no timeout. It shares the ActionGameSaved event
-		/// with SaveGame, so either handler may take the other's result.
+		/// with SaveGame, so each handler takes only the results for its own file name.
 		/// </summary>
 		public void SaveBackup(string _filename, Action<bool> _savedDataCallback, byte[] _data, float _playTime)
 		{
 			ISN_GameSaves.ActionGameSaved += ActionGameSaveResultBackup;
 			m_backupDataSaved = _savedDataCallback;
+			m_backupFileName = _filename;
 			ISN_GameSaves.Instance.SaveGame(_data, _filename);
 		}
 
 		private void ActionGameSaveResultBackup(GK_SaveResult _result)
 		{
+			if (_result.SavedGame != null && _result.SavedGame.Name != m_backupFileName)
+			{
+				return;
+			}
 			ISN_GameSaves.ActionGameSaved -= ActionGameSaveResultBackup;
 			m_backupDataSaved(_result.IsSucceeded);
-			Debug.Log("saved file in cloud with filename: " + m_saveFileName);
+			Debug.Log("saved file in cloud with filename: " + m_backupFileName);
 		}
 
 		/// <summary>
-		/// Callbacks are stored before the checks so that every early exit reports through the
-		/// failure callback and then clears both callbacks.
+		/// Every early exit reports through this call's failure callback only; the callbacks of a
+		/// load in progress stay.
 		/// </summary>
 		public void LoadGame(string _fileName, Action<string, byte[]> _loadDataCallback, Action _loadDataFailedCallback)
 		{
-			m_gameDataLoaded = _loadDataCallback;
-			m_gameDataLoadFailed = _loadDataFailedCallback;
 			if (!Game.Instance.ConnectedToCloud)
 			{
 				Debug.Log("SaveGame: Not connected to cloud!!");
-				if (m_gameDataLoadFailed != null)
+				if (_loadDataFailedCallback != null)
 				{
-					m_gameDataLoadFailed();
-					m_gameDataLoaded = null;
-					m_gameDataLoadFailed = null;
+					_loadDataFailedCallback();
 				}
 				return;
 			}
 			if (LoadingInProgress)
 			{
 				Debug.Log("Loading  in progress - cannot load again!");
-				if (m_gameDataLoadFailed != null)
+				if (_loadDataFailedCallback != null)
 				{
-					m_gameDataLoadFailed();
-					m_gameDataLoaded = null;
-					m_gameDataLoadFailed = null;
+					_loadDataFailedCallback();
 				}
 				return;
 			}
+			m_gameDataLoaded = _loadDataCallback;
+			m_gameDataLoadFailed = _loadDataFailedCallback;
 			m_loadFileName = _fileName;
 			LoadingInProgress = true;
 			m_loadWaitTimeOut = 15f;
-			// While any conflict is pending, the newest conflicting save is loaded instead of the
-			// requested file name.
-			List<GK_SavedGame> currentConflict = GetCurrentConflict();
+			// While the file name has conflicting saves, the newest of them is loaded.
+			List<GK_SavedGame> currentConflict = GetCurrentConflict(_fileName);
 			GK_SavedGame gK_SavedGame;
 			if (currentConflict != null)
 			{
-				gK_SavedGame = GetNewestSaveGame();
+				gK_SavedGame = GetNewestSaveGame(currentConflict);
 			}
 			else
 			{
@@ -139,6 +144,7 @@ namespace TorvaTec
 			if (gK_SavedGame != null)
 			{
 				Debug.Log("Savegames fetched - Loading  data");
+				m_loadSavedGame = gK_SavedGame;
 				gK_SavedGame.ActionDataLoaded += ActionGameSaveLoaded;
 				gK_SavedGame.LoadData();
 				return;
@@ -181,7 +187,7 @@ namespace TorvaTec
 					return true;
 				}
 			}
-			return false;
+			return m_savesConflicts.ContainsKey(_fileName);
 		}
 
 		public void DeleteFile(string _name)
@@ -190,6 +196,8 @@ namespace TorvaTec
 			{
 				ISN_GameSaves.ActionSaveRemoved += SaveGameWasRemoved;
 				ISN_GameSaves.Instance.DeleteSavedGame(_name);
+				m_gameSaves.Remove(_name);
+				m_savesConflicts.Remove(_name);
 			}
 		}
 
@@ -227,6 +235,7 @@ namespace TorvaTec
 				if (m_loadWaitTimeOut <= 0f)
 				{
 					LoadingInProgress = false;
+					m_loadSavedGame.ActionDataLoaded -= ActionGameSaveLoaded;
 					if (m_gameDataLoadFailed != null)
 					{
 						m_gameDataLoadFailed();
@@ -242,6 +251,7 @@ namespace TorvaTec
 				if (m_saveWaitTimeOut <= 0f)
 				{
 					SavingInProgress = false;
+					ISN_GameSaves.ActionGameSaved -= ActionGameSaveResult;
 					if (m_gameDataSaved != null)
 					{
 						m_gameDataSaved(false);
@@ -306,35 +316,28 @@ namespace TorvaTec
 		}
 
 		/// <summary>
-		/// Returns whichever conflict list the dictionary yields first, or null when there are
-		/// none.
+		/// Returns the conflict list of the file name, or null when it has none.
 		/// </summary>
-		private List<GK_SavedGame> GetCurrentConflict()
+		private List<GK_SavedGame> GetCurrentConflict(string _fileName)
 		{
-			foreach (List<GK_SavedGame> value in m_savesConflicts.Values)
-			{
-				return value;
-			}
-			return null;
+			List<GK_SavedGame> value;
+			return m_savesConflicts.TryGetValue(_fileName, out value) ? value : null;
 		}
 
 		/// <summary>
-		/// Picks the latest ModificationDate across all conflict lists. On a tie the first one seen
+		/// Picks the latest ModificationDate in the conflict list. On a tie the first one seen
 		/// wins, because only strictly newer dates replace it.
 		/// </summary>
-		private GK_SavedGame GetNewestSaveGame()
+		private GK_SavedGame GetNewestSaveGame(List<GK_SavedGame> _conflict)
 		{
 			DateTime minValue = DateTime.MinValue;
 			GK_SavedGame gK_SavedGame = null;
-			foreach (List<GK_SavedGame> value in m_savesConflicts.Values)
+			foreach (GK_SavedGame item in _conflict)
 			{
-				foreach (GK_SavedGame item in value)
+				if (!(item.ModificationDate <= minValue))
 				{
-					if (!(item.ModificationDate <= minValue))
-					{
-						minValue = item.ModificationDate;
-						gK_SavedGame = item;
-					}
+					minValue = item.ModificationDate;
+					gK_SavedGame = item;
 				}
 			}
 			return gK_SavedGame;
@@ -357,7 +360,7 @@ namespace TorvaTec
 				}
 				return;
 			}
-			List<GK_SavedGame> currentConflict = GetCurrentConflict();
+			List<GK_SavedGame> currentConflict = GetCurrentConflict(_result.SavedGame.Name);
 			// The loaded data is written back as the resolved version of the conflict. The caller
 			// is handed the data without waiting for the resolve result.
 			if (currentConflict != null)
@@ -377,6 +380,10 @@ namespace TorvaTec
 
 		private void ActionGameSaveResult(GK_SaveResult _result)
 		{
+			if (_result.SavedGame != null && _result.SavedGame.Name != m_saveFileName)
+			{
+				return;
+			}
 			SavingInProgress = false;
 			ISN_GameSaves.ActionGameSaved -= ActionGameSaveResult;
 			if (m_gameDataSaved != null)

@@ -50,8 +50,11 @@ public static class GameCenterManager
 
 public class GK_SaveResult : ISN_Result
 {
-	public GK_SaveResult() : base(null)
+	public GK_SavedGame SavedGame { get; private set; }
+
+	public GK_SaveResult(GK_SavedGame _savedGame) : base(null)
 	{
+		SavedGame = _savedGame;
 	}
 }
 
@@ -191,7 +194,7 @@ public class ISN_GameSaves
 			stored.Data = (byte[])_data.Clone();
 			stored.ModificationDate = DateTime.Now;
 			Save();
-			ActionGameSaved?.Invoke(new GK_SaveResult());
+			ActionGameSaved?.Invoke(new GK_SaveResult(Copy(stored)));
 		});
 	}
 

@@ -10,6 +10,7 @@ using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.Events;
 using GarneRa.UI.Tooltip;
 using TorvaTec;
+using TorvaTec.Story;
 using TorvaTec.UI;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -296,6 +297,13 @@ namespace Tests
 				start.Run("key Escape");
 			}
 			start.Run("wait 1");
+			// Signed out before the claim is answered: the failed claim pays nothing.
+			start.Run("click QuestButton");
+			start.Run("click GameCenterGooglePlayButton");
+			start.Run("wait 1");
+			Assert.Equal(currency, (int)data.SoftCurrency);
+			start.Run("click GameCenterGooglePlayButton");
+			start.Run("wait 1");
 			start.Run("click QuestButton");
 			start.Run("wait 1");
 			start.Run("click Button_Start");
@@ -326,6 +334,11 @@ namespace Tests
 			Assert.True(service.ContainsKey("YOUR_ACHIEVEMENT_ID_SUPPORTER_BRONZE"));
 			Assert.False(service.ContainsKey("YOUR_ACHIEVEMENT_ID_SUPPORTER_SILVER"));
 			Assert.False(service.ContainsKey("YOUR_ACHIEVEMENT_ID_VETERAN"));
+			// An entry whose gear-mode trigger is unmet does not hold back a later one.
+			AchievementData outfitter = AchievementManager.Instance.AchievementList.First(_a => _a.Trigger2 == "GearMode");
+			AchievementManager.Instance.AchievementList.Remove(outfitter);
+			AchievementManager.Instance.AchievementList.Insert(0, outfitter);
+			data.NumStarsEarned = 2;
 			data.PlayTime = 3600f;
 			Assert.True(Service(start).ContainsKey("YOUR_ACHIEVEMENT_ID_VETERAN"));
 		}

@@ -95,11 +95,12 @@ namespace TorvaTec
             FSM fsm = Game.Instance.GameFsm;
             PersistentPlayerData playerData = Game.Instance.Player.PersistentData;
             string stateName = fsm.GetStateName();
-            bool trigger1 = false;
-            bool trigger2 = true;
 
             foreach (AchievementData data in AchievementList)
             {
+                bool trigger1 = false;
+                bool trigger2 = true;
+
                 if (data.State != stateName)
                 {
                     continue;
@@ -178,6 +179,7 @@ namespace TorvaTec
                 return;
             }
 
+            m_achievementsLoading = true;
             GooglePlayGames.PlayGamesPlatform.Instance.LoadAchievements(OnAchievementsLoadedFromGP);
         }
 

@@ -99,11 +99,19 @@ namespace TorvaTec
 		{
 			if (_result == QuestUiResult.UserRequestsQuestAcceptance)
 			{
-				PlayGamesPlatform.Instance.Quests.FetchMatchingState(DataSource.ReadCacheOrNetwork, QuestFetchFlags.Accepted, OnQuestsLoaded);
+				PlayGamesPlatform.Instance.Quests.Accept(_quest, OnQuestAccepted);
 			}
 			else if (_result == QuestUiResult.UserRequestsMilestoneClaiming)
 			{
 				PlayGamesPlatform.Instance.Quests.ClaimMilestone(_milestone, OnQuestClaimed);
+			}
+		}
+
+		private void OnQuestAccepted(QuestAcceptStatus _status, IQuest _quest)
+		{
+			if (_status == QuestAcceptStatus.Success)
+			{
+				PlayGamesPlatform.Instance.Quests.FetchMatchingState(DataSource.ReadCacheOrNetwork, QuestFetchFlags.Accepted, OnQuestsLoaded);
 			}
 		}
 
@@ -154,6 +162,10 @@ namespace TorvaTec
 
 		private void OnQuestClaimed(QuestClaimMilestoneStatus _status, IQuest _quest, IQuestMilestone _milestone)
 		{
+			if (_status != QuestClaimMilestoneStatus.Success)
+			{
+				return;
+			}
 			// Reward data is UTF-8 text of the form "kind;amount", e.g. "retron;50" adds 50 soft
 			// currency. Only the kind "retron" is granted.
 			string text = System.Text.Encoding.UTF8.GetString(_milestone.CompletionRewardData);

@@ -1,4 +1,4 @@
-// Stands in for the Play Games quests (GooglePlayGames.BasicApi.Quests): quests of the Play Games server replacement, accepted in the quest list and claimed by their milestone.
+// Stands in for the Play Games quests (GooglePlayGames.BasicApi.Quests): quests of the Play Games server replacement, accepted when chosen in the quest list and claimed by their milestone.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,6 +25,12 @@ namespace GooglePlayGames.BasicApi.Quests
 		UserCanceled
 	}
 
+	public enum QuestAcceptStatus
+	{
+		Success,
+		QuestNoLongerAvailable
+	}
+
 	public enum QuestClaimMilestoneStatus
 	{
 		Success,
@@ -47,6 +53,7 @@ namespace GooglePlayGames.BasicApi.Quests
 	{
 		void FetchMatchingState(DataSource _source, QuestFetchFlags _flags, Action<ResponseStatus, List<IQuest>> _callback);
 		void ShowAllQuestsUI(Action<QuestUiResult, IQuest, IQuestMilestone> _callback);
+		void Accept(IQuest _quest, Action<QuestAcceptStatus, IQuest> _callback);
 		void ClaimMilestone(IQuestMilestone _milestone, Action<QuestClaimMilestoneStatus, IQuest, IQuestMilestone> _callback);
 	}
 
@@ -79,7 +86,7 @@ namespace GooglePlayGames.BasicApi.Quests
 
 		/// <summary>
 		/// The quest list, with the player's choice in it: the first completed quest's milestone is
-		/// claimed, else the first open quest is accepted, else the list is closed.
+		/// claimed, else the first open quest is to be accepted, else the list is closed.
 		/// </summary>
 		public void ShowAllQuestsUI(Action<QuestUiResult, IQuest, IQuestMilestone> _callback)
 		{
@@ -98,10 +105,22 @@ namespace GooglePlayGames.BasicApi.Quests
 				if (chosen != null)
 				{
 					result = QuestUiResult.UserRequestsQuestAcceptance;
-					chosen.State = QuestState.Accepted;
+				}
+			});
+		}
+
+		public void Accept(IQuest _quest, Action<QuestAcceptStatus, IQuest> _callback)
+		{
+			QuestRecord quest = null;
+			PlayGamesPlatform.Request(_signedIn => _callback(quest != null ? QuestAcceptStatus.Success : QuestAcceptStatus.QuestNoLongerAvailable, quest != null ? ToQuest(quest) : _quest), _server =>
+			{
+				quest = _server.Quests.FirstOrDefault(_record => _record.Name == _quest.Name && _record.State == QuestState.Open);
+				if (quest != null)
+				{
+					quest.State = QuestState.Accepted;
 					ulong count;
-					_server.Events.TryGetValue(chosen.EventId, out count);
-					chosen.StartCount = count;
+					_server.Events.TryGetValue(quest.EventId, out count);
+					quest.StartCount = count;
 				}
 			});
 		}

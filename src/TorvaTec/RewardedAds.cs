@@ -57,10 +57,10 @@ namespace TorvaTec
 
         public static string GetSuccessText()
         {		
-            // Integer division rounds down. If 10 points are still needed and each ad gives 3, the
-            // text asks for 3 more ads.
+            // Rounded up. If 10 points are still needed and each ad gives 3, the text asks for 4
+            // more ads.
             int pointsNeededForPays = ( int ) GachaManager.NeededPointsForPaidMode - ( int ) Game.Instance.Player.PersistentData.PointsForPaidMode;
-            int watchAmount = pointsNeededForPays / ( int ) GachaManager.PointsForWatchingAd;
+            int watchAmount = ( pointsNeededForPays + ( int ) GachaManager.PointsForWatchingAd - 1 ) / ( int ) GachaManager.PointsForWatchingAd;
 
             return string.Format( ScriptLocalization.Get( SUCCESS_TEXT ), watchAmount );	
         }
@@ -161,7 +161,7 @@ namespace TorvaTec
                 return;
 			
             m_caching = true;
-            RewardBasedVideoAd.Instance.LoadAd( CreateAdRequest(), RewaredVideoIdAndroid );
+            RewardBasedVideoAd.Instance.LoadAd( CreateAdRequest(), Application.platform == RuntimePlatform.IPhonePlayer ? RewaredVideoIdiOS : RewaredVideoIdAndroid );
         }
 
         void OnRewardedVideoFailedToLoad( object _sender, AdFailedToLoadEventArgs _event )
@@ -191,7 +191,9 @@ namespace TorvaTec
             AudioSystem.Instance.SetMusicVolume( m_musicVolume );
             AudioSystem.Instance.SetSfxVolume( m_sfxVolume );
 
-            TrackAd( false );
+            // The reward clears the callback, so only an ad closed without it counts as failed.
+            if( m_successCallback != null )
+                TrackAd( false );
         }
 
         /// <summary>
@@ -220,6 +222,7 @@ namespace TorvaTec
             if( m_successCallback != null )
                 m_successCallback( true );
 
+            m_successCallback = null;
             TrackAd( true );
         }
 

@@ -172,6 +172,7 @@ namespace Tests
 			start.Run("set BestQualityToggle false");
 			start.Run("call SettingsPanel.OnChangeBestQuality");
 			Assert.False(saved.BestQuality);
+			Assert.Equal(60, Application.targetFrameRate);
 
 			Assert.True(settings.DebugPanel.activeSelf);
 			start.Run("call SettingsPanel.CheatStars");
@@ -214,6 +215,27 @@ namespace Tests
 			Assert.Equal(0, (int)start.Game.Player.PersistentData.NumStarsEarned);
 			Assert.Equal(0, (int)start.Game.Player.PersistentData.SoftCurrency);
 			Assert.Empty(start.Game.Player.PersistentData.GachaDraws);
+			Assert.True(start.Game.Player.PersistentData.IntroWatched);
+
+			// a first launch has no backup yet, and restoring none keeps the progress
+			start = new GameStart(NewData());
+			start.Run("wait 1");
+			for (int i = 0; i < 10 && start.State == "INTRO"; i++)
+			{
+				start.Run("click Button_Next");
+			}
+			start.Run("wait 1");
+			for (int i = 0; i < 10 && start.State == "PLANET_SELECTION"; i++)
+			{
+				start.Run("key Escape");
+			}
+			start.Run("wait 1");
+			start.Run("click Button_Settings2");
+			PersistentPlayerData progress = start.Game.Player.PersistentData;
+			start.Run("call SettingsPanel.OnRestoreSaveGame");
+			start.Run("click Button_Yes");
+			start.Run("wait 1");
+			Assert.Same(progress, start.Game.Player.PersistentData);
 			Assert.True(start.Game.Player.PersistentData.IntroWatched);
 		}
 

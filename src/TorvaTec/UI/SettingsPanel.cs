@@ -133,7 +133,7 @@ namespace TorvaTec.UI
 		{
 			MasterAudio.PlaySoundAndForget( "ui_button" );
 			Game.Instance.Player.PersistentData.BestQuality = BestQualityToggle.isOn;
-			Application.targetFrameRate = MOBILE_FRAMERATE_BATTERY_SAVE;
+			Application.targetFrameRate = PowerSaveToggle.isOn ? MOBILE_FRAMERATE_BATTERY_SAVE : MOBILE_FRAMERATE_NOBATTERY_SAVE;
 		}
 
 		public void OnRestoreSaveGame()
@@ -164,12 +164,11 @@ namespace TorvaTec.UI
 		{
 			HideWaitingPanel();
 
-			// A null result installs fresh default data in place of the current progress. Saved
+			// A null result (no backup, or it failed to load) keeps the current progress. Saved
 			// dialogs and achievements are cleared only when a backup actually loaded.
-			Game.Instance.Player.PersistentData = _data != null ? _data : new PersistentPlayerData();
-
 			if( _data != null )
 			{
+				Game.Instance.Player.PersistentData = _data;
 				StoryManager.Instance.RemoveSavedTriggeredDialogs();
 				AchievementManager.Instance.RemoveSavedAchievements();
 			}

@@ -81,6 +81,17 @@ namespace Tests
 			start.Run("key Escape");
 			start.Run("wait 5");
 			Assert.Equal("PLANET_SELECTION", start.State);
+
+			// Draws waiting when the shop opens are revealed there, all nine of a large odd count.
+			player.AddGachaDraws(2, 9);
+			start.Run("call PlanetSelectionPanel.OnOpenShop");
+			start.Run("wait 4");
+			start.Run("key Escape");
+			start.Run("wait 1");
+			Assert.Equal(12, GearCount(player, 0));
+			start.Run("key Escape");
+			start.Run("wait 5");
+			Assert.Equal("PLANET_SELECTION", start.State);
 			player.PointsForPaidMode = GachaManager.NeededPointsForPaidMode;
 			start.Run("call PlanetSelectionPanel.OnOpenShop");
 			start.Run("wait 2");
@@ -96,7 +107,7 @@ namespace Tests
 
 			start = new GameStart(data);
 			start.Run("wait 1");
-			Assert.Equal(3, GearCount(start.Game.Player.PersistentData, 0));
+			Assert.Equal(12, GearCount(start.Game.Player.PersistentData, 0));
 			Assert.Equal(50, (int)start.Game.Player.PersistentData.SoftCurrency);
 			Assert.True(start.Game.Player.PersistentData.DeveloperTransmission);
 		}
@@ -157,12 +168,15 @@ namespace Tests
 		[Fact]
 		public void PaidPacksAreToppedUpToTheirGuaranteedRarity()
 		{
-			GameStart start = InPaidShop(800);
+			GameStart start = InPaidShop(1300);
 			// with this seed the pack's own draws hold no rare and no epic gear
 			UnityEngine.Random.InitState(34);
 			Assert.True(Buy(start, ShopPanelPaid.SHOP_ITEM_COMMANDERS_GEAR, CardData.RARITY_EPIC)[1] >= GachaManager.CommandersGearMinEpics);
 			UnityEngine.Random.InitState(34);
 			Assert.True(Buy(start, ShopPanelPaid.SHOP_ITEM_LIEUTENANTS_GEAR, CardData.RARITY_RARE)[1] >= GachaManager.LieutenantsGearMinRares);
+			// with this one the draws taken out for the top-up come from two entries, and the pack keeps its size
+			UnityEngine.Random.InitState(41);
+			Assert.Equal((int)GachaManager.CommandersGearGachas, Buy(start, ShopPanelPaid.SHOP_ITEM_COMMANDERS_GEAR, 0)[0]);
 			for (int i = 0; i < 20; i++)
 			{
 				Assert.True(GachaManager.Instance.DrawGachaWithGuaranteedRarity(CardData.RARITY_EPIC).Rarity >= CardData.RARITY_EPIC);

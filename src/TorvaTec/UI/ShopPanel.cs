@@ -215,16 +215,20 @@ namespace TorvaTec.UI
 
                 int drawCount = (int)drawPair.Value;
                 // Large draw counts are halved with each result counted twice, e.g. 9 draws become
-                // 4 draws at 2 each, giving 8 items; the odd one is lost.
+                // 4 draws at 2 each and a last one at 1, giving 9 items.
                 if ((int)drawPair.Value >= m_showGearRewardBig.PanelSize)
                 {
-                    drawCount = (int)drawPair.Value / 2;
+                    drawCount = ((int)drawPair.Value + 1) / 2;
                     countMultiplier = 2;
                 }
 
 
                 for (int i = 0; i < drawCount; i++)
                 {
+                    if (i * 2 + 1 == (int)drawPair.Value)
+                    {
+                        countMultiplier = 1;
+                    }
                     // Types under 6 are passed as the second argument, the others as the first.
                     GearData data = type < 6 ? GachaManager.Instance.DrawGacha(0, type) : 
                                                GachaManager.Instance.DrawGacha(type, 0);

@@ -274,16 +274,18 @@ namespace TorvaTec.UI
                     }
                 }
 
+                // The picked entries lose the shortfall between them. With a shortfall of 3, an
+                // entry of 2 is removed and the next entry of 5 drops to 4.
+                int gearToRemove = totalGuaranteedRareGear;
                 foreach (var gear in m_removeList)
                 {
-                    // Each picked entry loses up to the full shortfall. With a shortfall of 2, an
-                    // entry of 5 drops to 3 and an entry of 2 is removed.
-                    if (m_rewardedGearList[gear] > totalGuaranteedRareGear)
+                    if (m_rewardedGearList[gear] > gearToRemove)
                     {
-                        m_rewardedGearList[gear] -= totalGuaranteedRareGear;
+                        m_rewardedGearList[gear] -= gearToRemove;
                     }
                     else
                     {
+                        gearToRemove -= m_rewardedGearList[gear];
                         m_rewardedGearList.Remove(gear);
                     }
                 }

@@ -128,6 +128,22 @@ namespace Tests
 			Assert.Equal(2, ShownSystem);
 			Assert.Equal("Collect <sprite=0> 14 to unlock that system!", Map.ToolTip.Text.text);
 			Assert.True(Map.ToolTip.gameObject.activeSelf);
+
+			// a scene left while the system slides out loads no system into the planets it clears
+			start.Run("click Button_System1");
+			start.Run("frames 10");
+			TextWriter console = Console.Out;
+			StringWriter log = new StringWriter();
+			Console.SetOut(log);
+			try
+			{
+				new GameStart(Path.Combine(Path.GetTempPath(), "map" + Guid.NewGuid()));
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			Assert.DoesNotContain("Exception", log.ToString());
 		}
 
 		[Fact]
@@ -203,7 +219,7 @@ namespace Tests
 				_save.LastSelectedSystem = 2;
 				_save.RatingPopup = 0;
 				_save.LastDailyReward = 0;
-				_save.AddGachaDraws(2, 10);
+				_save.AddGachaDraws(2, 11);
 				_save.TriggeredDialogs.Remove("Welcome");
 			});
 			DialogPanel dialog = GameUI.Instance.DialogPanel;
@@ -216,24 +232,16 @@ namespace Tests
 			Assert.False(dialog.gameObject.activeSelf);
 			Assert.Contains("Welcome", start.Game.Player.PersistentData.TriggeredDialogs);
 
-			// 7 stars show the rating popup, "later" counts one and 9 show it again; "rate" ends it
+			// 7 stars show the rating popup; "later" counts one and opens the pending eleven draws,
+			// rolled in pairs but for the last, and revealed one by one
 			start.Run("frames 2");
 			Assert.True(GameUI.Instance.RatingPopup.gameObject.activeSelf);
+			UnityEngine.Random.InitState(5);
 			start.Run("key Escape");
 			Assert.Equal(1, (int)Saved().RatingPopup);
-			start.Run("frames 2");
-			Assert.True(GameUI.Instance.RatingPopup.gameObject.activeSelf);
-			start.Run("call RatingPopup.RateGame");
-			Assert.Equal(3, (int)Saved().RatingPopup);
-
-			// the daily reward is due: its draw and the pending ten are drawn and revealed one by one
-			start.Run("frames 2");
-			Assert.False(GameUI.Instance.RatingPopup.gameObject.activeSelf);
-			Assert.True(GameUI.Instance.DailyRewardPopup.gameObject.activeSelf);
-			UnityEngine.Random.InitState(5);
-			start.Run("click Button_Collect");
-			Assert.Equal(2, Saved().GachaDraws.Count);
+			Assert.Single(Saved().GachaDraws);
 			ShopGearReward reward = Map.CurrentGearReward;
+			Vector3 rest = reward.transform.localPosition;
 			Func<int> shown = () => reward.Gear.transform.Cast<Transform>().Count(_slot => _slot.gameObject.activeSelf);
 			start.Run("frames 2");
 			Assert.Equal(1, shown());
@@ -245,10 +253,33 @@ namespace Tests
 			Assert.True(shown() > 1);
 			Assert.Equal(11, start.Game.Player.PersistentData.Gears.Values.Sum(_count => (int)_count));
 			Assert.Empty(Saved().Gears);
+			// the reveal's shakes overlap, and the last one ends where the panel rests
+			start.Run("wait 1");
+			Assert.Equal(rest, reward.transform.localPosition);
 			start.Run("key Escape");
 			start.Run("wait 0.5");
 			Assert.Null(Map.CurrentGearReward);
 			Assert.Equal(11, Saved().Gears.Values.Sum(_count => (int)_count));
+			Assert.Empty(Saved().GachaDraws);
+
+			// 9 stars show it again; "rate" ends it, and with no draws pending no reveal opens
+			start.Run("frames 2");
+			Assert.True(GameUI.Instance.RatingPopup.gameObject.activeSelf);
+			start.Run("call RatingPopup.RateGame");
+			Assert.Equal(3, (int)Saved().RatingPopup);
+			Assert.Null(Map.CurrentGearReward);
+
+			// the daily reward is due: its draw is revealed and saved
+			start.Run("frames 2");
+			Assert.False(GameUI.Instance.RatingPopup.gameObject.activeSelf);
+			Assert.True(GameUI.Instance.DailyRewardPopup.gameObject.activeSelf);
+			start.Run("click Button_Collect");
+			Assert.NotNull(Map.CurrentGearReward);
+			start.Run("wait 1");
+			start.Run("key Escape");
+			start.Run("wait 0.5");
+			Assert.Null(Map.CurrentGearReward);
+			Assert.Equal(12, Saved().Gears.Values.Sum(_count => (int)_count));
 			Assert.Empty(Saved().GachaDraws);
 			Assert.False(GameUI.Instance.DailyRewardPopup.gameObject.activeSelf);
 

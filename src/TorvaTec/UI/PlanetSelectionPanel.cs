@@ -244,10 +244,11 @@ namespace TorvaTec.UI
 
 		private void TryToRestoreGearSelection()
 		{
-			// Gear selection comes back only when returning from a failed level or the shop; any
-			// other previous state closes it.
+			// Gear selection comes back only when returning from a failed level or either shop;
+			// any other previous state closes it.
 			if (Game.Instance.GameFsm.GetLastState() != Game.STATE_LEVEL_FAILED &&
-				Game.Instance.GameFsm.GetLastState() != Game.STATE_SHOP)
+				Game.Instance.GameFsm.GetLastState() != Game.STATE_SHOP &&
+				Game.Instance.GameFsm.GetLastState() != Game.STATE_SHOP_PAID)
 			{
 				SetGearSelectionMode(false);
 				return;
@@ -1126,18 +1127,23 @@ namespace TorvaTec.UI
 				// rarity in gacha
 				int rarity = gachaDraw.Key;
 
-				// large draw counts are rolled in half and each result is counted twice
+				// large draw counts are rolled in half and each result is counted twice; an odd
+				// one left over is rolled last and counted once
 				int drawsToGo = 1;
 				var numGachaDraws = (int) gachaDraw.Value;
 				if ((int) gachaDraw.Value >= m_showGearRewardBig.PanelSize)
 				{
-					numGachaDraws = (int) gachaDraw.Value / 2;
+					numGachaDraws = ((int) gachaDraw.Value + 1) / 2;
 					drawsToGo = 2;
 				}
 
 				// roll them
 				for (var i = 0; i < numGachaDraws; i++)
 				{
+					if (i * 2 + 1 == (int) gachaDraw.Value)
+					{
+						drawsToGo = 1;
+					}
 					GearData gearData;
 					// Rarity keys below 6 go in the second DrawGacha argument with 0 first, and
 					// keys of 6 or more go in the first argument with 0 second.

@@ -120,7 +120,9 @@ namespace TorvaTec.UI
             }
             CurrentPlanets.Clear();
             CurrentPlanets = null;
-            SystemRoot.transform.DOKill(true);
+            // Killed without completing, since the slide's callbacks would load a new system
+            // into the planets just cleared.
+            SystemRoot.transform.DOKill();
             DOTween.Kill("PlanetMovement");
         }
 

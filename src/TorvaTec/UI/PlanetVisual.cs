@@ -120,8 +120,9 @@ namespace TorvaTec.UI
         {
             Image image = Selected.GetComponent<Image>();
             image.color = new Color32(255, 255, 255, 255);
-            // A new sequence is made on every call. Only the latest one is held, so it's the only
-            // one Kill or OnDisable can stop.
+            // A new sequence is made on every call, after the previous one is completed, so an
+            // earlier selection can't leave the marker mid-fade, rotated or scaled.
+            m_planetSelectionMarker.Kill(true);
             m_planetSelectionMarker = DOTween.Sequence();
             Selected.SetActive(_selected);
             if (_selected)

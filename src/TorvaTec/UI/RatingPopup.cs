@@ -28,6 +28,12 @@ namespace TorvaTec.UI
             
             // show the menu UI
             GameUI.Instance.HideUI(false);
+
+            // open the gear draws waiting behind the popup
+            if (m_openGachaCallback != null && Game.Instance.Player.PersistentData.GachaDraws.Count > 0)
+            {
+                m_openGachaCallback();
+            }
             m_openGachaCallback = null;
         }
 
@@ -45,6 +51,13 @@ namespace TorvaTec.UI
 
             // show the menu UI
             GameUI.Instance.HideUI(false);
+
+            // open the gear draws waiting behind the popup
+            if (m_openGachaCallback != null && Game.Instance.Player.PersistentData.GachaDraws.Count > 0)
+            {
+                m_openGachaCallback();
+            }
+            m_openGachaCallback = null;
         }
     }
 }

@@ -30,6 +30,7 @@ namespace TorvaTec.UI
         private Image[] m_gearRarityColors;
         private TextMeshProUGUI[] m_gearCounters;
         private Vector3[] m_originalPositions;
+        private Vector3 m_restPosition;
         private List<GearData> m_gearList;
 
         private int m_currentGearCount;
@@ -69,19 +70,18 @@ namespace TorvaTec.UI
                 return;
             }
 
-            // Integer division rounds down, e.g. 100 needed at 30 per ad gives 3 ads, leaving 10
-            // points unaccounted for.
-            int adCount = neededPoints / (int)GachaManager.PointsForWatchingAd;
+            // Rounded up, so the ads cover the rest, e.g. 100 needed at 30 per ad gives 4 ads.
+            int adCount = (neededPoints + (int)GachaManager.PointsForWatchingAd - 1) / (int)GachaManager.PointsForWatchingAd;
 
             // Splits the need into whole packages plus ads for the rest, e.g. 250 needed, 100 per
-            // package, 30 per ad gives 2 packages and 50 left, which is 1 ad.
+            // package, 30 per ad gives 2 packages and 50 left, which is 2 ads.
             int commanderCount = neededPoints / (int)GachaManager.PointsForCommanderPackage;
             int remainingPointsCommanders = neededPoints - commanderCount * (int)GachaManager.PointsForCommanderPackage;
-            int adCountCommanders = remainingPointsCommanders / (int)GachaManager.PointsForWatchingAd;
+            int adCountCommanders = (remainingPointsCommanders + (int)GachaManager.PointsForWatchingAd - 1) / (int)GachaManager.PointsForWatchingAd;
 
             int lieutCount = neededPoints / (int)GachaManager.PointsForLieutenantsPackage;
             int remainingPointsLieutenants = neededPoints - lieutCount * (int)GachaManager.PointsForLieutenantsPackage;
-            int adCountLieutenants = remainingPointsLieutenants / (int)GachaManager.PointsForWatchingAd;
+            int adCountLieutenants = (remainingPointsLieutenants + (int)GachaManager.PointsForWatchingAd - 1) / (int)GachaManager.PointsForWatchingAd;
 
             // Values match the ShopPanel SHOP_ITEM constants; any other value leaves the hint as
             // it was last set.
@@ -189,6 +189,7 @@ namespace TorvaTec.UI
 
                     m_originalPositions[i] = m_gear[i].transform.localPosition;
                 }
+                m_restPosition = transform.localPosition;
             }
 
             m_gearList.Clear();
@@ -248,8 +249,9 @@ namespace TorvaTec.UI
             m_gear[m_currentGearCount].transform.DOLocalMove(m_originalPositions[m_currentGearCount], 0.25f).SetEase(Ease.OutBack).OnComplete(ShowNextGear);
 
             MasterAudio.PlaySoundAndForget("node_land_impact", 1f, null, 0.25f, null);
-            // The shake starts after the fly-in time, as the slot lands.
-            transform.DOShakePosition(1, 25f, 25, 90, false).SetDelay(0.25f);
+            // The shake starts after the fly-in time, as the slot lands. Shakes overlap and each
+            // shakes around where the panel was when it started, so each ends at the rest position.
+            transform.DOShakePosition(1, 25f, 25, 90, false).SetDelay(0.25f).OnComplete(() => transform.localPosition = m_restPosition);
             m_currentGearCount++;
         }
 

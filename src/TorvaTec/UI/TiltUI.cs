@@ -44,8 +44,9 @@ namespace TorvaTec.UI
 
             m_targetRotation = m_initialRotation * Quaternion.Euler(m_centerOffset.y * Amplitude, -m_centerOffset.x * Amplitude, 0f);
             // The factor grows with Smoothing and frame time. At 0 the result is the target, and
-            // at 1 it is the current world rotation, so a larger Smoothing moves more slowly.
-            Quaternion rotationResult = Quaternion.Lerp(m_targetRotation, UIRoot.rotation, Smoothing * Time.deltaTime);
+            // at 1 it is the current rotation in the same space, so a larger Smoothing moves more
+            // slowly.
+            Quaternion rotationResult = Quaternion.Lerp(m_targetRotation, RotateInWorldSpace ? UIRoot.rotation : UIRoot.localRotation, Smoothing * Time.deltaTime);
 
             if (RotateInWorldSpace)
             {

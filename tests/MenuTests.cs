@@ -275,7 +275,8 @@ namespace Tests
 		[Fact]
 		public void TheQuestListAcceptsAQuestItsEliteWinCompletesAndTheMilestonePaysRetron()
 		{
-			GameStart start = MainMenu(NewData());
+			string path = NewData();
+			GameStart start = MainMenu(path);
 			PersistentPlayerData data = start.Game.Player.PersistentData;
 			data.NumStarsEarned = 10;
 			data.RatingPopup = Game.MAX_RATING_POPUPS;
@@ -284,6 +285,16 @@ namespace Tests
 			start.Run("click QuestButton");
 			start.Run("frames 3");
 			Assert.Contains(GooglePlayQuestManager.Instance.QuestList, _quest => _quest.Name == "Conquer Shahar");
+
+			// Progress saved while the quest was inactive is sent at the next launch.
+			data.AddQuestCompletion(GooglePlayQuestManager.EventIds[0], 1);
+			SaveGameManager.Instance.Save(data);
+			start.Run("wait 1");
+			start = new GameStart(path);
+			start.Run("wait 1");
+			data = start.Game.Player.PersistentData;
+			Assert.Empty(data.QuestCompletion);
+			Assert.Equal(1ul, EventCount(start, GooglePlayQuestManager.EventIds[0]));
 
 			// Shahar, the elite planet of system 3, won.
 			start.Run("click Button_Start");
@@ -308,7 +319,7 @@ namespace Tests
 			}
 			start.Run("frames 2");
 			Assert.Equal("LEVEL_SUCCEEDED", start.State);
-			Assert.Equal(1ul, EventCount(start, GooglePlayQuestManager.EventIds[0]));
+			Assert.Equal(2ul, EventCount(start, GooglePlayQuestManager.EventIds[0]));
 			Assert.Equal(55.0, Service(start)["YOUR_ACHIEVEMENT_ID_OBSERVER"].percentCompleted);
 			start.Run("click Button_Next");
 			start.Run("wait 6");

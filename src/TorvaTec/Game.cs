@@ -620,7 +620,6 @@ namespace TorvaTec
             {
                 ConnectedToCloud = true;
                 AchievementManager.Instance.LoadAllAchievementsFromService();
-                GooglePlayQuestManager.Instance.LoadEventsAndQuests();
             }
             // Runs after a failed sign-in too, so the game loads offline rather than staying on
             // the splash.
@@ -1074,6 +1073,8 @@ namespace TorvaTec
 
             StoryManager.Instance.RemoveSavedTriggeredDialogs();
             AchievementManager.Instance.RemoveSavedAchievements();
+            // The quests replay the progress stored in the save, so they load once it is there.
+            GooglePlayQuestManager.Instance.LoadEventsAndQuests();
 
             // Set only after the data and volumes are applied, since the init transitions read
             // IntroWatched the moment this is true.

@@ -26,7 +26,7 @@ namespace TorvaTec
 
 		public static AudioSystem Instance
 		{
-			get { return m_instance ?? (m_instance = FindObjectOfType<AudioSystem>()); }
+			get { return m_instance != null ? m_instance : (m_instance = FindObjectOfType<AudioSystem>()); }
 		}
 
 		/// <summary>

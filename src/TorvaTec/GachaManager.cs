@@ -84,7 +84,7 @@ namespace TorvaTec
 
 		public static GachaManager Instance
 		{
-			get { return m_instance ?? (m_instance = FindObjectOfType<GachaManager>()); }
+			get { return m_instance != null ? m_instance : (m_instance = FindObjectOfType<GachaManager>()); }
 		}
 
 		public Dictionary<string, CardData> CardPool { get; private set; }

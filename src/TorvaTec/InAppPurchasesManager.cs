@@ -19,7 +19,7 @@ namespace TorvaTec
 		public static InAppPurchasesManager Instance
 		{
 			[NotNull]
-			get { return m_instance ?? (m_instance = GameObject.FindObjectOfType<InAppPurchasesManager>()); }
+			get { return m_instance != null ? m_instance : (m_instance = GameObject.FindObjectOfType<InAppPurchasesManager>()); }
 		}
 
 		public List<Product> Products { get; private set; }

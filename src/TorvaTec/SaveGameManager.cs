@@ -28,7 +28,7 @@ namespace TorvaTec
 
 		public static SaveGameManager Instance
 		{
-			get { return m_instance ?? (m_instance = FindObjectOfType<SaveGameManager>()); }
+			get { return m_instance != null ? m_instance : (m_instance = FindObjectOfType<SaveGameManager>()); }
 		}
 
 		public FSM Fsm { get; private set; }

@@ -33,7 +33,7 @@ namespace TorvaTec
 		{
 			get
 			{
-				return m_instance ?? (m_instance = Object.FindObjectOfType<GooglePlayQuestManager>());
+				return m_instance != null ? m_instance : (m_instance = Object.FindObjectOfType<GooglePlayQuestManager>());
 			}
 		}
 

@@ -29,7 +29,7 @@ namespace TorvaTec.Story
 
 		public static StoryManager Instance
 		{
-			get { return m_instance ?? (m_instance = FindObjectOfType<StoryManager>()); }
+			get { return m_instance != null ? m_instance : (m_instance = FindObjectOfType<StoryManager>()); }
 		}
 
 		public DialogData IntroData { get; private set; }

@@ -38,7 +38,7 @@ namespace TorvaTec.UI
 
 		public static GameUI Instance
 		{
-			get { return m_instance ?? (m_instance = FindObjectOfType<GameUI>()); }
+			get { return m_instance != null ? m_instance : (m_instance = FindObjectOfType<GameUI>()); }
 		}
 
 		// the canvas group of the panel of the current state

@@ -82,7 +82,7 @@ namespace GarneRa.AStar
 			cameFrom = new PathNode[width, height];
 			searchGrid = new PathNode[width, height];
 			path = new Stack<IntVector2>();
-			searchRequests = new Queue<Pathfinder.SearchRequest>();
+			searchRequests = new Queue<SearchRequest>();
 
 			orderedOpenSet = new PriorityQueue<PathNode>(PathNode.COMPARER);
 
@@ -302,7 +302,8 @@ namespace GarneRa.AStar
 			}
 			
 			SearchRequest request = searchRequests.Dequeue();
-			StartSearch(request.Id, request.Start, request.End, request.OnCompleteDelegate);}
+			StartSearch(request.Id, request.Start, request.End, request.OnCompleteDelegate);
+		}
 
 		//---------------------------------------------------------------
 
@@ -334,17 +335,17 @@ namespace GarneRa.AStar
 
 		private void ReconstructPath(PathNode[,] _from, PathNode _current)
 		{
-			PathNode cameFromX = _from[_current.X, _current.Y];
-			while (cameFromX != null)
+			PathNode previous = _from[_current.X, _current.Y];
+			while (previous != null)
 			{
-				path.Push(new IntVector2(cameFromX.X, cameFromX.Y));
+				path.Push(new IntVector2(previous.X, previous.Y));
 				// Reconstruction throws once more cells have been pushed than the grid holds, the
 				// end cell included.
 				if (path.Count > width * height)
 				{
 					throw new ApplicationException();
 				}
-				cameFromX = _from[cameFromX.X, cameFromX.Y];
+				previous = _from[previous.X, previous.Y];
 			}
 		}
 

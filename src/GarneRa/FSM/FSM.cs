@@ -236,7 +236,7 @@ public class FSM {
             return;
         }
         if (m_stateStack.Count >= FSM.MAX_STACKSIZE) {
-            m_stateStack.RemoveAt(15);
+            m_stateStack.RemoveAt(FSM.MAX_STACKSIZE - 1);
         }
         m_stateStack.Insert(0, m_currentState);
     }

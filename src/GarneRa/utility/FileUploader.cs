@@ -38,35 +38,35 @@ namespace GarneRa.utility
 			form.AddField("action", "level upload");
 			form.AddField("file", "file");
 			form.AddBinaryData("file", _data, fileName, "text/xml");
-			WWW w = new WWW(ScriptUrl, form);
-			yield return w;
-			if (w.error != null)
+			WWW upload = new WWW(ScriptUrl, form);
+			yield return upload;
+			if (upload.error != null)
 			{
-				print(w.error);
+				print(upload.error);
 				m_successCallback(false);
 			}
 			else
 			{
 				// The read-back check runs only when the upload reports full progress and
 				// completion.
-				if (w.uploadProgress >= 1f && w.isDone)
+				if (upload.uploadProgress >= 1f && upload.isDone)
 				{
 					// Waits 5 seconds, then fetches FileUrl plus the generated name.
 					yield return new WaitForSeconds(5);
-					WWW www2 = new WWW(FileUrl + fileName);
-					yield return www2;
-					if (www2.error != null)
+					WWW readBack = new WWW(FileUrl + fileName);
+					yield return readBack;
+					if (readBack.error != null)
 					{
-						print(www2.error);
+						print(readBack.error);
 						m_successCallback(false);
 					}
 					else
 					{
 						// Any non-empty response reports true. The level tags only change the log
 						// message.
-						if (!string.IsNullOrEmpty(www2.text))
+						if (!string.IsNullOrEmpty(readBack.text))
 						{
-							if (www2.text.Contains("<level>") || www2.text.Contains("</level>"))
+							if (readBack.text.Contains("<level>") || readBack.text.Contains("</level>"))
 							{
 								print("Finished Uploading Level " + fileName);
 							}

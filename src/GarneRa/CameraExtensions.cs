@@ -14,18 +14,17 @@ namespace GarneRa {
 			float screenAspect = (float)Screen.width / (float)Screen.height;
 			float cameraHeight = _camera.orthographicSize * 2;
 			float cameraWidth = cameraHeight * screenAspect;
-			var bounds = new Rect(_camera.transform.position.x - cameraWidth / 2, _camera.transform.position.y - cameraHeight / 2, cameraWidth, cameraHeight);
-			return bounds;
+			return new Rect(_camera.transform.position.x - cameraWidth / 2, _camera.transform.position.y - cameraHeight / 2, cameraWidth, cameraHeight);
 		}
 
 		public static Vector3 ScreenToWorldPoint3D(this Camera _camera, Vector3 _screenPos)
 		{
 			
-			Vector3 _position = _screenPos;
+			Vector3 position = _screenPos;
 			// The depth is -z of the camera, so an unrotated camera at z = -10 maps onto the z = 0
 			// plane.
-			_position.z = -_camera.transform.position.z;
-			return _camera.ScreenToWorldPoint(_position);
+			position.z = -_camera.transform.position.z;
+			return _camera.ScreenToWorldPoint(position);
 		}
 	}
 }

@@ -91,25 +91,25 @@ namespace TorvaTec
 		public void CalculateNodePower([NotNull] City _city)
 		{
 			NodeData data = _city.Data;
-			float verusCount = _city.Container.VirusCount;
+			float virusCount = _city.Container.VirusCount;
 
-			_city.AiData.AttackPower = verusCount * (data.Attack
+			_city.AiData.AttackPower = virusCount * (data.Attack
 				+ data.Space
 				+ (1f / data.ProdSpeed)
 				+ data.LineSpeed);
 
-			_city.AiData.DefensePower = verusCount * (data.Defense
+			_city.AiData.DefensePower = virusCount * (data.Defense
 				+ data.Space
 				+ (1f / data.ProdSpeed)
 				+ data.LineSpeed);
 
-			_city.AiData.SupportPower = verusCount * (data.Space
+			_city.AiData.SupportPower = virusCount * (data.Space
 				+ (1f / data.ProdSpeed)
 				+ data.LineSpeed);
 
 			// Non-human owners get 2 added instead of 1, so an AI city is rated higher than a
 			// human one with identical stats.
-			_city.AiData.OverallPower = verusCount * (data.Defense
+			_city.AiData.OverallPower = virusCount * (data.Defense
 				+ data.Space
 				+ (1f / data.ProdSpeed)
 				+ data.Attack

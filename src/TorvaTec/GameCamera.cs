@@ -79,8 +79,7 @@ namespace TorvaTec
 		/// </summary>
 		public void SetCurrentCamDistance()
 		{
-			var _dist = Vector3.Distance(Camera.main.transform.position, Vector3.zero);
-			InitCamDistance(_dist);
+			InitCamDistance(Vector3.Distance(Camera.main.transform.position, Vector3.zero));
 		}
 
 		public void Zoom()

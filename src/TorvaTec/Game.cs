@@ -255,7 +255,7 @@ namespace TorvaTec
 
 		public void UpdateQualitySettings()
 		{
-            LostPolygon.SwiftShadows.ShadowsCameraEvents shc = (LostPolygon.SwiftShadows.ShadowsCameraEvents)Camera.main.GetComponent<LostPolygon.SwiftShadows.ShadowsCameraEvents>();
+            LostPolygon.SwiftShadows.ShadowsCameraEvents shc = Camera.main.GetComponent<LostPolygon.SwiftShadows.ShadowsCameraEvents>();
             if (shc)
             {
                 shc.enabled = Player.PersistentData.BestQuality;

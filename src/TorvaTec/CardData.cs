@@ -155,7 +155,7 @@ namespace TorvaTec
             
             // The raw description is used as the localization key, and the localized text receives
             // the format arguments.
-            Description = (formatData.Length > 0 ? string.Format(ScriptLocalization.Get(Description), formatData) : ScriptLocalization.Get(Description));
+            Description = formatData.Length > 0 ? string.Format(ScriptLocalization.Get(Description), formatData) : ScriptLocalization.Get(Description);
         }
 
         /// <summary>

@@ -291,7 +291,7 @@ namespace TorvaTec
                 // below uses the full total.
                 Debug.Log("numstars file 1: " + _metadata1.TotalTimePlayed.Milliseconds + " numstars file 2: " + _metadata2.TotalTimePlayed.Milliseconds);
             }
-            _resolver.ChooseMetadata((_metadata1.TotalTimePlayed.TotalMilliseconds > _metadata2.TotalTimePlayed.TotalMilliseconds ? _metadata1 : _metadata2));
+            _resolver.ChooseMetadata(_metadata1.TotalTimePlayed.TotalMilliseconds > _metadata2.TotalTimePlayed.TotalMilliseconds ? _metadata1 : _metadata2);
         }
 
         private void OnSavedGameOpenedForSave(SavedGameRequestStatus _status, ISavedGameMetadata _saveGame)

@@ -121,12 +121,12 @@ namespace TorvaTec
             // of when the card is shown.
             if(SpriteManager.Instance.GetSprite(IconName + "_icon") == null)
             {
-                throw new System.ApplicationException(IconName + "_icon is not available in spritemanager");
+                throw new ApplicationException(IconName + "_icon is not available in spritemanager");
             }
 
             if (SpriteManager.Instance.GetSprite(IconName + "_iconSmall") == null)
             {
-                throw new System.ApplicationException(IconName + "_iconSmall is not available in spritemanager");
+                throw new ApplicationException(IconName + "_iconSmall is not available in spritemanager");
             }
             
             Rarity = int.Parse(_cardData[DATA_RARITY]);
@@ -256,7 +256,7 @@ namespace TorvaTec
                     return type;
                 }
             }
-            throw new System.ApplicationException(_enumString + " does not exist inside an enum");
+            throw new ApplicationException(_enumString + " does not exist inside an enum");
         }
 
         /// <summary>

@@ -98,7 +98,7 @@ namespace TorvaTec
 		{
 		    ConnectToGameServices = true;
 			Time.timeScale = 1.0f;
-            if (SystemInfo.deviceType == UnityEngine.DeviceType.Desktop)
+            if (SystemInfo.deviceType == DeviceType.Desktop)
             {
                 Input.simulateMouseWithTouches = true;
             }

@@ -20,10 +20,10 @@ namespace TorvaTec
         public const float SAVE_TIMEOUT = 15;
         public const float LOAD_TIMEOUT = 15;
 
-        System.Action<string ,byte[]>                            m_gameDataLoaded;
-        System.Action                                           m_gameDataLoadFailed;
-        System.Action<bool>                                     m_gameDataSaved;
-        System.Action<bool>                                     m_fetchedAllSavedGames;
+        Action<string ,byte[]>                                   m_gameDataLoaded;
+        Action                                                  m_gameDataLoadFailed;
+        Action<bool>                                            m_gameDataSaved;
+        Action<bool>                                            m_fetchedAllSavedGames;
 
         float                                                   m_saveWaitTimeOut;
         float                                                   m_loadWaitTimeOut;
@@ -48,7 +48,7 @@ namespace TorvaTec
         public bool FetchedAllSaves { get; private set; } = false;
 
         // functions
-        public void LoadGame(string _filename, System.Action<string, byte[]> _loadDataCallback, System.Action _loadGameDataFailed)
+        public void LoadGame(string _filename, Action<string, byte[]> _loadDataCallback, Action _loadGameDataFailed)
         {
             //check if signed in
             if(!Social.localUser.authenticated)
@@ -179,7 +179,7 @@ namespace TorvaTec
             m_fetchedAllSavedGames(_status == SavedGameRequestStatus.Success);
         }
 
-        public void SaveGame(string _filename, System.Action<bool> _savedDataCallback, byte[] _data, float _playTime)
+        public void SaveGame(string _filename, Action<bool> _savedDataCallback, byte[] _data, float _playTime)
         {
             if(!Social.localUser.authenticated)
             {
@@ -239,7 +239,7 @@ namespace TorvaTec
         /// Runs beside normal saves: it ignores SavingInProgress, has no timeout and is not tracked
         /// by Update. The callback is invoked without a null check.
         /// </summary>
-        public void SaveBackup(string _filename, System.Action<bool> _savedDataCallback, byte[] _data, float _playTime)
+        public void SaveBackup(string _filename, Action<bool> _savedDataCallback, byte[] _data, float _playTime)
         {
             if(!Social.localUser.authenticated)
             {

@@ -389,8 +389,7 @@ namespace TorvaTec
             {
                 // Tabs are stripped so columns can be aligned in the file; fields are split on
                 // ';'.
-                string lin = line.Replace("\t", string.Empty);
-                string[] achievementData = lin.Split(';');
+                string[] achievementData = line.Replace("\t", string.Empty).Split(';');
 
                 // Skips blank lines, including ones that hold only the carriage return of a
                 // Windows line ending.

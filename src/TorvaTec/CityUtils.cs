@@ -44,7 +44,7 @@ namespace TorvaTec
 			if (_list == null)
 				throw new ArgumentNullException("_list");
 
-			float virus = Single.MaxValue;
+			float power = Single.MaxValue;
 			City weakest = null;
 
 			foreach (City city in _list)
@@ -55,10 +55,10 @@ namespace TorvaTec
 				if(Playfield.LineOfSightCheck(_city,city) == false)
 					continue;
 				
-				if (city.AiData.OverallPower < virus)
+				if (city.AiData.OverallPower < power)
 				{
 					weakest = city;
-					virus = city.AiData.OverallPower;
+					power = city.AiData.OverallPower;
 				}
 			}
 
@@ -107,7 +107,7 @@ namespace TorvaTec
 			if (_list == null)
 				throw new ArgumentNullException("_list");
 
-			float virus = Single.MinValue;
+			float power = Single.MinValue;
 			City strongest = null;
 
 			foreach (City city in _list)
@@ -118,10 +118,10 @@ namespace TorvaTec
 				if(Playfield.LineOfSightCheck(_city,city) == false)
 					continue;
 				
-				if (city.AiData.OverallPower >= virus)
+				if (city.AiData.OverallPower >= power)
 				{
 					strongest = city;
-					virus = city.AiData.OverallPower;
+					power = city.AiData.OverallPower;
 				}
 			}
 

@@ -548,13 +548,13 @@ namespace TorvaTec
             GameFsm.AddState(STATE_PAUSED, StatePaused, "PAUSED", true);
 
 			GameFsm.AddState(STATE_PLAYING, StatePlaying, "PLAYING", true);
-			GameFsm.AddTransition(STATE_PLAYING, TransitionLeveLFailed, STATE_LEVEL_FAILED);
+			GameFsm.AddTransition(STATE_PLAYING, TransitionLevelFailed, STATE_LEVEL_FAILED);
 			GameFsm.AddTransition(STATE_PLAYING, TransitionLevelSucceeded, STATE_LEVEL_SUCCEEDED);
 			
 			GameFsm.AddState(STATE_TEST_LEVEL, StateTestLevel, "TEST_LEVEL", true);
 			// A test run that ends either way goes to pause, never to the result screens, so no
 			// rewards are handed out.
-			GameFsm.AddTransition(STATE_TEST_LEVEL, TransitionLeveLFailed, STATE_PAUSED);
+			GameFsm.AddTransition(STATE_TEST_LEVEL, TransitionLevelFailed, STATE_PAUSED);
 			GameFsm.AddTransition(STATE_TEST_LEVEL, TransitionLevelSucceeded, STATE_PAUSED);
 
 			//Results
@@ -1051,7 +1051,7 @@ namespace TorvaTec
 			return m_loadingDone && !Player.PersistentData.IntroWatched;
 		}
 		
-		private bool TransitionLeveLFailed()
+		private bool TransitionLevelFailed()
 		{
 			return Playfield.GameStatus == Playfield.GAMESTATUS_LOST;
 		}

@@ -84,7 +84,7 @@ namespace TorvaTec
 
 		public void Zoom()
 		{
-			var _offset = Offset;
+			var offset = Offset;
 			if (Debug.isDebugBuild)
 			{
 				if (Input.GetKeyUp(KeyCode.Alpha1) || Input.GetKeyUp(KeyCode.Keypad1))
@@ -105,14 +105,14 @@ namespace TorvaTec
 				//-- Reset zoom
 				if (Input.GetKeyUp(KeyCode.Return))
 				{
-					_offset.Set(0.0f, 0.0f, 0.0f);
+					offset.Set(0.0f, 0.0f, 0.0f);
 					CameraDistance = m_levelDistance;
 				}
 
-				if (Input.GetKey(KeyCode.LeftArrow)) _offset.x -= 0.1f;
-				if (Input.GetKey(KeyCode.RightArrow)) _offset.x += 0.1f;
-				if (Input.GetKey(KeyCode.UpArrow)) _offset.y += 0.1f;
-				if (Input.GetKey(KeyCode.DownArrow)) _offset.y -= 0.1f;
+				if (Input.GetKey(KeyCode.LeftArrow)) offset.x -= 0.1f;
+				if (Input.GetKey(KeyCode.RightArrow)) offset.x += 0.1f;
+				if (Input.GetKey(KeyCode.UpArrow)) offset.y += 0.1f;
+				if (Input.GetKey(KeyCode.DownArrow)) offset.y -= 0.1f;
 
 				if (Input.GetKeyUp(KeyCode.Tab))
 				{
@@ -130,10 +130,10 @@ namespace TorvaTec
 			// Repositions only while still moving or when the offset changed, so once settled the
 			// camera is left alone.
 			if (Mathf.Abs(CameraDistance - m_smoothCamDistance) > Math.TOLERANCE ||
-				_offset != Offset)
+				offset != Offset)
 			{
 				Camera.main.transform.position = -Camera.main.transform.forward * m_smoothCamDistance;
-				Offset = _offset;
+				Offset = offset;
 				Camera.main.transform.Translate(Offset);
 			}
 		}

@@ -87,11 +87,11 @@ namespace TorvaTec.UI
             // it was last set.
             switch (_shopItem)
             {
-                case 0:
+                case ShopPanel.SHOP_ITEM_BASIC_GEAR:
                     FillUpInfo.gameObject.SetActive(false);
                     break;
-                case 1:
-                case 2:
+                case ShopPanel.SHOP_ITEM_LIEUTENANTS_GEAR:
+                case ShopPanel.SHOP_ITEM_COMMANDERS_GEAR:
                     FillUpInfo.gameObject.SetActive(true);
                     // Prefers the biggest package that still fits at least once, falling back to
                     // ads only when no package fits.
@@ -108,7 +108,7 @@ namespace TorvaTec.UI
                         FillUpInfo.text = string.Format(ScriptLocalization.Get(m_adsText), adCount);
                     }
                     break;
-                case 3:
+                case ShopPanel.SHOP_ITEM_ADVERTISEMENT_GEAR:
                     FillUpInfo.gameObject.SetActive(true);
                     FillUpInfo.text = string.Format(ScriptLocalization.Get(m_adsText), adCount);
                     break;

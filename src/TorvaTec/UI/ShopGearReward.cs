@@ -129,8 +129,7 @@ namespace TorvaTec.UI
 
             GameObject info = m_gear[gearIndex];
 
-            ((GameUI.Instance.PlanetSelectionPanel.GetComponent(typeof(PlanetSelectionPanel)) as PlanetSelectionPanel).GearCardToolTip as GearCardToolTip).
-                Show(m_gearList[gearIndex], info.transform.position);
+            GameUI.Instance.PlanetSelectionPanel.GearCardToolTip.Show(m_gearList[gearIndex], info.transform.position);
         }
 
         /// <summary>
@@ -143,7 +142,7 @@ namespace TorvaTec.UI
 
         private void OnClosing()
         {
-            GearCardToolTip tooltip = (GameUI.Instance.PlanetSelectionPanel.GetComponent(typeof(PlanetSelectionPanel)) as PlanetSelectionPanel).GearCardToolTip as GearCardToolTip;
+            GearCardToolTip tooltip = GameUI.Instance.PlanetSelectionPanel.GearCardToolTip;
             if (tooltip)
             {
                 tooltip.gameObject.SetActive(false);

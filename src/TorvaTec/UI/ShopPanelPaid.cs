@@ -348,9 +348,9 @@ namespace TorvaTec.UI
             UpdateCurrencyText();
             // Prices and BuyButtons are indexed by the SHOP_ITEM constants 0 to 2, so each array
             // needs at least three elements.
-            Prices[0].text = GachaManager.BasicGearPrice.ToString();
-            Prices[1].text = GachaManager.LieutenantsGearPricePaid.ToString();
-            Prices[2].text = GachaManager.CommandersGearPricePaid.ToString();
+            Prices[SHOP_ITEM_BASIC_GEAR].text = GachaManager.BasicGearPrice.ToString();
+            Prices[SHOP_ITEM_LIEUTENANTS_GEAR].text = GachaManager.LieutenantsGearPricePaid.ToString();
+            Prices[SHOP_ITEM_COMMANDERS_GEAR].text = GachaManager.CommandersGearPricePaid.ToString();
 
 
             UpdateBuyButtons();

@@ -299,7 +299,7 @@ namespace TorvaTec.UI
                 minRarity = (int)GachaManager.LieutenantsRarity;
                 neededGears = (int)GachaManager.LieutenantsGearMinRares;
 
-                for (int i = minRarity; i < 5; i++)
+                for (int i = minRarity; i < CardData.NUM_RARITIES; i++)
                 {
                     neededGears -= _rarityCounts[i];
                 }
@@ -309,7 +309,7 @@ namespace TorvaTec.UI
                 minRarity = (int)GachaManager.CommandersRarity;
                 neededGears = (int)GachaManager.CommandersGearMinEpics;
 
-                for (int i = minRarity; i < 5; i++)
+                for (int i = minRarity; i < CardData.NUM_RARITIES; i++)
                 {
                     neededGears -= _rarityCounts[i];
                 }

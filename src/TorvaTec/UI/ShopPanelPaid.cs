@@ -132,7 +132,7 @@ namespace TorvaTec.UI
                 throw new System.ApplicationException("only cheaters can cause this!");
             }
 
-            int[] rarityCounts = new int[5];
+            int[] rarityCounts = new int[CardData.NUM_RARITIES];
 
             for (int i = 0; i < rarityCounts.Length; ++i)
             {
@@ -231,8 +231,8 @@ namespace TorvaTec.UI
                 guaranteedRarity = GachaManager.LieutenantsRarity;
 
                 totalGuaranteedRareGear = GachaManager.LieutenantsGearMinRares;
-                // The upper bound 5 matches the length of rarityCounts.
-                for (int i = (int)GachaManager.LieutenantsRarity; i < 5; ++i)
+                // The upper bound matches the length of rarityCounts.
+                for (int i = (int)GachaManager.LieutenantsRarity; i < CardData.NUM_RARITIES; ++i)
                 {
                     totalGuaranteedRareGear -= _rarityCounts[i];
                 }
@@ -242,7 +242,7 @@ namespace TorvaTec.UI
                 guaranteedRarity = GachaManager.CommandersRarity;
 
                 totalGuaranteedRareGear = GachaManager.CommandersGearMinEpics;
-                for (int i = guaranteedRarity; i < 5; ++i)
+                for (int i = guaranteedRarity; i < CardData.NUM_RARITIES; ++i)
                 {
                     totalGuaranteedRareGear -= _rarityCounts[i];
                 }

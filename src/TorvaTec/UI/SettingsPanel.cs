@@ -99,7 +99,7 @@ namespace TorvaTec.UI
 		{
 			if( Debug.isDebugBuild )
 			{
-				Game.Instance.Player.PersistentData.AddGachaDraws( 7, 1 );
+				Game.Instance.Player.PersistentData.AddGachaDraws( GachaManager.POOL_PAID, 1 );
 				UpdateCurrencies();
 			}
 		}

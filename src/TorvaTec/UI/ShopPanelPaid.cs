@@ -98,14 +98,14 @@ namespace TorvaTec.UI
                     }
                     Game.Instance.Player.PersistentData.SoftCurrency -= GachaManager.BasicGearPrice;
                     SoftCurrency.text = Game.Instance.Player.PersistentData.SoftCurrency.ToString();
-                    Game.Instance.Player.PersistentData.AddGachaDraws(7, GachaManager.BasicGearGachas);
+                    Game.Instance.Player.PersistentData.AddGachaDraws(GachaManager.POOL_PAID, GachaManager.BasicGearGachas);
                     break;
                 case SHOP_ITEM_LIEUTENANTS_GEAR:
                     if (Game.Instance.Player.PersistentData.SoftCurrency < GachaManager.LieutenantsGearPricePaid)
                     {
                         return;
                     }
-                    Game.Instance.Player.PersistentData.AddGachaDraws(7, GachaManager.LieutenantsGearGachas);
+                    Game.Instance.Player.PersistentData.AddGachaDraws(GachaManager.POOL_PAID, GachaManager.LieutenantsGearGachas);
                     Game.Instance.Player.PersistentData.SoftCurrency -= GachaManager.LieutenantsGearPricePaid;
                     break;
                 case SHOP_ITEM_COMMANDERS_GEAR:
@@ -113,7 +113,7 @@ namespace TorvaTec.UI
                     {
                         return;
                     }
-                    Game.Instance.Player.PersistentData.AddGachaDraws(7, GachaManager.CommandersGearGachas);
+                    Game.Instance.Player.PersistentData.AddGachaDraws(GachaManager.POOL_PAID, GachaManager.CommandersGearGachas);
                     Game.Instance.Player.PersistentData.SoftCurrency -= GachaManager.CommandersGearPricePaid;
                     break;
             }

@@ -142,15 +142,15 @@ namespace TorvaTec.UI
             // 1) draw gachas
             foreach (var entry in Game.Instance.Player.PersistentData.GachaDraws)
             {
-                int shopItem = entry.Key;
+                int type = entry.Key;
 
                 for (int j = 0; j < entry.Value; ++j)
                 {
                     // Draws queued under a key below 6 come from pool 0 at the soft-currency gacha
                     // value. Any other key is passed to DrawGacha as the pool itself.
-                    GearData gear = (shopItem < 6)
+                    GearData gear = (type < 6)
                         ? GachaManager.Instance.DrawGacha(0, GachaManager.SoftcurrencyGachaValue)
-                        : GachaManager.Instance.DrawGacha(shopItem, 0);
+                        : GachaManager.Instance.DrawGacha(type, 0);
 
                     // The same GearData drawn more than once becomes one entry with a higher
                     // count.

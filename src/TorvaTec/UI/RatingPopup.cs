@@ -42,8 +42,8 @@ namespace TorvaTec.UI
             // Opens the Android store page for this app's bundle id.
             Application.OpenURL("market://details?id=" + Application.bundleIdentifier);
 
-            // Sets the count straight to 3, while "later" raises it by one.
-            Game.Instance.Player.PersistentData.RatingPopup = 3;
+            // Sets the count straight to the maximum, while "later" raises it by one.
+            Game.Instance.Player.PersistentData.RatingPopup = Game.MAX_RATING_POPUPS;
             SaveGameManager.Instance.Save(Game.Instance.Player.PersistentData);
 
             // Hide the rating popup

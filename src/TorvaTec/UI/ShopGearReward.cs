@@ -87,11 +87,11 @@ namespace TorvaTec.UI
             // it was last set.
             switch (_shopItem)
             {
-                case 0:
+                case ShopPanel.SHOP_ITEM_BASIC_GEAR:
                     FillUpInfo.gameObject.SetActive(false);
                     break;
-                case 1:
-                case 2:
+                case ShopPanel.SHOP_ITEM_LIEUTENANTS_GEAR:
+                case ShopPanel.SHOP_ITEM_COMMANDERS_GEAR:
                     FillUpInfo.gameObject.SetActive(true);
                     // Prefers the biggest package that still fits at least once, falling back to
                     // ads only when no package fits.
@@ -108,7 +108,7 @@ namespace TorvaTec.UI
                         FillUpInfo.text = string.Format(ScriptLocalization.Get(m_adsText), adCount);
                     }
                     break;
-                case 3:
+                case ShopPanel.SHOP_ITEM_ADVERTISEMENT_GEAR:
                     FillUpInfo.gameObject.SetActive(true);
                     FillUpInfo.text = string.Format(ScriptLocalization.Get(m_adsText), adCount);
                     break;
@@ -129,8 +129,7 @@ namespace TorvaTec.UI
 
             GameObject info = m_gear[gearIndex];
 
-            ((GameUI.Instance.PlanetSelectionPanel.GetComponent(typeof(PlanetSelectionPanel)) as PlanetSelectionPanel).GearCardToolTip as GearCardToolTip).
-                Show(m_gearList[gearIndex], info.transform.position);
+            GameUI.Instance.PlanetSelectionPanel.GearCardToolTip.Show(m_gearList[gearIndex], info.transform.position);
         }
 
         /// <summary>
@@ -143,7 +142,7 @@ namespace TorvaTec.UI
 
         private void OnClosing()
         {
-            GearCardToolTip tooltip = (GameUI.Instance.PlanetSelectionPanel.GetComponent(typeof(PlanetSelectionPanel)) as PlanetSelectionPanel).GearCardToolTip as GearCardToolTip;
+            GearCardToolTip tooltip = GameUI.Instance.PlanetSelectionPanel.GearCardToolTip;
             if (tooltip)
             {
                 tooltip.gameObject.SetActive(false);

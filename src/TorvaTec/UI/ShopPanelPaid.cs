@@ -98,14 +98,14 @@ namespace TorvaTec.UI
                     }
                     Game.Instance.Player.PersistentData.SoftCurrency -= GachaManager.BasicGearPrice;
                     SoftCurrency.text = Game.Instance.Player.PersistentData.SoftCurrency.ToString();
-                    Game.Instance.Player.PersistentData.AddGachaDraws(7, GachaManager.BasicGearGachas);
+                    Game.Instance.Player.PersistentData.AddGachaDraws(GachaManager.POOL_PAID, GachaManager.BasicGearGachas);
                     break;
                 case SHOP_ITEM_LIEUTENANTS_GEAR:
                     if (Game.Instance.Player.PersistentData.SoftCurrency < GachaManager.LieutenantsGearPricePaid)
                     {
                         return;
                     }
-                    Game.Instance.Player.PersistentData.AddGachaDraws(7, GachaManager.LieutenantsGearGachas);
+                    Game.Instance.Player.PersistentData.AddGachaDraws(GachaManager.POOL_PAID, GachaManager.LieutenantsGearGachas);
                     Game.Instance.Player.PersistentData.SoftCurrency -= GachaManager.LieutenantsGearPricePaid;
                     break;
                 case SHOP_ITEM_COMMANDERS_GEAR:
@@ -113,7 +113,7 @@ namespace TorvaTec.UI
                     {
                         return;
                     }
-                    Game.Instance.Player.PersistentData.AddGachaDraws(7, GachaManager.CommandersGearGachas);
+                    Game.Instance.Player.PersistentData.AddGachaDraws(GachaManager.POOL_PAID, GachaManager.CommandersGearGachas);
                     Game.Instance.Player.PersistentData.SoftCurrency -= GachaManager.CommandersGearPricePaid;
                     break;
             }
@@ -132,7 +132,7 @@ namespace TorvaTec.UI
                 throw new System.ApplicationException("only cheaters can cause this!");
             }
 
-            int[] rarityCounts = new int[5];
+            int[] rarityCounts = new int[CardData.NUM_RARITIES];
 
             for (int i = 0; i < rarityCounts.Length; ++i)
             {
@@ -142,15 +142,15 @@ namespace TorvaTec.UI
             // 1) draw gachas
             foreach (var entry in Game.Instance.Player.PersistentData.GachaDraws)
             {
-                int shopItem = entry.Key;
+                int type = entry.Key;
 
                 for (int j = 0; j < entry.Value; ++j)
                 {
                     // Draws queued under a key below 6 come from pool 0 at the soft-currency gacha
                     // value. Any other key is passed to DrawGacha as the pool itself.
-                    GearData gear = (shopItem < 6)
+                    GearData gear = (type < 6)
                         ? GachaManager.Instance.DrawGacha(0, GachaManager.SoftcurrencyGachaValue)
-                        : GachaManager.Instance.DrawGacha(shopItem, 0);
+                        : GachaManager.Instance.DrawGacha(type, 0);
 
                     // The same GearData drawn more than once becomes one entry with a higher
                     // count.
@@ -231,8 +231,8 @@ namespace TorvaTec.UI
                 guaranteedRarity = GachaManager.LieutenantsRarity;
 
                 totalGuaranteedRareGear = GachaManager.LieutenantsGearMinRares;
-                // The upper bound 5 matches the length of rarityCounts.
-                for (int i = (int)GachaManager.LieutenantsRarity; i < 5; ++i)
+                // The upper bound matches the length of rarityCounts.
+                for (int i = (int)GachaManager.LieutenantsRarity; i < CardData.NUM_RARITIES; ++i)
                 {
                     totalGuaranteedRareGear -= _rarityCounts[i];
                 }
@@ -242,7 +242,7 @@ namespace TorvaTec.UI
                 guaranteedRarity = GachaManager.CommandersRarity;
 
                 totalGuaranteedRareGear = GachaManager.CommandersGearMinEpics;
-                for (int i = guaranteedRarity; i < 5; ++i)
+                for (int i = guaranteedRarity; i < CardData.NUM_RARITIES; ++i)
                 {
                     totalGuaranteedRareGear -= _rarityCounts[i];
                 }
@@ -348,9 +348,9 @@ namespace TorvaTec.UI
             UpdateCurrencyText();
             // Prices and BuyButtons are indexed by the SHOP_ITEM constants 0 to 2, so each array
             // needs at least three elements.
-            Prices[0].text = GachaManager.BasicGearPrice.ToString();
-            Prices[1].text = GachaManager.LieutenantsGearPricePaid.ToString();
-            Prices[2].text = GachaManager.CommandersGearPricePaid.ToString();
+            Prices[SHOP_ITEM_BASIC_GEAR].text = GachaManager.BasicGearPrice.ToString();
+            Prices[SHOP_ITEM_LIEUTENANTS_GEAR].text = GachaManager.LieutenantsGearPricePaid.ToString();
+            Prices[SHOP_ITEM_COMMANDERS_GEAR].text = GachaManager.CommandersGearPricePaid.ToString();
 
 
             UpdateBuyButtons();

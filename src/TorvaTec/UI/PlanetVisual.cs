@@ -113,9 +113,9 @@ namespace TorvaTec.UI
 
         public void SetPlanetPosition(Vector3 _position)
         {
-            this.transform.localPosition = _position;
+            transform.localPosition = _position;
         }
-        DG.Tweening.Sequence m_planetSelectionMarker;
+        Sequence m_planetSelectionMarker;
         public void ShowSelected(bool _selected)
         {
             Image image = Selected.GetComponent<Image>();

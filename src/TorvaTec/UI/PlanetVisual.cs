@@ -69,7 +69,7 @@ namespace TorvaTec.UI
             PersistentPlayerData persistentPlayerData = Game.Instance.Player.PersistentData;
 
             // Is the level locked
-            Lock.SetActive((Data.Stars > (int)persistentPlayerData.NumStarsInPlanetSelection));
+            Lock.SetActive(Data.Stars > (int)persistentPlayerData.NumStarsInPlanetSelection);
             if (Lock.activeSelf)
             {
                 // Reset alpha because an earlier unlock fade may have left the lock at 0.
@@ -107,7 +107,7 @@ namespace TorvaTec.UI
 
             for (int i = 0; i < Data.Difficulties; ++i)
             {
-                Stars[i].sprite = GarneRa.SpriteManager.Instance.GetSprite((i + 1 > maxDifficulty ? "starEmpty_iconSmall" : "starFull_iconSmall"));
+                Stars[i].sprite = GarneRa.SpriteManager.Instance.GetSprite(i + 1 > maxDifficulty ? "starEmpty_iconSmall" : "starFull_iconSmall");
             }
         }
 

@@ -100,7 +100,7 @@ namespace TorvaTec.UI
             }
 
             // Assumes at least 5 Stars images. Any difficulty beyond the count shown has no star.
-            for (int i = 0; i < 5; ++i)
+            for (int i = 0; i < Game.NUM_DIFFICULTIES; ++i)
             {
                 Stars[i].gameObject.SetActive(i < Data.Difficulties);
             }

@@ -232,11 +232,11 @@ namespace TorvaTec.UI
 
 		private PlanetVisual GetPlanetVisualFromPlanetId(int _id)
 		{
-			foreach (PlanetVisual t in PlanetSystem.Planets)
+			foreach (PlanetVisual planetVisual in PlanetSystem.Planets)
 			{
-				if (t.Data.Id == _id)
+				if (planetVisual.Data.Id == _id)
 				{
-					return t;
+					return planetVisual;
 				}
 			}
 			return null;

@@ -367,7 +367,7 @@ namespace TorvaTec.UI
 				{
 					// A system is locked when it needs more stars than the count the animations
 					// have already shown, not the count earned so far.
-					galaxyInfo.SelectionItem.ActivateLock(j, (galaxyInfo.SystemData[j].Stars > playerData.NumStarsInPlanetSelection));
+					galaxyInfo.SelectionItem.ActivateLock(j, galaxyInfo.SystemData[j].Stars > playerData.NumStarsInPlanetSelection);
 				}
 			}
 
@@ -983,10 +983,10 @@ namespace TorvaTec.UI
 		private void UpdateArrowButtons()
 		{
 			SystemArrowLeft.DOFade(ActiveGalaxy == 0 ? 0f : 1f, 0.25f);
-			SystemArrowLeft.GetComponent<Button>().interactable = (ActiveGalaxy != 0);
+			SystemArrowLeft.GetComponent<Button>().interactable = ActiveGalaxy != 0;
 			// The right arrow turns off at galaxy index 2, which assumes exactly three galaxies.
 			SystemArrowRight.DOFade(ActiveGalaxy == 2 ? 0f : 1f, 0.25f);
-			SystemArrowRight.GetComponent<Button>().interactable = (ActiveGalaxy != 2);
+			SystemArrowRight.GetComponent<Button>().interactable = ActiveGalaxy != 2;
 		}
 
 		private static void TrackLevelStart()

@@ -762,7 +762,7 @@ namespace TorvaTec.UI
 			PersistentPlayerData persistentPlayerData = Game.Instance.Player.PersistentData;
 
 			// NOTE: elite mode increases all difficulties by 2
-			int eliteFactor = planetData.Elite ? 2 : 0;
+			int eliteFactor = planetData.Elite ? Game.ELITE_DIFFICULTY : 0;
 
 			// if we have already played this planet, increase difficulty by one
 			if (persistentPlayerData.LevelDifficulty.ContainsKey(planetData.Id))

@@ -1019,14 +1019,14 @@ namespace TorvaTec.UI
 			{
 				// (Id - 1) % 4 gives the slot within a galaxy, which assumes 4 systems per galaxy
 				// with ids counted from 1, e.g. system 6 is slot 1 of the second galaxy.
-				GalaxyInfos[ActiveGalaxy].SelectionItem.ActivateMarker((_systemData.Id - 1) % 4, true);
+				GalaxyInfos[ActiveGalaxy].SelectionItem.ActivateMarker((_systemData.Id - 1) % GalaxySelectionItem.NUM_SYSTEMS, true);
 				PlanetSystem.Init(_systemData, m_planetSystemDatabase.PlanetDatabase);
 				DOVirtual.DelayedCall(1f, AnimateNewStarsAndRemoveLocks);
 				TryToRestoreGearSelection();
 			}
 			else
 			{
-				OnSystemChanged((_systemData.Id - 1) % 4, Vector3.zero);
+				OnSystemChanged((_systemData.Id - 1) % GalaxySelectionItem.NUM_SYSTEMS, Vector3.zero);
 			}
 		}
 

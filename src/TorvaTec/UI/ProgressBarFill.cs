@@ -76,8 +76,7 @@ namespace TorvaTec.UI
         private void SetFillAmount(float _progress)
         {
             // MaxValue of 0 makes this infinite or NaN. fillAmount is clamped to 0..1 by Unity.
-            float progress = _progress / MaxValue;
-            overlayImage.fillAmount = progress;
+            overlayImage.fillAmount = _progress / MaxValue;
         }
     }
 }

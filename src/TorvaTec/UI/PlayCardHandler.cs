@@ -67,7 +67,7 @@ namespace TorvaTec.UI
         {
             // Show info panel
             StatusBar tooltip = StatusBar.GetComponent<StatusBar>();
-            tooltip.SetStatusBarType(TorvaTec.StatusBar.StatusBarType.GEAR_CARD, CardData);
+            tooltip.SetStatusBarType(StatusBar.StatusBarType.GEAR_CARD, CardData);
             tooltip.ToggleStatusBar(true);
             if (Game.Instance.IsPlaying())
             {

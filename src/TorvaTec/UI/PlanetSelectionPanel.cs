@@ -232,11 +232,11 @@ namespace TorvaTec.UI
 
 		private PlanetVisual GetPlanetVisualFromPlanetId(int _id)
 		{
-			foreach (PlanetVisual t in PlanetSystem.Planets)
+			foreach (PlanetVisual planetVisual in PlanetSystem.Planets)
 			{
-				if (t.Data.Id == _id)
+				if (planetVisual.Data.Id == _id)
 				{
-					return t;
+					return planetVisual;
 				}
 			}
 			return null;
@@ -367,7 +367,7 @@ namespace TorvaTec.UI
 				{
 					// A system is locked when it needs more stars than the count the animations
 					// have already shown, not the count earned so far.
-					galaxyInfo.SelectionItem.ActivateLock(j, (galaxyInfo.SystemData[j].Stars > playerData.NumStarsInPlanetSelection));
+					galaxyInfo.SelectionItem.ActivateLock(j, galaxyInfo.SystemData[j].Stars > playerData.NumStarsInPlanetSelection);
 				}
 			}
 
@@ -762,7 +762,7 @@ namespace TorvaTec.UI
 			PersistentPlayerData persistentPlayerData = Game.Instance.Player.PersistentData;
 
 			// NOTE: elite mode increases all difficulties by 2
-			int eliteFactor = planetData.Elite ? 2 : 0;
+			int eliteFactor = planetData.Elite ? Game.ELITE_DIFFICULTY : 0;
 
 			// if we have already played this planet, increase difficulty by one
 			if (persistentPlayerData.LevelDifficulty.ContainsKey(planetData.Id))
@@ -983,10 +983,10 @@ namespace TorvaTec.UI
 		private void UpdateArrowButtons()
 		{
 			SystemArrowLeft.DOFade(ActiveGalaxy == 0 ? 0f : 1f, 0.25f);
-			SystemArrowLeft.GetComponent<Button>().interactable = (ActiveGalaxy != 0);
+			SystemArrowLeft.GetComponent<Button>().interactable = ActiveGalaxy != 0;
 			// The right arrow turns off at galaxy index 2, which assumes exactly three galaxies.
 			SystemArrowRight.DOFade(ActiveGalaxy == 2 ? 0f : 1f, 0.25f);
-			SystemArrowRight.GetComponent<Button>().interactable = (ActiveGalaxy != 2);
+			SystemArrowRight.GetComponent<Button>().interactable = ActiveGalaxy != 2;
 		}
 
 		private static void TrackLevelStart()
@@ -1019,14 +1019,14 @@ namespace TorvaTec.UI
 			{
 				// (Id - 1) % 4 gives the slot within a galaxy, which assumes 4 systems per galaxy
 				// with ids counted from 1, e.g. system 6 is slot 1 of the second galaxy.
-				GalaxyInfos[ActiveGalaxy].SelectionItem.ActivateMarker((_systemData.Id - 1) % 4, true);
+				GalaxyInfos[ActiveGalaxy].SelectionItem.ActivateMarker((_systemData.Id - 1) % GalaxySelectionItem.NUM_SYSTEMS, true);
 				PlanetSystem.Init(_systemData, m_planetSystemDatabase.PlanetDatabase);
 				DOVirtual.DelayedCall(1f, AnimateNewStarsAndRemoveLocks);
 				TryToRestoreGearSelection();
 			}
 			else
 			{
-				OnSystemChanged((_systemData.Id - 1) % 4, Vector3.zero);
+				OnSystemChanged((_systemData.Id - 1) % GalaxySelectionItem.NUM_SYSTEMS, Vector3.zero);
 			}
 		}
 

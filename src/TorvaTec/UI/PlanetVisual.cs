@@ -69,7 +69,7 @@ namespace TorvaTec.UI
             PersistentPlayerData persistentPlayerData = Game.Instance.Player.PersistentData;
 
             // Is the level locked
-            Lock.SetActive((Data.Stars > (int)persistentPlayerData.NumStarsInPlanetSelection));
+            Lock.SetActive(Data.Stars > (int)persistentPlayerData.NumStarsInPlanetSelection);
             if (Lock.activeSelf)
             {
                 // Reset alpha because an earlier unlock fade may have left the lock at 0.
@@ -100,22 +100,22 @@ namespace TorvaTec.UI
             }
 
             // Assumes at least 5 Stars images. Any difficulty beyond the count shown has no star.
-            for (int i = 0; i < 5; ++i)
+            for (int i = 0; i < Game.NUM_DIFFICULTIES; ++i)
             {
                 Stars[i].gameObject.SetActive(i < Data.Difficulties);
             }
 
             for (int i = 0; i < Data.Difficulties; ++i)
             {
-                Stars[i].sprite = GarneRa.SpriteManager.Instance.GetSprite((i + 1 > maxDifficulty ? "starEmpty_iconSmall" : "starFull_iconSmall"));
+                Stars[i].sprite = GarneRa.SpriteManager.Instance.GetSprite(i + 1 > maxDifficulty ? "starEmpty_iconSmall" : "starFull_iconSmall");
             }
         }
 
         public void SetPlanetPosition(Vector3 _position)
         {
-            this.transform.localPosition = _position;
+            transform.localPosition = _position;
         }
-        DG.Tweening.Sequence m_planetSelectionMarker;
+        Sequence m_planetSelectionMarker;
         public void ShowSelected(bool _selected)
         {
             Image image = Selected.GetComponent<Image>();

@@ -75,15 +75,15 @@ namespace TorvaTec
 			{
 				throw new System.ApplicationException("planet id does not exist in PrimeEventList!");
 			}
-			string text = PrimeEvent[_planetId];
-			if (Social.localUser.authenticated && IsQuestActive(text))
+			string eventId = PrimeEvent[_planetId];
+			if (Social.localUser.authenticated && IsQuestActive(eventId))
 			{
 				// A negative _value would wrap to a very large uint in this cast.
-				PlayGamesPlatform.Instance.Events.IncrementEvent(text, (uint)_value);
+				PlayGamesPlatform.Instance.Events.IncrementEvent(eventId, (uint)_value);
 			}
 			else
 			{
-				Game.Instance.Player.PersistentData.AddQuestCompletion(text, _value);
+				Game.Instance.Player.PersistentData.AddQuestCompletion(eventId, _value);
 			}
 		}
 
@@ -147,15 +147,15 @@ namespace TorvaTec
 				{
 					continue;
 				}
-				string text = EventIds[i];
+				string eventId = EventIds[i];
 				Dictionary<string, ObscuredInt> questCompletion = Game.Instance.Player.PersistentData.QuestCompletion;
-				if (questCompletion.ContainsKey(text))
+				if (questCompletion.ContainsKey(eventId))
 				{
 					// Stored progress is sent once and then removed, so the same amount is not
 					// reported again on the next load.
-					int num = questCompletion[text];
-					PlayGamesPlatform.Instance.Events.IncrementEvent(text, (uint)num);
-					Game.Instance.Player.PersistentData.RemoveQuestCompletion(text);
+					int num = questCompletion[eventId];
+					PlayGamesPlatform.Instance.Events.IncrementEvent(eventId, (uint)num);
+					Game.Instance.Player.PersistentData.RemoveQuestCompletion(eventId);
 				}
 			}
 		}

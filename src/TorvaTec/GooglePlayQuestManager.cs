@@ -153,8 +153,8 @@ namespace TorvaTec
 				{
 					// Stored progress is sent once and then removed, so the same amount is not
 					// reported again on the next load.
-					int num = questCompletion[eventId];
-					PlayGamesPlatform.Instance.Events.IncrementEvent(eventId, (uint)num);
+					int amount = questCompletion[eventId];
+					PlayGamesPlatform.Instance.Events.IncrementEvent(eventId, (uint)amount);
 					Game.Instance.Player.PersistentData.RemoveQuestCompletion(eventId);
 				}
 			}
@@ -168,14 +168,14 @@ namespace TorvaTec
 			}
 			// Reward data is UTF-8 text of the form "kind;amount", e.g. "retron;50" adds 50 soft
 			// currency. Only the kind "retron" is granted.
-			string text = System.Text.Encoding.UTF8.GetString(_milestone.CompletionRewardData);
-			string[] array = text.Split(';');
-			int num = int.Parse(array[1].Trim());
-			if (!(array[0] != "retron"))
+			string rewardData = System.Text.Encoding.UTF8.GetString(_milestone.CompletionRewardData);
+			string[] reward = rewardData.Split(';');
+			int amount = int.Parse(reward[1].Trim());
+			if (!(reward[0] != "retron"))
 			{
 				PersistentPlayerData persistentData = Game.Instance.Player.PersistentData;
-				persistentData.SoftCurrency = (int)persistentData.SoftCurrency + num;
-				MNAndroidNative.showMessage("Congratulations!", "Quest " + _quest.Name + " completed. You received " + num + " Retron.");
+				persistentData.SoftCurrency = (int)persistentData.SoftCurrency + amount;
+				MNAndroidNative.showMessage("Congratulations!", "Quest " + _quest.Name + " completed. You received " + amount + " Retron.");
 			}
 		}
 

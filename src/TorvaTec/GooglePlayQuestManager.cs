@@ -171,7 +171,7 @@ namespace TorvaTec
 			string rewardData = System.Text.Encoding.UTF8.GetString(_milestone.CompletionRewardData);
 			string[] reward = rewardData.Split(';');
 			int amount = int.Parse(reward[1].Trim());
-			if (!(reward[0] != "retron"))
+			if (reward[0] == "retron")
 			{
 				PersistentPlayerData persistentData = Game.Instance.Player.PersistentData;
 				persistentData.SoftCurrency = (int)persistentData.SoftCurrency + amount;

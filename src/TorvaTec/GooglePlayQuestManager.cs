@@ -117,12 +117,12 @@ namespace TorvaTec
 
 		private void OnEventsLoaded(ResponseStatus _status, List<IEvent> _list)
 		{
-			EventList = ((_status != ResponseStatus.Success) ? null : _list);
+			EventList = _status != ResponseStatus.Success ? null : _list;
 		}
 
 		private void OnQuestsLoaded(ResponseStatus _status, List<IQuest> _list)
 		{
-			QuestList = ((_status != ResponseStatus.Success) ? null : _list);
+			QuestList = _status != ResponseStatus.Success ? null : _list;
 			if (QuestList == null)
 			{
 				return;

@@ -69,7 +69,7 @@ namespace TorvaTec
 			ISN_GameSaves.ActionGameSaved += ActionGameSaveResult;
 			// Counted down in Update. If no result comes within 15 seconds, the callback receives
 			// false and the flag is cleared.
-			m_saveWaitTimeOut = 15f;
+			m_saveWaitTimeOut = SAVE_TIMEOUT;
 			SavingInProgress = true;
 			m_gameDataSaved = _savedDataCallback;
 			m_saveFileName = _fileName;
@@ -127,7 +127,7 @@ namespace TorvaTec
 			m_gameDataLoadFailed = _loadDataFailedCallback;
 			m_loadFileName = _fileName;
 			LoadingInProgress = true;
-			m_loadWaitTimeOut = 15f;
+			m_loadWaitTimeOut = LOAD_TIMEOUT;
 			// While the file name has conflicting saves, the newest of them is loaded.
 			List<GK_SavedGame> currentConflict = GetCurrentConflict(_fileName);
 			GK_SavedGame gK_SavedGame;

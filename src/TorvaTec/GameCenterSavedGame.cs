@@ -130,23 +130,23 @@ namespace TorvaTec
 			m_loadWaitTimeOut = LOAD_TIMEOUT;
 			// While the file name has conflicting saves, the newest of them is loaded.
 			List<GK_SavedGame> currentConflict = GetCurrentConflict(_fileName);
-			GK_SavedGame gK_SavedGame;
+			GK_SavedGame savedGame;
 			if (currentConflict != null)
 			{
-				gK_SavedGame = GetNewestSaveGame(currentConflict);
+				savedGame = GetNewestSaveGame(currentConflict);
 			}
 			else
 			{
-				List<GK_SavedGame> value;
+				List<GK_SavedGame> saves;
 				// Only names with a single save stay in m_gameSaves, so index 0 is that save.
-				gK_SavedGame = (m_gameSaves.TryGetValue(_fileName, out value) ? value[0] : null);
+				savedGame = (m_gameSaves.TryGetValue(_fileName, out saves) ? saves[0] : null);
 			}
-			if (gK_SavedGame != null)
+			if (savedGame != null)
 			{
 				Debug.Log("Savegames fetched - Loading  data");
-				m_loadSavedGame = gK_SavedGame;
-				gK_SavedGame.ActionDataLoaded += ActionGameSaveLoaded;
-				gK_SavedGame.LoadData();
+				m_loadSavedGame = savedGame;
+				savedGame.ActionDataLoaded += ActionGameSaveLoaded;
+				savedGame.LoadData();
 				return;
 			}
 			LoadingInProgress = false;
@@ -301,8 +301,8 @@ namespace TorvaTec
 		/// </summary>
 		private void CheckSavesForDuplicates()
 		{
-			Dictionary<string, List<GK_SavedGame>> dictionary = new Dictionary<string, List<GK_SavedGame>>(m_gameSaves);
-			foreach (KeyValuePair<string, List<GK_SavedGame>> item in dictionary)
+			Dictionary<string, List<GK_SavedGame>> savesCopy = new Dictionary<string, List<GK_SavedGame>>(m_gameSaves);
+			foreach (KeyValuePair<string, List<GK_SavedGame>> item in savesCopy)
 			{
 				if (item.Value.Count > 1)
 				{
@@ -330,17 +330,17 @@ namespace TorvaTec
 		/// </summary>
 		private GK_SavedGame GetNewestSaveGame(List<GK_SavedGame> _conflict)
 		{
-			DateTime minValue = DateTime.MinValue;
-			GK_SavedGame gK_SavedGame = null;
+			DateTime newestDate = DateTime.MinValue;
+			GK_SavedGame newest = null;
 			foreach (GK_SavedGame item in _conflict)
 			{
-				if (!(item.ModificationDate <= minValue))
+				if (!(item.ModificationDate <= newestDate))
 				{
-					minValue = item.ModificationDate;
-					gK_SavedGame = item;
+					newestDate = item.ModificationDate;
+					newest = item;
 				}
 			}
-			return gK_SavedGame;
+			return newest;
 		}
 
 		/// <summary>

@@ -139,7 +139,7 @@ namespace TorvaTec
 			{
 				List<GK_SavedGame> saves;
 				// Only names with a single save stay in m_gameSaves, so index 0 is that save.
-				savedGame = (m_gameSaves.TryGetValue(_fileName, out saves) ? saves[0] : null);
+				savedGame = m_gameSaves.TryGetValue(_fileName, out saves) ? saves[0] : null;
 			}
 			if (savedGame != null)
 			{
@@ -334,7 +334,7 @@ namespace TorvaTec
 			GK_SavedGame newest = null;
 			foreach (GK_SavedGame item in _conflict)
 			{
-				if (!(item.ModificationDate <= newestDate))
+				if (item.ModificationDate > newestDate)
 				{
 					newestDate = item.ModificationDate;
 					newest = item;

@@ -186,11 +186,9 @@ namespace TorvaTec
             int prodSpeed = (int) Mathf.Round(standardNodeData.ProdSpeed / _node.Data.ProdSpeed * 100f);
             int attack = (int)Mathf.Round(_node.Data.Attack / standardNodeData.Attack * 100f);
             int defense = (int)Mathf.Round(_node.Data.Defense / standardNodeData.Defense * 100f);
-            // The value named storage holds the SendSpeed ratio and fills the Speed row. The value
-            // named speed holds the Space ratio and fills the Storage row.
-            int storage = (int)Mathf.Round(standardNodeData.SendSpeed / _node.Data.SendSpeed * 100f);
+            int speed = (int)Mathf.Round(standardNodeData.SendSpeed / _node.Data.SendSpeed * 100f);
             // Space is cast to float so the division is not integer division.
-            int speed = (int)Mathf.Round(_node.Data.Space / (float)standardNodeData.Space * 100f);
+            int storage = (int)Mathf.Round(_node.Data.Space / (float)standardNodeData.Space * 100f);
             int connection = _node.Data.MaxConnections;
 
             StatusBarHeader.text = ScriptLocalization.Get("Node Status");
@@ -210,9 +208,9 @@ namespace TorvaTec
             StatusBarTextColumn[5].text = GetColorTag(defense) + defense + "%\n";
 
             StatusBarTextColumn[0].text += col + ScriptLocalization.Get("Speed") + ":";
-            StatusBarTextColumn[1].text += GetColorTag(storage) + storage + "%" ;
+            StatusBarTextColumn[1].text += GetColorTag(speed) + speed + "%" ;
             StatusBarTextColumn[2].text += col + ScriptLocalization.Get("Storage") + ":";
-            StatusBarTextColumn[3].text += GetColorTag(speed) + speed + "%";
+            StatusBarTextColumn[3].text += GetColorTag(storage) + storage + "%";
             StatusBarTextColumn[4].text += col + ScriptLocalization.Get("Connections") + ":";
             // The colour compares max connections with 1, while the text shows current count over
             // the max.

@@ -361,8 +361,7 @@ namespace TorvaTec
 
             foreach (string line in lines)
             {
-                string temp = line.Replace("\t", string.Empty);
-                string[] split = temp.Split(';');
+                string[] split = line.Replace("\t", string.Empty).Split(';');
 
                 if(split[StatusBarData.TYPE_DATA] == string.Empty)
                 {

@@ -234,14 +234,13 @@ namespace TorvaTec
 	        }
 
 			Connection toCut = null;
-	        // Despite its name, this holds the lowest score seen so far.
-	        var higestPrio = int.MaxValue;
+	        var lowestPrio = int.MaxValue;
 	        foreach (var connection in Connections)
 	        {
-	            if (connection.Priority >= higestPrio)
+	            if (connection.Priority >= lowestPrio)
 	                continue;
 
-	            higestPrio = connection.Priority;
+	            lowestPrio = connection.Priority;
 	            toCut = connection;
 	        }
 	        if(toCut != null)

@@ -110,7 +110,7 @@ namespace TorvaTec
 				return;
 
             if (!Connections.Contains(_connection))//should never happen
-                throw new System.ApplicationException("want to cut a connection which is not in the connection list");
+                throw new ApplicationException("want to cut a connection which is not in the connection list");
 
             ActiveConnections--;
             ConnectionDeletionList.Add(_connection);

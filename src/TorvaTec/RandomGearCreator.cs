@@ -17,7 +17,7 @@ namespace TorvaTec
         }
         private void CreateRandomGears(int _numGears)
         {
-            string list = string.Empty;
+            string fileText = string.Empty;
             for (int i = 0; i < _numGears; i++)
             {
                 GearData data = CreateRandomGear();
@@ -25,11 +25,11 @@ namespace TorvaTec
                 {
                     // Gear sets with no matching cards are skipped, so the file can hold fewer
                     // than NumGears entries.
-                    list += data.ToSeparatedString(';');
+                    fileText += data.ToSeparatedString(';');
                 }
             }
 
-            System.IO.File.WriteAllText(Application.dataPath + "/Prefabs/Resources/Data/GearData.txt", list);
+            System.IO.File.WriteAllText(Application.dataPath + "/Prefabs/Resources/Data/GearData.txt", fileText);
         }
 
         private GearData CreateRandomGear()

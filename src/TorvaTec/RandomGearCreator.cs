@@ -79,8 +79,7 @@ namespace TorvaTec
                 Effects = CreateRandomListFromEnum<CardData.EffectEnum>(), 
             };
 
-            List<CardData> filteredGear = FilterCardGear(filter);
-            return CreateCardGear(filter, filteredGear);
+            return CreateCardGear(filter, FilterCardGear(filter));
         }
 
         private GearData CreateCardGear(GearCreationParameters _params, List<CardData> _filteredCards)

@@ -75,15 +75,15 @@ namespace TorvaTec
 			{
 				throw new System.ApplicationException("planet id does not exist in PrimeEventList!");
 			}
-			string text = PrimeEvent[_planetId];
-			if (Social.localUser.authenticated && IsQuestActive(text))
+			string eventId = PrimeEvent[_planetId];
+			if (Social.localUser.authenticated && IsQuestActive(eventId))
 			{
 				// A negative _value would wrap to a very large uint in this cast.
-				PlayGamesPlatform.Instance.Events.IncrementEvent(text, (uint)_value);
+				PlayGamesPlatform.Instance.Events.IncrementEvent(eventId, (uint)_value);
 			}
 			else
 			{
-				Game.Instance.Player.PersistentData.AddQuestCompletion(text, _value);
+				Game.Instance.Player.PersistentData.AddQuestCompletion(eventId, _value);
 			}
 		}
 
@@ -117,12 +117,12 @@ namespace TorvaTec
 
 		private void OnEventsLoaded(ResponseStatus _status, List<IEvent> _list)
 		{
-			EventList = ((_status != ResponseStatus.Success) ? null : _list);
+			EventList = _status != ResponseStatus.Success ? null : _list;
 		}
 
 		private void OnQuestsLoaded(ResponseStatus _status, List<IQuest> _list)
 		{
-			QuestList = ((_status != ResponseStatus.Success) ? null : _list);
+			QuestList = _status != ResponseStatus.Success ? null : _list;
 			if (QuestList == null)
 			{
 				return;
@@ -147,15 +147,15 @@ namespace TorvaTec
 				{
 					continue;
 				}
-				string text = EventIds[i];
+				string eventId = EventIds[i];
 				Dictionary<string, ObscuredInt> questCompletion = Game.Instance.Player.PersistentData.QuestCompletion;
-				if (questCompletion.ContainsKey(text))
+				if (questCompletion.ContainsKey(eventId))
 				{
 					// Stored progress is sent once and then removed, so the same amount is not
 					// reported again on the next load.
-					int num = questCompletion[text];
-					PlayGamesPlatform.Instance.Events.IncrementEvent(text, (uint)num);
-					Game.Instance.Player.PersistentData.RemoveQuestCompletion(text);
+					int amount = questCompletion[eventId];
+					PlayGamesPlatform.Instance.Events.IncrementEvent(eventId, (uint)amount);
+					Game.Instance.Player.PersistentData.RemoveQuestCompletion(eventId);
 				}
 			}
 		}
@@ -168,14 +168,14 @@ namespace TorvaTec
 			}
 			// Reward data is UTF-8 text of the form "kind;amount", e.g. "retron;50" adds 50 soft
 			// currency. Only the kind "retron" is granted.
-			string text = System.Text.Encoding.UTF8.GetString(_milestone.CompletionRewardData);
-			string[] array = text.Split(';');
-			int num = int.Parse(array[1].Trim());
-			if (!(array[0] != "retron"))
+			string rewardData = System.Text.Encoding.UTF8.GetString(_milestone.CompletionRewardData);
+			string[] reward = rewardData.Split(';');
+			int amount = int.Parse(reward[1].Trim());
+			if (reward[0] == "retron")
 			{
 				PersistentPlayerData persistentData = Game.Instance.Player.PersistentData;
-				persistentData.SoftCurrency = (int)persistentData.SoftCurrency + num;
-				MNAndroidNative.showMessage("Congratulations!", "Quest " + _quest.Name + " completed. You received " + num + " Retron.");
+				persistentData.SoftCurrency = (int)persistentData.SoftCurrency + amount;
+				MNAndroidNative.showMessage("Congratulations!", "Quest " + _quest.Name + " completed. You received " + amount + " Retron.");
 			}
 		}
 
